@@ -1,0 +1,9 @@
+namespace Beldero.Utils {
+    public enum ShaderPropertyType {
+        Color,
+        Vector,
+        Float,
+        Range,
+        TexEnv
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions {
+    public enum Distance { Greater, Less }
+}

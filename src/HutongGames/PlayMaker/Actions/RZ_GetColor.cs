@@ -1,0 +1,45 @@
+/*
+ * Copies the colour of the target Renderer's material into a colour variable, once, or every frame
+ * while the state is active when everyFrame is set. Despite its name, DoSetBackgroundColor only
+ * reads the colour.
+ */
+using UnityEngine;
+
+namespace HutongGames.PlayMaker.Actions
+{
+    public class RZ_GetColor : FsmStateAction
+    {
+        public FsmOwnerDefault gameObject;
+        [RequiredField]
+        public FsmColor color;
+        public bool everyFrame;
+
+        public override void Reset()
+        {
+            gameObject = null;
+            color = Color.black;
+            everyFrame = false;
+        }
+
+        public override void OnEnter()
+        {
+            DoSetBackgroundColor();
+
+            if (!everyFrame)
+            {
+                Finish();
+            }
+        }
+
+        public override void OnUpdate()
+        {
+            DoSetBackgroundColor();
+        }
+
+        void DoSetBackgroundColor()
+        {
+            var go = Fsm.GetOwnerDefaultTarget(gameObject);
+            color.Value = go.GetComponent<Renderer>().material.color;
+        }
+    }
+}

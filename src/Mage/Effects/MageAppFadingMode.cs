@@ -1,0 +1,9 @@
+namespace Mage.Effects {
+    [System.Serializable]
+    public enum MageAppFadingMode {
+        In,
+        InContinued,
+        Out,
+        OutContinued
+    }
+}
