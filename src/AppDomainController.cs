@@ -177,9 +177,9 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
 
   private void Start() {
     // Перепроверка статуса, если каким-то образом автоматическая перепроверка AppLinks будет сломана
-    MgCoroutineHelper.WaitThenCallback(7, delegate {
+    this.StartCoroutine(MgCoroutineHelper.WaitThenCallback(7, delegate {
       this.RefreshAppLinks();
-    });
+    }));
   }
 
 
@@ -187,9 +187,9 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
     if (pauseStatus || !this._refreshStatus)
       return;
 
-    MgCoroutineHelper.WaitThenCallback(3, delegate {
+    this.StartCoroutine(MgCoroutineHelper.WaitThenCallback(3, delegate {
       this.RefreshAppLinks();
-    }); 
+    })); 
   }
   #endregion
 

@@ -312,7 +312,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 	bool lockScroll {
 		get {
 			return _tapLock || _appState.IsShowUIView || _appState.IsShowDummyView || (settings.detectLockWidgets && _appState.lockWidgets)
-				|| ButtonWidget.countTouchInProcess > 0 || ButtonWidgetStd.countTouchInProcess > 0 || !gameObject.activeSelf;
+				|| ButtonWidget.countTouchInProcess > 0 || !gameObject.activeSelf;
 		}
 	}
 

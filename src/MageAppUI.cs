@@ -1,6 +1,9 @@
 using System;
 using UnityEngine;
 
+namespace MageAppUI {
+}
+
 [System.Serializable]
 public enum MageAppUILang {
     none = 0,

@@ -632,6 +632,7 @@ public static class ScenarioStages
 			}
 			else if (v.StartsWith("=")) {
 				v = v.Substring(1);
+				vars[key] = v.Trim();
 			}
 			else {
 				v = v.Trim();

@@ -100,7 +100,7 @@ public class SupportButton : ButtonWidget
         //В Lite режиме - используется UIView_MarketLite - иначе версия полнофункционального магаза
         if (AppSettings.Instance.appInfo.ActiveAppType == MageAppType.Lite)
         {
-            var uri = uriUIView + Enum.GetName(typeof(MageAppType), MageAppType.Lite);
+            var uri = uriUIView + System.Enum.GetName(typeof(MageAppType), MageAppType.Lite);
             _handleView = Resources.Load<GameObject>(uri);
             //Если в LiteMode не удалось загрузить - то пытаемся загрузить UIView по умолчанию
             if (_handleView == null)

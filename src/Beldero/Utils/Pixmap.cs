@@ -614,7 +614,7 @@ namespace Beldero.Utils
 
 			for(int x = this.w - 1; x > xMax && !found; x--)
 			{
-				for(int y = yMin; y < yMax; y++)
+				for(int y = yMin; y <= yMax; y++)
 				{
 					if(predicate(pixels[x + y * this.w]))
 					{
@@ -901,6 +901,7 @@ namespace Beldero.Utils
 			Func<int, int, T, float, T>		filter)
 		{
 			float fringe = Radius + Feather / 2;
+			float reach = fringe;
 			fringe *= fringe;
 
 			float radius2 = Radius - Feather / 2;
@@ -908,10 +909,10 @@ namespace Beldero.Utils
 
 			// We'll precompute the x-squared portions of the Pythagorean theorem
 			// that we are using. This will save us some calculations.
-			int xMin	= Mathf.Max(Mathf.FloorToInt(CenterX - fringe), 0);
-			int xMax	= Mathf.Min(Mathf.CeilToInt(CenterX + fringe), w - 1);
-			int yMin	= Mathf.Max(Mathf.FloorToInt(CenterY - fringe), 0);
-			int yMax	= Mathf.Min(Mathf.CeilToInt(CenterY + fringe), h - 1);
+			int xMin	= Mathf.Max(Mathf.FloorToInt(CenterX - reach), 0);
+			int xMax	= Mathf.Min(Mathf.CeilToInt(CenterX + reach), w - 1);
+			int yMin	= Mathf.Max(Mathf.FloorToInt(CenterY - reach), 0);
+			int yMax	= Mathf.Min(Mathf.CeilToInt(CenterY + reach), h - 1);
 
 			float[] xsq = new float[xMax - xMin + 1];
 			{

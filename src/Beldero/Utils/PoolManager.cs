@@ -122,7 +122,7 @@ namespace Beldero.Utils {
 			if (!String.IsNullOrEmpty(name) && hints_map.TryGetValue(name, out h)) {
 				return h;
 			}
-			return global_hint;
+			return default_hint;
 		}
 
 		public void ApplyHint(Pool pool) {

@@ -31,7 +31,7 @@ namespace HutongGames.PlayMaker.Actions {
 				clip,
 				volume.Value, speed.Value, false);
 			Fsm.Event(startEvent);
-			if (finishEvent != null) {
+			if (finishEvent == null) {
 				Finish();
 			}
 		}

@@ -1,0 +1,4 @@
+// Imported by SpriteGUIWidget; nothing of it is used there.
+namespace Beldero.Assets.Extensions
+{
+}

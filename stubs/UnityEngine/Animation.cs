@@ -1,0 +1,255 @@
+// Stand-in for the Unity engine: legacy Animation and Animator as clip state that advances with time (not Unity's code).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+
+	public class AnimationClip : Object
+	{
+		// A blank clip (a placeholder from Resources) lasts one second.
+		public float length { get; internal set; } = 1f;
+		public WrapMode wrapMode;
+	}
+
+	public class Avatar : Object { }
+
+	public class AnimationState
+	{
+		internal Animation owner;
+		public string name;
+		public AnimationClip clip;
+		public float speed = 1f;
+		public float time;
+		public bool enabled;
+		WrapMode _wrapMode;
+		bool wrapSet;
+
+		public float length { get { return clip.length; } }
+
+		public WrapMode wrapMode
+		{
+			get { return wrapSet ? _wrapMode : (owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip.wrapMode); }
+			set { _wrapMode = value; wrapSet = true; }
+		}
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+
+		public float normalizedSpeed
+		{
+			get { return length > 0f ? speed / length : 0f; }
+			set { speed = value * length; }
+		}
+
+		internal void Advance(float dt)
+		{
+			time += dt * speed;
+			WrapMode wm = wrapMode;
+			if (wm == WrapMode.Loop || wm == WrapMode.PingPong || wm == WrapMode.ClampForever) return;
+			if (speed >= 0f ? time >= length : time <= 0f)
+			{
+				enabled = false;
+				time = 0f;
+			}
+		}
+	}
+
+	public class Animation : Behaviour, IEnumerable
+	{
+		public bool playAutomatically = true;
+		public bool animatePhysics;
+		public AnimationCullingType cullingType;
+		public WrapMode wrapMode;
+		AnimationClip _clip;
+		readonly List<AnimationState> states = new List<AnimationState>();
+
+		public AnimationClip clip
+		{
+			get { return _clip; }
+			set { _clip = value; if (value != null && this[value.name] == null) AddClip(value, value.name); }
+		}
+
+		public AnimationState this[string name]
+		{
+			get { return states.Find(s => s.name == name); }
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			var state = this[newName];
+			if (state == null)
+			{
+				state = new AnimationState { owner = this, name = newName };
+				states.Add(state);
+			}
+			state.clip = clip;
+		}
+
+		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
+
+		public bool IsPlaying(string name)
+		{
+			var state = this[name];
+			return state != null && state.enabled;
+		}
+
+		public bool Play()
+		{
+			return _clip != null && Play(_clip.name);
+		}
+
+		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+		{
+			var state = this[animation];
+			if (state == null) return false;
+			foreach (var s in states)
+			{
+				if (s != state) { s.enabled = false; s.time = 0f; }
+			}
+			state.enabled = true;
+			return true;
+		}
+
+		public void Stop()
+		{
+			foreach (var s in states) { s.enabled = false; s.time = 0f; }
+		}
+
+		public void Stop(string name)
+		{
+			var state = this[name];
+			if (state != null) { state.enabled = false; state.time = 0f; }
+		}
+
+		public void Sample() { }
+
+		public IEnumerator GetEnumerator()
+		{
+			return states.GetEnumerator();
+		}
+
+		void Start()
+		{
+			if (playAutomatically) Play();
+		}
+
+		void Update()
+		{
+			foreach (var s in states)
+			{
+				if (s.enabled) s.Advance(Time.deltaTime);
+			}
+		}
+	}
+
+	public struct AnimatorClipInfo
+	{
+		public AnimationClip clip { get; internal set; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string name;
+		public int fullPathHash { get; internal set; }
+		public float length { get; internal set; }
+		public float normalizedTime { get; internal set; }
+
+		public bool IsName(string name)
+		{
+			return this.name != null && (name == this.name || name == "Base Layer." + this.name);
+		}
+	}
+
+	public class Animator : Behaviour
+	{
+		public float speed = 1f;
+		public AnimatorUpdateMode updateMode;
+		public bool applyRootMotion;
+		public Avatar avatar;
+		public Vector3 bodyPosition;
+		public Quaternion bodyRotation = Quaternion.identity;
+		public AnimatorCullingMode cullingMode;
+		public bool fireEvents = true;
+		public Vector3 rootPosition;
+		public Quaternion rootRotation = Quaternion.identity;
+
+		// The clips of the animator's controller (the host fills it: EngineHost.AddAnimatorClip).
+		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
+		AnimationClip current;
+		float time;
+
+		public static int StringToHash(string name)
+		{
+			unchecked
+			{
+				int h = (int)2166136261;
+				foreach (char c in name) h = (h ^ c) * 16777619;
+				return h;
+			}
+		}
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(StringToHash("Base Layer." + stateName), layer, normalizedTime);
+		}
+
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			var clip = clips.Find(c => StringToHash("Base Layer." + c.name) == stateNameHash || StringToHash(c.name) == stateNameHash);
+			if (clip == null)
+			{
+				Debug.LogWarning("Animator.Play: state could not be found");
+				return;
+			}
+			if (clip != current) time = 0f;
+			current = clip;
+			if (!float.IsNegativeInfinity(normalizedTime)) time = normalizedTime * clip.length;
+		}
+
+		public void Update(float deltaTime)
+		{
+			if (current != null) time += deltaTime * speed;
+		}
+
+		void Update()
+		{
+			Update(Time.deltaTime);
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			if (current == null) return new AnimatorStateInfo();
+			return new AnimatorStateInfo
+			{
+				name = current.name,
+				fullPathHash = StringToHash("Base Layer." + current.name),
+				length = current.length,
+				normalizedTime = current.length > 0f ? time / current.length : 0f
+			};
+		}
+
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			return current == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = current } };
+		}
+
+		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex)
+		{
+			return new AnimatorClipInfo[0];
+		}
+	}
+}

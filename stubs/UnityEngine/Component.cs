@@ -1,0 +1,42 @@
+// Stand-in for the Unity engine: components and behaviours (not Unity's code).
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject _gameObject;
+
+		public GameObject gameObject { get { return _gameObject; } }
+		public Transform transform { get { return _gameObject._transform; } }
+		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
+		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+
+		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
+		public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
+		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessage(methodName, value, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool _enabled = true;
+		internal bool _awoken, _onEnabled, _started;
+
+		public bool enabled
+		{
+			get { return _enabled; }
+			set
+			{
+				if (_enabled == value) return;
+				_enabled = value;
+				Engine.Sync(this);
+			}
+		}
+		public bool isActiveAndEnabled { get { return _onEnabled; } }
+	}
+}

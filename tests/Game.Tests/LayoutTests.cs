@@ -1,0 +1,167 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class LayoutTests
+	{
+		static Camera MakeCamera(int width, int height, float size)
+		{
+			EngineHost.Reset();
+			EngineHost.SetScreen(width, height);
+			MgCommonUtils.ResetAspect();
+			var go = new GameObject("Main Camera") { tag = "MainCamera" };
+			var cam = go.AddComponent<Camera>();
+			cam.orthographic = true;
+			cam.orthographicSize = size;
+			go.transform.position = new Vector3(0f, 0f, -10f);
+			return cam;
+		}
+
+		// a flat quad of the given size, centred on its object
+		static GameObject MakeSprite(string name, float w, float h, Transform parent = null)
+		{
+			var go = new GameObject(name);
+			go.transform.parent = parent;
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-w / 2, -h / 2, 0f), new Vector3(w / 2, h / 2, 0f) } };
+			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
+		static void Near(float expected, float actual) { Assert.InRange(actual, expected - 0.01f, expected + 0.01f); }
+
+		[Theory]
+		[InlineData(1024, 768, 924f, 718f)]
+		[InlineData(1280, 720, 1265.333f, 698f)]
+		public void AnchorWidget_PinsSpriteToTopRightCorner_WithOffsetOfTheAspect(int w, int h, float x, float y)
+		{
+			var cam = MakeCamera(w, h, 1f);
+			cam.gameObject.AddComponent<CameraSizeToUIView>();
+			var sprite = MakeSprite("Sprite", 200f, 100f);
+			var anchor = sprite.AddComponent<AnchorWidget>();
+			anchor.anchor = AnchorWidget.AnchorType.TopRight;
+			anchor.offset[MageAppAspectRatio.Aspect16by9] = new Vector3(0f, -20f, 0f);
+			EngineHost.RunFrames(3);
+
+			Near(768f, cam.orthographicSize);
+			Near(x, sprite.transform.position.x);
+			Near(y, sprite.transform.position.y);
+		}
+
+		[Theory]
+		[InlineData(1024, 768, 768f, 1f)]
+		[InlineData(1280, 720, 681f, 0.88672f)]
+		public void UIContainer_ScaledToTheCameraSize_AndFollowsIt(int w, int h, float size, float scale)
+		{
+			var cam = MakeCamera(w, h, 5f);
+			cam.gameObject.AddComponent<CorrectCameraSizeAndPos>();
+			var container = new GameObject("UIContainer");
+			container.transform.parent = cam.transform;
+			container.AddComponent<AdaptUIContainer>();
+			EngineHost.RunFrames(2);
+
+			Assert.Equal(size, cam.orthographicSize);
+			Near(scale, container.transform.localScale.x);
+			Assert.Equal(container.transform.localScale.x, container.transform.localScale.y);
+
+			cam.orthographicSize = 384f;
+			EngineHost.RunFrames(1);
+			Near(0.5f, container.transform.localScale.x);
+		}
+
+		[Theory]
+		[InlineData(1024, 768, 384f, -320f, 256f)]
+		[InlineData(1280, 720, 512f, -298.667f, 341.333f)]
+		public void SpriteGUIWidget_PanelNormalizedToParentWidth_AlignedToBottomRight(int w, int h, float x, float y, float width)
+		{
+			var cam = MakeCamera(w, h, 384f);
+			var rootGo = new GameObject("Root");
+			rootGo.transform.parent = cam.transform;
+			var root = rootGo.AddComponent<SpriteGUIWidget>();
+			root.NonmeshBounds = new Bounds(Vector3.zero, new Vector3(2f * 384f * cam.aspect, 768f, 0f));
+			SpriteGUIController.Instance.root_widget = root;
+
+			var panelGo = new GameObject("Panel");
+			panelGo.transform.parent = rootGo.transform;
+			var panel = panelGo.AddComponent<SpriteGUIWidget>();
+			panel.NonmeshBounds = new Bounds(Vector3.zero, new Vector3(100f, 50f, 0f));
+			panel.NormalizationUnitX = SpriteGUIWidget.CoordinateUnits.Parent;
+			panel.NormalizationFit = SpriteGUIWidget.FitRules.Width;
+			panel.NormalizationScale = new Vector2(0.25f, 0.25f);
+			panel.AlignmentX = SpriteGUIWidget.Alignments.End;
+			panel.AlignmentY = SpriteGUIWidget.Alignments.Start;
+			panel.UseOriginX = panel.UseOriginY = true;
+			panel.Origin = new Vector2(1f, 0f);
+			EngineHost.RunFrames(2);
+
+			Near(x, panelGo.transform.localPosition.x);
+			Near(y, panelGo.transform.localPosition.y);
+			Near(width, panel.GetScaledBounds().size.x);
+		}
+
+		[Fact]
+		public void TileBuilder_FillsTheUIHeightWithTiles_AndDropsTheTemplate()
+		{
+			MakeCamera(1024, 768, 768f);
+			var bg = new GameObject("Background");
+			bg.SetActive(false);
+			MakeSprite("tileItem", 512f, 256f, bg.transform);
+			bg.AddComponent<TileBuilder>();
+			bg.SetActive(true);
+			EngineHost.RunFrames(1);
+
+			Assert.Equal(6, bg.transform.childCount);
+			Near(640f, bg.transform.GetChild(0).localPosition.y);
+			Near(-640f, bg.transform.GetChild(5).localPosition.y);
+			Assert.Equal("tileItem5", bg.transform.GetChild(5).name);
+		}
+
+		[Fact]
+		public void HScrollProxyWidget_DragOfTwoThirdsOfAnItem_MovesTheStripByOneItem()
+		{
+			MakeCamera(1024, 768, 384f);
+			var strip = new GameObject("Strip");
+			strip.SetActive(false);
+			var scroll = strip.AddComponent<HScrollProxyWidget>();
+			scroll.settings = new HScrollProxyWidget.HScrollSettings { moving = new HScrollProxyWidget.MovingData(), tapObjects = new HScrollProxyWidget.TapData() };
+			strip.SetActive(true);
+			EngineHost.RunFrames(2);
+
+			EngineHost.Drag(300f, 384f, 700f, 384f, 20);
+			EngineHost.RunSeconds(1.5f);
+			Assert.Equal(600f, strip.transform.localPosition.x);
+			Assert.Equal(1, scroll.CurrentItemByPos(strip.transform.localPosition.x));
+		}
+
+		[Fact]
+		public void Shadow2DCaster_ShadowPlacedOnItsPlane_WhileThePlaneCameraRenders()
+		{
+			var main = MakeCamera(1024, 768, 384f);
+			new GameObject("Shadows").AddComponent<Shadow2DManager>();
+			var planeGo = new GameObject("Plane");
+			planeGo.transform.position = new Vector3(0f, 0f, 10f);
+			var plane = planeGo.AddComponent<Shadow2DPlane>();
+			plane.cam = new GameObject("ShadowCam").AddComponent<Camera>();
+			var caster = MakeSprite("Caster", 100f, 100f).AddComponent<Shadow2DCaster>();
+			caster.transform.position = new Vector3(0f, 0f, 5f);
+			caster.DistanceToPlane = 5f;
+			caster.ShadowPlane = plane;
+			EngineHost.RunFrames(2);
+
+			Assert.Equal(new Vector3(0f, 0f, 10f), plane.cam.transform.position);
+			Assert.True(plane.cam.orthographic && plane.cam.depth < main.depth);
+
+			Vector3 seen = Vector3.zero, seenScale = Vector3.one;
+			Camera.onPreRender += c => { if (c == plane.cam) { seen = caster.transform.position; seenScale = caster.transform.localScale; } };
+			plane.cam.Render();
+
+			// shifted by ShadowShifting x distance, flattened, just in front of the plane
+			Near(5f, seen.x);
+			Near(5f, seen.y);
+			Near(10f, seen.z);
+			Assert.Equal(0f, seenScale.z);
+			Assert.Equal(new Vector3(0f, 0f, 5f), caster.transform.position);
+			Assert.Equal(Vector3.one, caster.transform.localScale);
+		}
+	}
+}
