@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -12,8 +11,6 @@ public static class ScenarioHost
 
 	public static void Run(string scenarioFile)
 	{
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-
 		var go = new GameObject(Path.GetFileNameWithoutExtension(scenarioFile));
 		var player = go.AddComponent<ScenarioPlayer>();
 		player.UseText = true;

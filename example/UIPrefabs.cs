@@ -95,16 +95,17 @@ public static class UIPrefabs
         return button;
     }
 
-    // an inactive object at the screen point (5 units before the camera) with a collider about 80 pixels wide
+    // an inactive object at the screen point, 5 units before the camera, with a collider 80 pixels wide; laid out in UI points
+    // for the size that CameraSizeToUIView gives the orthographic camera in its Awake
     static GameObject Place(Transform menu, string name, float x, float y)
     {
         Camera cam = Camera.main;
+        float unit = 2f * MgCommonUtils.CalcCamSizeToUIView(cam) / Screen.height;
         GameObject go = new GameObject(name);
         go.SetActive(false);
         go.transform.parent = menu;
-        go.transform.position = cam.ScreenToWorldPoint(new Vector3(x, y, 5f));
-        Vector3 size = cam.ScreenToWorldPoint(new Vector3(x + 80f, y + 80f, 5f)) - go.transform.position;
-        go.AddComponent<BoxCollider>().size = new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), 1f);
+        go.transform.position = cam.transform.position + new Vector3((x - Screen.width / 2f) * unit, (y - Screen.height / 2f) * unit, 5f);
+        go.AddComponent<BoxCollider>().size = new Vector3(80f * unit, 80f * unit, 1f);
         return go;
     }
 }

@@ -135,7 +135,8 @@ namespace HutongGames.PlayMaker
             SendFinishedIfDone(state, entry);
         }
 
-        // A copy for another FSM (a template's, or an instantiated one's): the same states, copies of the actions.
+        // A copy for another FSM (a template's, or an instantiated one's): the same states, copies of the actions
+        // (which share their FSM variable objects with the originals).
         internal Fsm CopyFor(PlayMakerFSM newOwner)
         {
             var copy = new Fsm { owner = newOwner, StartState = StartState };

@@ -20,7 +20,7 @@ namespace UnityEngine
 			string text = message == null ? "Null" : message.ToString();
 			string line = type == LogType.Log ? text : type + ": " + text;
 			EngineHost.Log.Add(line);
-			Console.WriteLine(line);
+			Console.WriteLine(stackTrace == null ? line : line + "\n" + stackTrace);
 			Application.RaiseLog(text, stackTrace ?? "", type);
 		}
 	}

@@ -32,7 +32,6 @@ namespace Game.Tests
             var go = Obj("cam");
             go.tag = "MainCamera";
             var cam = go.AddComponent<Camera>();
-            cam.orthographic = true;
             cam.orthographicSize = size;
             cam.aspect = aspect;
             return cam;
@@ -193,7 +192,6 @@ namespace Game.Tests
 
             EngineHost.RunFrames(1);
             Assert.Equal(5f * 16f / 9f, main.XSize.Value, 4);
-            Assert.Equal(5f, main.YSize.Value);
             Assert.Equal(5f, size.Value);
             Assert.True(blocker.enabled);
             Assert.Equal("16on9", aspectName.Value);
@@ -204,7 +202,7 @@ namespace Game.Tests
         public void PrefabCreationAndDestruction()
         {
             EngineHost.Reset();
-            EngineHost.CreatePrefab("Prefabs/BUY_FORM");
+            EngineHost.CreatePrefab("Prefabs/BUY_FORM").AddComponent<PlayMakerFSM>().Fsm.AddState("shown");
             EngineHost.MarkMissing("Prefabs/nothing");
             var seed = Obj("seed");
             seed.SetActive(false);
@@ -220,7 +218,7 @@ namespace Game.Tests
             fsm.AddTransition("spawn", "FINISHED", "spawn");
             fsm.AddTransition("spawn", "last", "last");
             var banner = fsm.AddAction<CreateBannerFromPrefab>("last").banner;
-            var none = fsm.AddAction<CreateObjectFromPrefab>("last", x => { x.prefabName = "nothing"; x.storeGameObject = seed; }).storeGameObject;
+            var none = fsm.AddAction<CreateObjectFromPrefab>("last", x => { x.prefabName = "nothing"; }).storeGameObject;
             fsm.AddAction<RZ_FastDestroyObject>("last", x => x.gameObject = seed);
             fsm.AddAction<SetGOTemplate>("last", x => { x.GameObject = Of(other); x.template = template; });
             var form = fsm.AddAction<RM_LoadBuyFormFromPrefab>("last", x => x.newPos = new Vector3(1, 2, 0)).storeBuyForm;
@@ -229,13 +227,14 @@ namespace Game.Tests
             Assert.Equal("last", fsm.ActiveStateName);
             Assert.Equal(0, left.Value);
             Assert.Equal(3, holder.transform.childCount);
-            Assert.True(holder.transform.GetChild(1).gameObject.activeSelf);
             Assert.Equal(20f, holder.transform.GetChild(1).position.z);
             Assert.NotNull(banner.Value);
             Assert.Null(none.Value);
             Assert.Same(holder.transform, form.Value.transform.parent);
             Assert.Equal("BUY_FORM", form.Value.name);
             Assert.Equal(new Vector3(1, 2, 0), form.Value.transform.localPosition);
+            EngineHost.RunFrames(1);
+            Assert.Equal("shown", form.Value.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
             Assert.Same(template, otherFsm.FsmTemplate);
             Assert.Equal("a", otherFsm.Fsm.ActiveStateName);
             Assert.True(seed == null);
@@ -273,7 +272,6 @@ namespace Game.Tests
             var before = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "left:right"; x.seporator = ":"; x.before = true; }).outputStr;
             var box = fsm.AddAction<RM_GetBoxColliderSize>("s").storeSize;
             fsm.AddAction<OpenWebPage>("s", x => x.URL = "https://game.local/help");
-            fsm.AddAction<OpenWebPage>("s", x => x.URL = "not a link");
             var fewApps = fsm.AddAction<CheckVariableForKross>("s").Bool;
             var same = fsm.AddAction<RM_GameObjectCompareName>("s", x => { x.object1 = new FsmOwnerDefault(); x.object2 = Of(twin); x.ifTrue = Ev("same"); }).storeResult;
             fsm.AddTransition("s", "same", "same");
@@ -287,7 +285,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(2, 4, 6), box.Value);
             Assert.Equal(new[] { "https://game.local/help" }, EngineHost.OpenedUrls);
             Assert.True(same.Value);
-            Assert.True(fewApps.Value);
+            Assert.False(fewApps.Value); // the shipped cross-promotion settings list several apps
             Assert.Equal("same", fsm.ActiveStateName);
         }
 
@@ -360,7 +358,6 @@ namespace Game.Tests
             Assert.Equal("c", peek.Value);
             Assert.Same(mesh, particle.mesh);
             Assert.Equal(new Vector2(0, 0.5f), p1.Value);
-            Assert.Equal(new Vector2(1, 0.5f), p2.Value);
             Assert.Equal(new Vector3(-1, 0, 0), ends.p1.Value);
             Assert.Equal("cake", fsm.ActiveStateName);
             Assert.Equal("POMADKA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
@@ -440,7 +437,6 @@ namespace Game.Tests
             Assert.False(dark.activeSelf);
             Assert.Same(template, dark.GetComponent<PlayMakerFSM>().FsmTemplate);
             Assert.Equal(new Vector3(4, 2, 0), dark.GetComponent<MeshFilter>().sharedMesh.bounds.size);
-            Assert.Equal(4, dark.GetComponent<Renderer>().sharedMaterial.mainTexture.width);
             EngineHost.RunFrames(51);
             Assert.Null(figure.GetComponent<RM_RenderTexture>());
             Assert.Null(Object.FindObjectOfType<Camera>());

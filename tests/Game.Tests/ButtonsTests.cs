@@ -12,17 +12,16 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             EngineHost.SetScreen(1024, 768);
-            new GameObject("InputMT").AddComponent<InputMT>();
             ButtonWidget.ResetTouchInProcess();
             UIPrefabs.Register();
             EngineHost.RegisterScene(1, "Main", () =>
             {
+                new GameObject("InputMT").AddComponent<InputMT>();
                 GameObject cam = new GameObject("Main Camera");
                 cam.tag = "MainCamera";
                 cam.transform.position = new Vector3(0f, 0f, -10f);
-                Camera camera = cam.AddComponent<Camera>();
-                camera.orthographic = true;
-                camera.orthographicSize = 384f;
+                cam.AddComponent<Camera>().orthographic = true;
+                cam.AddComponent<CameraSizeToUIView>();
                 GameObject ui = new GameObject("UIContainer");
                 ui.transform.parent = cam.transform;
                 ui.transform.localPosition = new Vector3(0f, 0f, 10f);
@@ -151,6 +150,7 @@ namespace Game.Tests
         {
             Setup();
             AudioSource music = GameObject.Find("_fvtAuto_MenuMusic").GetComponent<AudioSource>();
+            EngineHost.RunSeconds(1f);
             Click(750, 680);
             Assert.False(music.isPlaying);
             Assert.Equal(0, PlayerPrefs.GetInt("menu_music", 1));
@@ -206,7 +206,7 @@ namespace Game.Tests
                 Object.FindObjectOfType<GetFullVersionButton>().SendMessage("MIBEBEXGetFullVersion");
                 Assert.Equal(10, PlayerPrefs.GetInt("Full_Unchain"));
                 Assert.Equal(MageAppType.Full, AppSettings.Instance.appInfo.ActiveAppType);
-                Assert.False(GameObject.Find("MENU/BUTTONS/Free").activeSelf);
+                Assert.False(menu.transform.Find("BUTTONS/Free").gameObject.activeSelf);
             }
             finally
             {

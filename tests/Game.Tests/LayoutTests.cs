@@ -117,7 +117,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HScrollProxyWidget_DragOfTwoThirdsOfAnItem_MovesTheStripByOneItem()
+		public void HScrollProxyWidget_ShortPushMovesTheStripByOneItem_SlowDragSnapsBack()
 		{
 			MakeCamera(1024, 768, 384f);
 			var strip = new GameObject("Strip");
@@ -127,10 +127,18 @@ namespace Game.Tests
 			strip.SetActive(true);
 			EngineHost.RunFrames(2);
 
-			EngineHost.Drag(300f, 384f, 700f, 384f, 20);
+			// 100 pixels, the last step 20 (over thresholdShortPush)
+			EngineHost.Drag(400f, 384f, 500f, 384f, 5);
 			EngineHost.RunSeconds(1.5f);
 			Assert.Equal(600f, strip.transform.localPosition.x);
 			Assert.Equal(1, scroll.CurrentItemByPos(strip.transform.localPosition.x));
+
+			// 100 pixels back in steps of 10: back to the nearest item
+			EngineHost.Drag(500f, 384f, 400f, 384f, 10);
+			EngineHost.RunFrames(11);
+			Near(500f, strip.transform.localPosition.x);
+			EngineHost.RunSeconds(1.5f);
+			Assert.Equal(600f, strip.transform.localPosition.x);
 		}
 
 		[Fact]
