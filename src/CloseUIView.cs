@@ -12,7 +12,7 @@ public class CloseUIView : ButtonWidget
     public GameObject UIView = null;
 
     [InspectorCategory("Action")]
-    public MageAppUIViewMode UIViewMode = MageAppUIViewMode.NONE;
+    public MageAppUIViewMode UIViewMode = MageAppUIViewMode.None;
 
     [InspectorCategory("Action")]
     public bool callUnloadAssets = false;

@@ -17,7 +17,6 @@ public enum MageAppUIViewEvent {
 [System.Flags]
 public enum MageAppUIViewMode {
     None = 0x0,                    // 0
-    NONE = None,
     InfoView = 0x1,                // 1
     HelpView = 0x2,                // 2
     SettingsView = 0x4,            // 4

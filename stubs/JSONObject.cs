@@ -37,10 +37,8 @@ public class JSONObject
 
     public bool IsNull { get { return type == Type.NULL; } }
     public bool IsObject { get { return type == Type.OBJECT; } }
-    public int Count { get { return list.Count; } }
 
     public JSONObject this[string key] { get { return GetField(key); } }
-    public JSONObject this[int index] { get { return index >= 0 && index < list.Count ? list[index] : null; } }
 
     public JSONObject GetField(string key)
     {

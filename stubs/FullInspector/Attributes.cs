@@ -6,62 +6,32 @@ namespace FullInspector
     public enum CommentType { None, Info, Warning }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorOrderAttribute : Attribute
-    {
-        public double Order;
-        public InspectorOrderAttribute(double order) { Order = order; }
-    }
+    public class InspectorOrderAttribute : Attribute { public InspectorOrderAttribute(double order) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorCategoryAttribute : Attribute
-    {
-        public string Category;
-        public InspectorCategoryAttribute(string category) { Category = category; }
-    }
+    public class InspectorCategoryAttribute : Attribute { public InspectorCategoryAttribute(string category) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorTooltipAttribute : Attribute
-    {
-        public string Tooltip;
-        public InspectorTooltipAttribute(string tooltip) { Tooltip = tooltip; }
-    }
+    public class InspectorTooltipAttribute : Attribute { public InspectorTooltipAttribute(string tooltip) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorShowIfAttribute : Attribute
-    {
-        public string ConditionalMemberName;
-        public InspectorShowIfAttribute(string conditionalMemberName) { ConditionalMemberName = conditionalMemberName; }
-    }
+    public class InspectorShowIfAttribute : Attribute { public InspectorShowIfAttribute(string conditionalMemberName) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorMarginAttribute : Attribute
-    {
-        public int Margin;
-        public InspectorMarginAttribute(int margin) { Margin = margin; }
-    }
+    public class InspectorMarginAttribute : Attribute { public InspectorMarginAttribute(int margin) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class InspectorCommentAttribute : Attribute
     {
-        public CommentType Type;
-        public string Comment;
-        public InspectorCommentAttribute(string comment) : this(CommentType.Info, comment) { }
-        public InspectorCommentAttribute(CommentType type, string comment) { Type = type; Comment = comment; }
+        public InspectorCommentAttribute(string comment) { }
+        public InspectorCommentAttribute(CommentType type, string comment) { }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorHeaderAttribute : Attribute
-    {
-        public string Header;
-        public InspectorHeaderAttribute(string header) { Header = header; }
-    }
+    public class InspectorHeaderAttribute : Attribute { public InspectorHeaderAttribute(string header) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public class InspectorNameAttribute : Attribute
-    {
-        public string DisplayName;
-        public InspectorNameAttribute(string displayName) { DisplayName = displayName; }
-    }
+    public class InspectorNameAttribute : Attribute { public InspectorNameAttribute(string displayName) { } }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class InspectorDividerAttribute : Attribute { }

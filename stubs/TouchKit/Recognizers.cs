@@ -5,7 +5,7 @@ using UnityEngine;
 public enum TKGestureRecognizerState { Possible, Began, Failed, Recognized, Ended = Recognized }
 
 [Flags]
-public enum TKSwipeDirection { Left = 1, Right = 2, Up = 4, Down = 8, Horizontal = Left | Right, Vertical = Up | Down, All = Horizontal | Vertical }
+public enum TKSwipeDirection { Left = 1, Right = 2, Up = 4, Down = 8, Horizontal = Left | Right }
 
 public struct TKRect
 {

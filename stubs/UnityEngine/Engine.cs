@@ -347,7 +347,7 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Instantiate(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+		internal static Object Instantiate(Object original, bool placed, Vector3 position, Quaternion rotation)
 		{
 			if (original is null || original._destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?._gameObject;
@@ -367,7 +367,6 @@ namespace UnityEngine
 				foreach (var pair in map)
 					if (pair.Key is Component c && !(c is Transform)) Copier.CopyFields(c, (Component)pair.Value, map);
 				clone.name = source.name + "(Clone)";
-				if (parent != null) clone._transform.SetParent(parent, false);
 				if (placed)
 				{
 					clone._transform.position = position;

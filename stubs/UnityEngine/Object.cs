@@ -38,10 +38,9 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, false, default, default); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, null, true, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent, false, default, default); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, false, default, default); }
+		public static Object Instantiate(Object original) { return Engine.Instantiate(original, false, default, default); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, true, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, false, default, default); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }

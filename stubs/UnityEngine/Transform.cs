@@ -54,13 +54,14 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return _parent; }
-			set { SetParent(value, true); }
+			set { SetParent(value); }
 		}
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
 		public int childCount { get { return _children.Count; } }
 		public Transform GetChild(int index) { return _children[index]; }
 
-		internal void SetParent(Transform value, bool worldPositionStays)
+		// keeps the world position, rotation and scale
+		void SetParent(Transform value)
 		{
 			if (value == _parent) return;
 			Vector3 pos = position;
@@ -71,13 +72,10 @@ namespace UnityEngine
 			if (value != null) value._children.Add(this);
 			_gameObject._asset = false;
 			_gameObject._kept = false;
-			if (worldPositionStays)
-			{
-				position = pos;
-				rotation = rot;
-				Vector3 ps = _parent == null ? Vector3.one : _parent.lossyScale;
-				_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-			}
+			position = pos;
+			rotation = rot;
+			Vector3 ps = _parent == null ? Vector3.one : _parent.lossyScale;
+			_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			Engine.SyncHierarchy(_gameObject);
 		}
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
