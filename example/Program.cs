@@ -104,7 +104,7 @@ public static class Program
 			Console.WriteLine("[host] the application quit");
 	}
 
-	// Scene 0: the loader with its splash animation, a camera, InputMT and the settings holder.
+	// Scene 0: the loader with its splash animation, a camera, InputMT, the settings holder and the switch to the full version.
 	static void BuildLoader()
 	{
 		var cam = new GameObject("Main Camera");
@@ -115,14 +115,15 @@ public static class Program
 
 		new GameObject("InputMT").AddComponent<InputMT>();
 		new GameObject("AppSetingsHolder").AddComponent<AppSetingsHolder>();
+		new GameObject("FVTSwitchAppController").AddComponent<FVTSwitchAppController>();
 
 		var loader = new GameObject("Loader");
 		loader.AddComponent<Animation>().clip = EngineHost.MakeAnimationClip("Splash", 2f);
 		loader.AddComponent<LoadScene>();
 	}
 
-	// The main scene: a camera tagged MainCamera (1024x768 landscape), the UI container, the MENU
-	// hierarchy that MageAppUIEventProxy reads and the menu's buttons.
+	// The main scene: a camera tagged MainCamera (1024x768 landscape), the UI container with pictures pinned
+	// to the screen's corners, the MENU hierarchy that MageAppUIEventProxy reads and the menu's buttons.
 	static void BuildMain()
 	{
 		var cam = new GameObject("Main Camera");
@@ -135,6 +136,10 @@ public static class Program
 		ui.transform.parent = cam.transform;
 		ui.transform.localPosition = new Vector3(0f, 0f, 10f);
 		ui.AddComponent<AdaptUIContainer>();
+		Picture(ui, "Logo", 300f, 120f).AddComponent<AnchorWidget>().anchor = AnchorWidget.AnchorType.TopLeft;
+		var ribbon = Picture(ui, "Ribbon", 240f, 80f).AddComponent<AnchorWidgetRZ>();
+		ribbon.anchor = AnchorWidgetRZ.AnchorType.BottomRight;
+		ribbon.offset[MageAppAspectRatio.Aspect16by9] = new Vector3(-20f, 20f, 0f);
 
 		var menu = new GameObject("MENU");
 		var buttons = Child(menu, "BUTTONS", true);
@@ -156,6 +161,16 @@ public static class Program
 		proxy.bonus = Child(menu, "BONUS", false);
 
 		UIPrefabs.BuildMenuButtons(menu.transform);
+	}
+
+	// a flat picture of the given size in world units (a quad mesh whose bounds the anchors read)
+	static GameObject Picture(GameObject parent, string name, float w, float h)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-w / 2, -h / 2, 0f), new Vector3(w / 2, h / 2, 0f) } };
+		go.AddComponent<MeshRenderer>();
+		return go;
 	}
 
 	static GameObject Child(GameObject parent, string name, bool active)
