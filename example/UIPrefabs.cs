@@ -7,7 +7,7 @@ using UnityEngine;
 //          490 ActiveUIView (shows the settings panel), 620 ActiveUIView (hides it), 750 AudioModeButton (music off/on),
 //          880 BaseSelectedButtonWidget (tinted while pressed)
 //   y=560: x=100 UriOpenButton, 230 UrlHomeButton, 360 ReviewButton (each behind the parental gate), 490 OpenAppLinkButton,
-//          620 GetCrossPromotionButton (asks the activity to exit)
+//          620 GetCrossPromotionButton (asks the activity to exit), 750 InfoButton (the cross-promotion list)
 //   y=200: x=100 GetFullVersionButton, 230 MillyLevel2Button, 360 MillyLevel3Button, 490 MillyLevel4Button, 620 MillyLevel5Button
 //          (each behind the parental gate, then asks the activity for the purchase)
 //   512,384: the close button of an open view (key Escape closes it too).
@@ -74,6 +74,7 @@ public static class UIPrefabs
         Button<ReviewButton>(menu, 360, 560, null);
         Button<OpenAppLinkButton>(menu, 490, 560, b => b.appKey = "sibling");
         Button<GetCrossPromotionButton>(menu, 620, 560, null);
+        Button<InfoButton>(menu, 750, 560, b => { b.infoSettings.customInfoUIView = false; b.widgetSettings.parentalGate = false; });
 
         Button<GetFullVersionButton>(menu, 100, 200, b => b.bonus = menu.Find("BONUS").gameObject);
         Button<MillyLevel2Button>(menu, 230, 200, null);
