@@ -53,7 +53,7 @@ public class BaseParentalGateController : MonoBehaviour
     }
 
     /// <summary>Проверка пройдена: действие разрешается</summary>
-    public void SuccessParentalGate()
+    private void SuccessParentalGate()
     {
         Close(parentalGateSuccessEvent, AppState.EventTypes.pgSuccess, AppState.PMEvents.pgSuccess);
     }

@@ -63,7 +63,6 @@ public class GuiWindow
 
 		GUILayout.BeginHorizontal();
 			if (ToolbarCallback != null) ToolbarCallback(this);
-			if (GUILayout.Button("X", GUILayout.ExpandWidth(false))) is_visible = false;
 		GUILayout.EndHorizontal();
 
 		scrollPosition = GUILayout.BeginScrollView(scrollPosition);

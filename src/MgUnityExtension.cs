@@ -9,8 +9,7 @@ public static class MgUnityExtension
     /// <summary>Источник нажатия</summary>
     public enum MouseTouch
     {
-        MouseButton = 0,
-        Touch = 1
+        MouseButton = 0
     }
 
     /// <summary>Строка с отметкой времени (для логов)</summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Beldero.Utils;
 
-// Emulated mouse buttons: a scenario presses them, and while UserInput is off the player's own input is not taken.
+// Emulated mouse buttons that a scenario's pressbtn stage presses, and whether the player's own input is on (UserInput).
 [MonoBehaviourSingleton(dont_destroy_on_load: true, instantiate_in_editor: false, create_if_nonexistent: true)]
 public class MouseEmulator : MonoBehaviourSingleton<MouseEmulator>
 {

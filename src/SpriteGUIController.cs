@@ -7,8 +7,8 @@ public class SpriteGUIController : MonoBehaviourSingleton<SpriteGUIController>
 {
 	public SpriteGUIWidget root_widget;
 
-	public SpriteGUIWidget emulated_widget;
-	public MgUnityExtension.MouseTouch emulated_source;
+	SpriteGUIWidget emulated_widget;
+	MgUnityExtension.MouseTouch emulated_source;
 
 	bool dirty;
 

@@ -16,10 +16,7 @@ namespace HutongGames.PlayMaker
 
     public enum MouseButton
     {
-        Left = 0,
-        Right = 1,
-        Middle = 2,
-        None
+        Left = 0
     }
 
     [AttributeUsage(AttributeTargets.Class)]

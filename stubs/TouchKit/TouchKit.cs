@@ -78,7 +78,7 @@ public class TouchKit : MonoBehaviour
         if (phase == TouchPhase.Began || !_touches.TryGetValue(fingerId, out touch))
         {
             if (phase != TouchPhase.Began) return;
-            touch = new TKTouch { fingerId = fingerId, position = pos, previousPosition = pos, startPosition = pos, startTime = Time.time };
+            touch = new TKTouch { position = pos, previousPosition = pos, startPosition = pos, startTime = Time.time };
             _touches[fingerId] = touch;
         }
         else
@@ -99,7 +99,6 @@ public class TouchKit : MonoBehaviour
 
 public class TKTouch
 {
-    public int fingerId;
     public Vector2 position;
     public Vector2 previousPosition;
     public Vector2 startPosition;

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
-	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+	public enum AnimationCullingType { }
+	public enum AnimatorUpdateMode { }
+	public enum AnimatorCullingMode { }
 
 	public class AnimationClip : Object
 	{
@@ -182,7 +182,7 @@ namespace UnityEngine
 		public Vector3 rootPosition;
 		public Quaternion rootRotation = Quaternion.identity;
 
-		// The clips of the animator's controller (the host fills it: EngineHost.AddAnimatorClip).
+		// The clips of the animator's controller (no controller is loaded here: it stays empty).
 		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
 		AnimationClip current;
 		float time;

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: audio clips and sources as state that advances with time (not Unity's code).
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic, Custom = 2 }
 
 	public class AudioClip : Object
 	{

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Nothing = 4 }
 
-	public enum CameraType { Game = 1, SceneView = 2, Preview = 4, VR = 8, Reflection = 16 }
+	public enum CameraType { Game = 1 }
 
 	public sealed class Camera : Behaviour
 	{
@@ -41,20 +41,15 @@ namespace UnityEngine
 				return new Rect(x0, y0, x1 - x0, y1 - y0);
 			}
 		}
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 
 		public float aspect
 		{
 			get { if (_aspect > 0f) return _aspect; Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
 			set { _aspect = value; }
 		}
-		public void ResetAspect() { _aspect = -1f; }
 
-		public Shader replacementShader { get; private set; }
-		public string replacementTag { get; private set; }
-		public void SetReplacementShader(Shader shader, string replacementTag) { replacementShader = shader; this.replacementTag = replacementTag; }
-		public void ResetReplacementShader() { replacementShader = null; replacementTag = null; }
+		public void SetReplacementShader(Shader shader, string replacementTag) { }
+		public void ResetReplacementShader() { }
 
 		// nothing is drawn; the render callbacks run as around a real render
 		public void Render()
@@ -99,27 +94,13 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 p)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			Vector2 hs = HalfSize(local.z);
-			return new Vector3(local.x / hs.x * 0.5f + 0.5f, local.y / hs.y * 0.5f + 0.5f, local.z);
-		}
-
 		public Vector3 ScreenToViewportPoint(Vector3 p)
 		{
 			Rect r = pixelRect;
 			return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 v)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
-		}
-
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 
 		public Ray ViewportPointToRay(Vector3 v)
 		{

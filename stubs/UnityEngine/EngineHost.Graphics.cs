@@ -8,7 +8,6 @@ namespace UnityEngine
 			Random.ResetState();
 			Gizmos.color = Color.white;
 			Gizmos.matrix = Matrix4x4.identity;
-			RenderTexture.active = null;
 		}
 	}
 }

@@ -9,11 +9,7 @@ namespace UnityEngine
         {
             Messenger.eventTable.Clear();
             TouchKit.ResetAll();
-            OneSignal.appId = null;
-            OneSignal.googleProjectNumber = null;
             OneSignal.received = null;
-            OneSignal.inAppAlert = false;
-            OneSignal.whenActive = false;
         }
 
         // Delivers a push notification to the delegate given to OneSignal.Init; false if none was given.

@@ -32,12 +32,6 @@ namespace UnityEngine
 			return new AnimationClip { name = name, length = length, wrapMode = wrapMode };
 		}
 
-		// Gives the animator a state that plays this clip (what its controller would hold).
-		public static void AddAnimatorClip(Animator animator, AnimationClip clip)
-		{
-			animator.clips.Add(clip);
-		}
-
 		static partial void ResetGui()
 		{
 			pressedGui.Clear();

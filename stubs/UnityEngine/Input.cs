@@ -6,15 +6,12 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -26,7 +23,7 @@ namespace UnityEngine
 		static Vector3 _mouse;
 		static readonly bool[] _held = new bool[3];
 		static readonly int[] _down = new int[3], _up = new int[3];
-		static readonly Dictionary<KeyCode, int> _keyDown = new Dictionary<KeyCode, int>(), _keyUp = new Dictionary<KeyCode, int>();
+		static readonly Dictionary<KeyCode, int> _keyUp = new Dictionary<KeyCode, int>();
 		static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
 		static readonly List<Touch> _touches = new List<Touch>();
 		static readonly Queue<Action> _steps = new Queue<Action>();
@@ -39,7 +36,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return _mouse; } }
 
 		public static int touchCount { get { return _touches.Count; } }
-		public static Touch[] touches { get { return _touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return _touches[index]; }
 
 		static bool Live { get { return _resetFrame != _frame; } }
@@ -47,8 +43,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && _down[button] == _frame && Live; }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && _up[button] == _frame && Live; }
 
-		public static bool GetKey(KeyCode key) { return _keys.Contains(key) && Live; }
-		public static bool GetKeyDown(KeyCode key) { int f; return _keyDown.TryGetValue(key, out f) && f == _frame && Live; }
 		public static bool GetKeyUp(KeyCode key) { int f; return _keyUp.TryGetValue(key, out f) && f == _frame && Live; }
 
 		// buttons and keys read as released for the rest of this frame
@@ -65,8 +59,6 @@ namespace UnityEngine
 				Touch t = _touches[i];
 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { _touches.RemoveAt(i); continue; }
 				t.phase = TouchPhase.Stationary;
-				t.deltaPosition = Vector2.zero;
-				t.deltaTime = Time.deltaTime;
 				_touches[i] = t;
 			}
 			if (_steps.Count > 0) _steps.Dequeue()();
@@ -77,7 +69,7 @@ namespace UnityEngine
 			_mouse = new Vector3(p.x, p.y, 0f);
 			_held[0] = true;
 			_down[0] = _frame;
-			_touches.Add(new Touch { fingerId = 0, position = p, tapCount = 1, phase = TouchPhase.Began, deltaTime = Time.deltaTime });
+			_touches.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
 		}
 
 		internal static void MoveTo(Vector2 p)
@@ -98,7 +90,6 @@ namespace UnityEngine
 			for (int i = 0; i < _touches.Count; i++)
 			{
 				Touch t = _touches[i];
-				t.deltaPosition = p - t.position;
 				t.position = p;
 				t.phase = phase;
 				_touches[i] = t;
@@ -107,7 +98,7 @@ namespace UnityEngine
 
 		internal static void Key(KeyCode key, bool down)
 		{
-			if (down) { _keys.Add(key); _keyDown[key] = _frame; }
+			if (down) _keys.Add(key);
 			else if (_keys.Remove(key)) _keyUp[key] = _frame;
 		}
 
@@ -116,7 +107,7 @@ namespace UnityEngine
 			_frame = 0; _resetFrame = -1;
 			_mouse = Vector3.zero;
 			for (int i = 0; i < 3; i++) { _held[i] = false; _down[i] = _up[i] = -1; }
-			_keyDown.Clear(); _keyUp.Clear(); _keys.Clear(); _touches.Clear(); _steps.Clear();
+			_keyUp.Clear(); _keys.Clear(); _touches.Clear(); _steps.Clear();
 			multiTouchEnabled = true;
 			acceleration = Vector3.zero;
 		}

@@ -13,16 +13,11 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(name)) return null;
 			return new Shader { name = name };
 		}
-
-		public bool isSupported { get { return true; } }
 	}
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
-
-		// blank placeholder (Resources)
-		Material() : this(Shader.Find("Standard")) { }
 
 		public Material(Shader shader)
 		{

@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		// setting the vertices recalculates the bounds, as Unity does
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-		public int vertexCount { get { return m_Vertices.Length; } }
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Color[] colors { get; set; } = new Color[0];

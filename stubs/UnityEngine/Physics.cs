@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: colliders, layer masks and ray hits against collider bounds computed from the transform (not Unity's code).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -36,9 +35,7 @@ namespace UnityEngine
 			Vector3 size = b.size;
 			hitInfo = new RaycastHit
 			{
-				point = p,
 				distance = d,
-				normal = -ray.direction,
 				collider = this,
 				textureCoord = new Vector2(size.x > 0f ? (p.x - b.min.x) / size.x : 0f, size.y > 0f ? (p.y - b.min.y) / size.y : 0f)
 			};
@@ -64,13 +61,6 @@ namespace UnityEngine
 		public override Bounds bounds { get { return WorldBox(center, size); } }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public override Bounds bounds { get { return WorldBox(center, Vector3.one * (2f * radius)); } }
-	}
-
 	public class MeshCollider : Collider
 	{
 		Mesh _mesh;
@@ -87,8 +77,6 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Vector2 textureCoord { get; internal set; }
 		public Collider collider { get; internal set; }
@@ -99,7 +87,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		// the nearest hit among the enabled colliders of active objects (FindObjectsOfType gives only active ones)
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -119,7 +106,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class Collision { }
 	public class Collision2D { }
 
 	public class Collider2D : Behaviour
@@ -148,27 +134,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class BoxCollider2D : Collider2D
-	{
-		public Vector2 size { get; set; } = Vector2.one;
-		protected override Vector2 LocalSize { get { return size; } }
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius { get; set; } = 0.5f;
-		protected override Vector2 LocalSize { get { return Vector2.one * (2f * radius); } }
-	}
-
 	public struct RaycastHit2D
 	{
-		public Vector2 point { get; set; }
-		public Vector2 normal { get; set; }
 		public float distance { get; set; }
 		public Collider2D collider { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D
@@ -186,7 +156,7 @@ namespace UnityEngine
 				float t = (c.transform.position.z - ray.origin.z) / ray.direction.z;
 				Vector3 p = ray.GetPoint(t);
 				if (t < 0f || t > distance || !c.OverlapPoint(p) || best.collider != null && t >= best.distance) continue;
-				best = new RaycastHit2D { point = p, distance = t, normal = -(Vector2)ray.direction, collider = c };
+				best = new RaycastHit2D { distance = t, collider = c };
 			}
 			return best;
 		}

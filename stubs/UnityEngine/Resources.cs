@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
 		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
-		public byte[] bytes { get { return _bytes; } }
 		public override string ToString() { return text; }
 	}
 

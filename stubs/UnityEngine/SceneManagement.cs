@@ -1,8 +1,6 @@
-// Stand-in for the Unity engine: UnityEngine.SceneManagement (not Unity's code).
+// Stand-in for the Unity engine: the UnityEngine.SceneManagement namespace, which src imports (LoockerControl) without using any of its types.
 namespace UnityEngine.SceneManagement
 {
-	public static class SceneManager
-	{
-		public static void LoadScene(int sceneBuildIndex) { EngineHost.LoadScene(sceneBuildIndex); }
-	}
+	// a namespace is seen from another assembly only when it holds a type
+	static class NamespaceMarker { }
 }

@@ -1,14 +1,11 @@
 // Stand-in for the Unity engine: the screen, sized by the host through EngineHost (not Unity's code).
 namespace UnityEngine
 {
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
 	public static class Screen
 	{
 		public static int width { get; internal set; }
 		public static int height { get; internal set; }
 		public static float dpi { get; internal set; }
-		public static ScreenOrientation orientation { get; set; }
 		public static int sleepTimeout { get; set; }
 
 		static Screen() { Reset(); }
@@ -18,7 +15,6 @@ namespace UnityEngine
 			width = w;
 			height = h;
 			dpi = dotsPerInch;
-			orientation = w >= h ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
 		}
 
 		internal static void Reset()

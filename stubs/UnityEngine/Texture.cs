@@ -6,14 +6,14 @@ using System.IO.Compression;
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, RGBA4444 = 13, BGRA32 = 14 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+	public enum RenderTextureFormat { Default = 7 }
 
 	public class Texture : Object
 	{
-		public virtual int width { get { return 0; } set { throw new NotSupportedException("not settable"); } }
-		public virtual int height { get { return 0; } set { throw new NotSupportedException("not settable"); } }
+		public virtual int width { get { return 0; } }
+		public virtual int height { get { return 0; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
 		public int anisoLevel { get; set; } = 1;
@@ -24,23 +24,16 @@ namespace UnityEngine
 		int w, h;
 		Color[] pixels;
 
-		// blank placeholder (Resources)
-		Texture2D() : this(2, 2) { }
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			w = width; h = height;
 			pixels = new Color[width * height];
-			this.format = format;
-			mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
 		}
 
-		public override int width { get { return w; } set { throw new UnityException("Texture2D.width can't be set"); } }
-		public override int height { get { return h; } set { throw new UnityException("Texture2D.height can't be set"); } }
-		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; }
+		public override int width { get { return w; } }
+		public override int height { get { return h; } }
 
 		public Color GetPixel(int x, int y)
 		{
@@ -68,11 +61,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && x < w && y >= 0 && y < h) pixels[x + y * w] = color;
-		}
-
 		public void SetPixels(Color[] colors)
 		{
 			if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
@@ -85,22 +73,7 @@ namespace UnityEngine
 			for (int i = 0; i < pixels.Length; i++) pixels[i] = colors[i];
 		}
 
-		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-		public bool Resize(int width, int height)
-		{
-			w = width; h = height;
-			pixels = new Color[width * height];
-			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
-		}
 
 		static int Mod(int a, int n) { int r = a % n; return r < 0 ? r + n : r; }
 
@@ -113,7 +86,6 @@ namespace UnityEngine
 				Color32[] px = Png.Decode(data, out iw, out ih);
 				if (px == null) return false;
 				w = iw; h = ih;
-				format = TextureFormat.ARGB32;
 				pixels = new Color[w * h];
 				for (int i = 0; i < px.Length; i++) pixels[i] = px[i];
 				return true;
@@ -266,24 +238,17 @@ namespace UnityEngine
 		static void WriteInt(byte[] d, int p, int v) { d[p] = (byte)(v >> 24); d[p + 1] = (byte)(v >> 16); d[p + 2] = (byte)(v >> 8); d[p + 3] = (byte)v; }
 	}
 
-	// Size and format only: nothing is rendered into it.
+	// Size only: nothing is rendered into it.
 	public class RenderTexture : Texture
 	{
 		int w, h;
-		bool created;
 
-		RenderTexture() : this(256, 256, 0) { }
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { w = width; h = height; this.depth = depth; this.format = format; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { w = width; h = height; this.depth = depth; }
 
-		public override int width { get { return w; } set { w = value; } }
-		public override int height { get { return h; } set { h = value; } }
+		public override int width { get { return w; } }
+		public override int height { get { return h; } }
 		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
-		public static RenderTexture active { get; set; }
 
-		public bool Create() { created = true; return true; }
-		public void Release() { created = false; }
-		public bool IsCreated() { return created; }
+		public bool Create() { return true; }
 	}
 }

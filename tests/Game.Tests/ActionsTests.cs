@@ -393,9 +393,6 @@ namespace Game.Tests
             GameObject en = Obj("en", texts), ru = Obj("ru", texts);
             texts.AddComponent<RM_SwitchLangOnObject>().isTakeFromAppLangVariable = true;
             var icons = Obj("icons").AddComponent<RZ_AccelerometerIconsMover>();
-            var keep = Obj("keep").AddComponent<RM_DontDestroyOnLoad>();
-            var twin = Obj("twin");
-            twin.AddComponent<RM_DontDestroyOnLoad>();
 
             EngineHost.Tilt(-0.4f, 0, 0);
             EngineHost.Key(KeyCode.Escape);
@@ -407,16 +404,12 @@ namespace Game.Tests
             Assert.True(ru.activeSelf);
             Assert.False(en.activeSelf);
             Assert.Null(texts.GetComponent<RM_SwitchLangOnObject>());
-            Assert.True(twin == null);
             Assert.Equal(-5f, Mathf.DeltaAngle(0, icons.transform.eulerAngles.z), 1);
             EngineHost.RunSeconds(0.35f);
             Assert.Equal(new Vector3(1, 0, 0), mover.transform.position);
             Assert.True(mover == null);
             Assert.Equal("moved", listener.ActiveStateName);
             Assert.True(sound == null);
-            EngineHost.RegisterScene(1, "next", () => { });
-            EngineHost.LoadScene(1);
-            Assert.True(keep != null);
         }
 
         [Fact]

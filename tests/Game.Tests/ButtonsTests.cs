@@ -64,6 +64,7 @@ namespace Game.Tests
             Assert.False(AppState.Instance.IsShowUIView);
 
             Click(100, 680);
+            Assert.Equal(1, container.transform.childCount);
             EngineHost.Key(KeyCode.Escape);
             EngineHost.RunSeconds(1f);
             Assert.Equal(0, container.transform.childCount);
@@ -234,6 +235,7 @@ namespace Game.Tests
 
             Messenger.Broadcast(AppState.EventTypes.gfvCreateUIView, container);
             Assert.True(AppState.Instance.IsShowBuyFullVersion);
+            Assert.Equal(1, container.transform.childCount);
             Click(512, 384);
             Assert.Equal(0, container.transform.childCount);
             Assert.False(AppState.Instance.IsShowUIView);

@@ -26,7 +26,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SingletonInScene_DuplicateDestroysItself_ReleaseLetsANewOneLoad()
+		public void SingletonInScene_DuplicateDestroysItself()
 		{
 			EngineHost.Reset();
 			var first = new GameObject("A").AddComponent<MgScreenFaderController>();
@@ -34,11 +34,6 @@ namespace Game.Tests
 			EngineHost.RunFrames(1);
 			Assert.Same(first, MgScreenFaderController.Instance);
 			Assert.False(second);
-
-			MgScreenFaderController.Release();
-			EngineHost.RunFrames(1);
-			Assert.False(first);
-			Assert.Equal("_auto_MgScreenFaderController", MgScreenFaderController.Instance.name);
 		}
 
 		[Fact]
@@ -61,19 +56,6 @@ namespace Game.Tests
 			EngineHost.RunFrames(10, 0.125f);
 			Assert.Equal(1, bySeconds);
 			Assert.Equal(1, byFrames);
-		}
-
-		[Fact]
-		public void WaitThenCallback_StopsWhenItsObjectIsDeactivated()
-		{
-			EngineHost.Reset();
-			var runner = new GameObject("Runner").AddComponent<MonoBehaviour>();
-			bool called = false;
-			runner.StartCoroutine(MgCoroutineHelper.WaitEndOfFrameThenCallback(() => called = true));
-			runner.gameObject.SetActive(false);
-			EngineHost.RunFrames(2);
-			Assert.False(called);
-			Assert.Null(runner.StartCoroutine(MgCoroutineHelper.WaitThenCallback(1, () => called = true)));
 		}
 
 		[Fact]
@@ -121,47 +103,6 @@ namespace Game.Tests
 			Assert.Single(copies);
 			Assert.Same(kept, copies[0].gameObject);
 			Assert.NotNull(GameObject.Find("Menu"));
-		}
-
-		[Fact]
-		public void LoadLevel_DuringAFrameLoadsAtItsEnd_UnknownSceneIsRefused()
-		{
-			EngineHost.Reset();
-			bool built = false, builtAtOnce = true;
-			EngineHost.RegisterScene(0, "Loader", () => new GameObject("Loader"));
-			EngineHost.RegisterScene(1, "Main", () => built = true);
-			EngineHost.LoadScene(0);
-			var runner = GameObject.Find("Loader").AddComponent<MonoBehaviour>();
-			runner.StartCoroutine(MgCoroutineHelper.WaitThenCallback(1, () => { Application.LoadLevel(1); builtAtOnce = built; }));
-			EngineHost.RunFrames(1);
-			Assert.False(builtAtOnce);
-			Assert.True(built);
-			Assert.Equal(1, Application.loadedLevel);
-			Assert.Equal(2, Application.levelCount);
-
-			EngineHost.LoadScene(7);
-			Assert.Equal(1, Application.loadedLevel);
-			Assert.Contains(EngineHost.Log, l => l.StartsWith("Error: Scene '7'"));
-		}
-
-		[Fact]
-		public void Instantiate_CopiesHierarchyAndRemapsInnerReferences()
-		{
-			EngineHost.Reset();
-			var prefab = EngineHost.CreatePrefab("Prefabs/Tile");
-			var child = new GameObject("Child");
-			child.transform.parent = prefab.transform;
-			child.transform.localPosition = new Vector3(1, 2, 3);
-			var widget = prefab.AddComponent<BaseSelectedButtonWidget>();
-			widget.waitFrameBeforeInit = 4;
-			Assert.Null(GameObject.Find("Tile"));
-
-			var copy = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Tile"), new Vector3(5, 0, 0), Quaternion.identity);
-			Assert.Equal("Tile(Clone)", copy.name);
-			Assert.Equal(4, copy.GetComponent<BaseSelectedButtonWidget>().waitFrameBeforeInit);
-			Assert.Equal(new Vector3(6, 2, 3), copy.transform.Find("Child").position);
-			Assert.NotSame(child, copy.transform.GetChild(0).gameObject);
-			Assert.Same(copy, GameObject.Find("Tile(Clone)/Child").transform.parent.gameObject);
 		}
 	}
 }

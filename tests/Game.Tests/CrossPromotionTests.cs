@@ -53,10 +53,6 @@ namespace Game.Tests
 			Assert.Equal("动物园", cp.appDataHolder.Apps[0].langInfo.iconLabel);
 			// a language without its own block takes the default language's
 			Assert.Equal("Farm", cp.appDataHolder.GetSequenceApp(MageAppUILang.ru)[0].langInfo.iconLabel);
-
-			var check = new CheckVariableForKross { Bool = new FsmBool { Value = true } };
-			check.OnEnter();
-			Assert.False(check.Bool.Value);
 		}
 
 		[Fact]

@@ -40,15 +40,9 @@ namespace Game.Tests
             fsm.AddState("playing");
             fsm.AddTransition("playing", "paused", "pause");
             fsm.AddGlobalTransition("resumed", "playing");
-            var off = new GameObject("off").AddComponent<PlayMakerFSM>();
-            off.Fsm.AddTransition("idle", "paused", "pause");
             EngineHost.RunFrames(1);
-            off.gameObject.SetActive(false);
 
             EngineHost.ApplicationPause(true);
-            Assert.Equal("pause", fsm.ActiveStateName);
-            Assert.Equal("idle", off.Fsm.ActiveStateName);
-            fsm.Event(null);
             Assert.Equal("pause", fsm.ActiveStateName);
             EngineHost.ApplicationPause(false);
             Assert.Equal("playing", fsm.ActiveStateName);

@@ -9,8 +9,8 @@ namespace Beldero.Utils
 		bool	is_set;
 		int		x_min, y_min, x_max, y_max;
 
-		public int xMin { get { return x_min; } set { x_min = value; is_set = true; } }
-		public int yMin { get { return y_min; } set { y_min = value; is_set = true; } }
+		public int xMin { get { return x_min; } }
+		public int yMin { get { return y_min; } }
 		public int xMax { get { return x_max; } set { x_max = value; is_set = true; } }
 		public int yMax { get { return y_max; } set { y_max = value; is_set = true; } }
 
