@@ -63,7 +63,7 @@ public static class CrossPromotionPrefabs
 	}
 
 	// a blank textured quad of the given size (its renderer's bounds)
-	static void Quad(GameObject go, float width, float height)
+	internal static void Quad(GameObject go, float width, float height)
 	{
 		var mesh = new Mesh();
 		mesh.vertices = new Vector3[] {

@@ -107,11 +107,7 @@ public static class Program
 	// Scene 0: the loader with its splash animation, a camera, InputMT, the settings holder and the switch to the full version.
 	static void BuildLoader()
 	{
-		var cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0f, 0f, -10f);
-		cam.AddComponent<Camera>().orthographic = true;
-		cam.AddComponent<CameraSizeToUIView>();
+		MainCamera();
 
 		new GameObject("InputMT").AddComponent<InputMT>();
 		new GameObject("AppSetingsHolder").AddComponent<AppSetingsHolder>();
@@ -126,11 +122,7 @@ public static class Program
 	// to the screen's corners, the MENU hierarchy that MageAppUIEventProxy reads and the menu's buttons.
 	static void BuildMain()
 	{
-		var cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.position = new Vector3(0f, 0f, -10f);
-		cam.AddComponent<Camera>().orthographic = true;
-		cam.AddComponent<CameraSizeToUIView>();
+		var cam = MainCamera();
 
 		var ui = new GameObject(AppConfig.nameUIContainer);
 		ui.transform.parent = cam.transform;
@@ -163,13 +155,22 @@ public static class Program
 		UIPrefabs.BuildMenuButtons(menu.transform);
 	}
 
-	// a flat picture of the given size in world units (a quad mesh whose bounds the anchors read)
+	// an orthographic camera tagged MainCamera, sized to the UI by CameraSizeToUIView
+	static GameObject MainCamera()
+	{
+		var cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0f, 0f, -10f);
+		cam.AddComponent<Camera>().orthographic = true;
+		cam.AddComponent<CameraSizeToUIView>();
+		return cam;
+	}
+
+	// a flat picture of the given size in world units (a quad whose renderer's bounds the anchors read)
 	static GameObject Picture(GameObject parent, string name, float w, float h)
 	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-w / 2, -h / 2, 0f), new Vector3(w / 2, h / 2, 0f) } };
-		go.AddComponent<MeshRenderer>();
+		var go = Child(parent, name, true);
+		CrossPromotionPrefabs.Quad(go, w, h);
 		return go;
 	}
 

@@ -13,7 +13,8 @@ public class CPAppItemInfo : MonoBehaviour
     // < 0: no app at this index or no text for the current language
     public int UpdateItemInfo(int index)
     {
-        var apps = GlobalSingletonBehaviourStd<CPStateController>.Instance.appDataHolder.Apps;
+        var cp = GlobalSingletonBehaviourStd<CPStateController>.Instance;
+        var apps = cp.appDataHolder.Apps;
         if (index < 0 || index >= apps.Count)
         {
             return -1;
@@ -23,7 +24,7 @@ public class CPAppItemInfo : MonoBehaviour
         var icon = GetComponent<Renderer>();
         if (icon != null)
         {
-            icon.material.mainTexture = GlobalSingletonBehaviourStd<CPStateController>.Instance.SmartLoadImage(_app.shortBundleId);
+            icon.material.mainTexture = cp.SmartLoadImage(_app.shortBundleId);
         }
         var label = GetComponentInChildren<TextMesh>();
         if (label != null)

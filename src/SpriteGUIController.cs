@@ -7,9 +7,6 @@ public class SpriteGUIController : MonoBehaviourSingleton<SpriteGUIController>
 {
 	public SpriteGUIWidget root_widget;
 
-	SpriteGUIWidget emulated_widget;
-	MgUnityExtension.MouseTouch emulated_source;
-
 	bool dirty;
 
 	public void SetDirty()
@@ -17,16 +14,13 @@ public class SpriteGUIController : MonoBehaviourSingleton<SpriteGUIController>
 		dirty = true;
 	}
 
+	// No widget of the project reads an emulated press: there is nothing to keep.
 	public void EmulateMouseCollision(SpriteGUIWidget widget, MgUnityExtension.MouseTouch source)
 	{
-		emulated_widget = widget;
-		emulated_source = source;
 	}
 
 	void LateUpdate()
 	{
-		emulated_widget = null;
-
 		if (dirty && root_widget != null)
 		{
 			root_widget.UpdateLayout();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: legacy Animation and Animator as clip state that advances with time (not Unity's code).
+// Stand-in for the Unity engine: legacy Animation as clip state that advances with time, and an Animator without a controller (not Unity's code).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -153,22 +153,19 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo
 	{
-		public AnimationClip clip { get; internal set; }
+		public AnimationClip clip { get; }
 	}
 
 	public struct AnimatorStateInfo
 	{
-		internal string name;
-		public int fullPathHash { get; internal set; }
-		public float length { get; internal set; }
-		public float normalizedTime { get; internal set; }
+		public int fullPathHash { get; }
+		public float length { get; }
+		public float normalizedTime { get; }
 
-		public bool IsName(string name)
-		{
-			return this.name != null && (name == this.name || name == "Base Layer." + this.name);
-		}
+		public bool IsName(string name) { return false; }
 	}
 
+	// No animator controller is loaded here: the animator has no state, so nothing plays and every state and clip info is empty.
 	public class Animator : Behaviour
 	{
 		public float speed = 1f;
@@ -181,11 +178,6 @@ namespace UnityEngine
 		public bool fireEvents = true;
 		public Vector3 rootPosition;
 		public Quaternion rootRotation = Quaternion.identity;
-
-		// The clips of the animator's controller (no controller is loaded here: it stays empty).
-		internal readonly List<AnimationClip> clips = new List<AnimationClip>();
-		AnimationClip current;
-		float time;
 
 		public static int StringToHash(string name)
 		{
@@ -204,52 +196,17 @@ namespace UnityEngine
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
-			var clip = clips.Find(c => StringToHash("Base Layer." + c.name) == stateNameHash || StringToHash(c.name) == stateNameHash);
-			if (clip == null)
-			{
-				Debug.LogWarning("Animator.Play: state could not be found");
-				return;
-			}
-			if (clip != current) time = 0f;
-			current = clip;
-			if (!float.IsNegativeInfinity(normalizedTime)) time = normalizedTime * clip.length;
+			Debug.LogWarning("Animator.Play: state could not be found");
 		}
 
-		public void Update(float deltaTime)
-		{
-			if (current != null) time += deltaTime * speed;
-		}
+		public void Update(float deltaTime) { }
 
-		void Update()
-		{
-			Update(Time.deltaTime);
-		}
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-		{
-			if (current == null) return new AnimatorStateInfo();
-			return new AnimatorStateInfo
-			{
-				name = current.name,
-				fullPathHash = StringToHash("Base Layer." + current.name),
-				length = current.length,
-				normalizedTime = current.length > 0f ? time / current.length : 0f
-			};
-		}
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-		{
-			return new AnimatorStateInfo();
-		}
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 
-		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-		{
-			return current == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = current } };
-		}
-
-		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex)
-		{
-			return new AnimatorClipInfo[0];
-		}
+		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 	}
 }

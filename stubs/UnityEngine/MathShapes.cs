@@ -50,6 +50,16 @@ namespace UnityEngine
 
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 
+		// the world box around this local box (its eight corners through the local-to-world matrix)
+		internal Bounds Transformed(Matrix4x4 m)
+		{
+			Vector3 a = min, b = max;
+			Bounds world = new Bounds(m.MultiplyPoint3x4(a), Vector3.zero);
+			for (int i = 1; i < 8; i++)
+				world.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) != 0 ? b.x : a.x, (i & 2) != 0 ? b.y : a.y, (i & 4) != 0 ? b.z : a.z)));
+			return world;
+		}
+
 		public bool Contains(Vector3 p)
 		{
 			Vector3 a = min, b = max;

@@ -41,24 +41,13 @@ namespace UnityEngine
 			};
 			return true;
 		}
-
-		// the world box around a local box
-		internal Bounds WorldBox(Vector3 center, Vector3 size)
-		{
-			Vector3 e = size * 0.5f;
-			Matrix4x4 m = transform.localToWorldMatrix;
-			Bounds b = new Bounds(m.MultiplyPoint3x4(center - e), Vector3.zero);
-			for (int i = 1; i < 8; i++)
-				b.Encapsulate(m.MultiplyPoint3x4(center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
-			return b;
-		}
 	}
 
 	public class BoxCollider : Collider
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
-		public override Bounds bounds { get { return WorldBox(center, size); } }
+		public override Bounds bounds { get { return new Bounds(center, size).Transformed(transform.localToWorldMatrix); } }
 	}
 
 	public class MeshCollider : Collider
@@ -71,7 +60,7 @@ namespace UnityEngine
 		}
 		public override Bounds bounds
 		{
-			get { Mesh m = sharedMesh; return m != null ? WorldBox(m.bounds.center, m.bounds.size) : base.bounds; }
+			get { Mesh m = sharedMesh; return m != null ? m.bounds.Transformed(transform.localToWorldMatrix) : base.bounds; }
 		}
 	}
 
@@ -108,57 +97,15 @@ namespace UnityEngine
 
 	public class Collision2D { }
 
-	public class Collider2D : Behaviour
-	{
-		public Vector2 offset { get; set; }
-		protected virtual Vector2 LocalSize { get { return Vector2.zero; } }
-
-		public Bounds bounds
-		{
-			get
-			{
-				Vector2 s = LocalSize, o = offset;
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Bounds b = new Bounds(m.MultiplyPoint3x4(new Vector3(o.x - s.x / 2f, o.y - s.y / 2f, 0f)), Vector3.zero);
-				b.Encapsulate(m.MultiplyPoint3x4(new Vector3(o.x + s.x / 2f, o.y - s.y / 2f, 0f)));
-				b.Encapsulate(m.MultiplyPoint3x4(new Vector3(o.x - s.x / 2f, o.y + s.y / 2f, 0f)));
-				b.Encapsulate(m.MultiplyPoint3x4(new Vector3(o.x + s.x / 2f, o.y + s.y / 2f, 0f)));
-				return b;
-			}
-		}
-
-		public bool OverlapPoint(Vector2 point)
-		{
-			Bounds b = bounds;
-			return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-		}
-	}
-
+	// src adds no 2D collider (and no 2D collider type is offered here), so a ray meets none.
 	public struct RaycastHit2D
 	{
-		public float distance { get; set; }
-		public Collider2D collider { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public float distance { get; }
+		public Transform transform { get; }
 	}
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = Physics.DefaultRaycastLayers;
-
-		// the nearest 2D collider whose flat box the 3D ray crosses at the collider's z
-		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit2D best = default(RaycastHit2D);
-			if (Math.Abs(ray.direction.z) < 1e-6f) return best;
-			foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
-			{
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				float t = (c.transform.position.z - ray.origin.z) / ray.direction.z;
-				Vector3 p = ray.GetPoint(t);
-				if (t < 0f || t > distance || !c.OverlapPoint(p) || best.collider != null && t >= best.distance) continue;
-				best = new RaycastHit2D { distance = t, collider = c };
-			}
-			return best;
-		}
+		public static RaycastHit2D GetRayIntersection(Ray ray) { return default(RaycastHit2D); }
 	}
 }

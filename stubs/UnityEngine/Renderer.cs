@@ -27,19 +27,13 @@ namespace UnityEngine
 
 		internal virtual Mesh BoundsMesh { get { MeshFilter mf = GetComponent<MeshFilter>(); return mf != null ? mf.sharedMesh : null; } }
 
+		// a renderer without a mesh is a point at its position
 		public Bounds bounds
 		{
 			get
 			{
 				Mesh mesh = BoundsMesh;
-				Matrix4x4 m = transform.localToWorldMatrix;
-				if (mesh == null) return new Bounds(m.MultiplyPoint3x4(Vector3.zero), Vector3.zero);
-				Bounds local = mesh.bounds;
-				Vector3 min = local.min, max = local.max;
-				Bounds world = new Bounds(m.MultiplyPoint3x4(min), Vector3.zero);
-				for (int i = 1; i < 8; i++)
-					world.Encapsulate(m.MultiplyPoint3x4(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
-				return world;
+				return (mesh != null ? mesh.bounds : new Bounds()).Transformed(transform.localToWorldMatrix);
 			}
 		}
 	}
