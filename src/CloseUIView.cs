@@ -124,6 +124,7 @@ public class CloseUIView : ButtonWidget
                     {
                         Messenger.Broadcast( AppState.EventTypes.afterCloseUIView , mode );
                     }
+                    MgScreenFaderController.Run( Mage.Effects.MageAppFadingMode.In , fadingInTime );
                 }
                 )
         );

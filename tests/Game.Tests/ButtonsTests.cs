@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OpenUIView_opens_its_view_and_CloseUIView_closes_it_by_tap_and_by_Escape()
+        public void OpenUIView_opens_its_view_and_CloseUIView_closes_it_by_tap_by_Escape_and_with_fading()
         {
             GameObject container = Setup();
             Click(100, 680);
@@ -68,6 +68,16 @@ namespace Game.Tests
             EngineHost.Key(KeyCode.Escape);
             EngineHost.RunSeconds(1f);
             Assert.Equal(0, container.transform.childCount);
+
+            // with fading the screen comes back and the menu's buttons answer again
+            Click(100, 680);
+            container.GetComponentInChildren<CloseUIView>().fading = true;
+            Click(512, 384);
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(0, container.transform.childCount);
+            Assert.False(AppState.Instance.IsShowUIView);
+            Click(100, 680);
+            Assert.Equal(1, container.transform.childCount);
         }
 
         [Fact]
