@@ -268,8 +268,8 @@ namespace Game.Tests
             FsmGameObject held = go;
             var fsm = On(go);
             fsm.AddAction<ResetGlobalVariables>("s", x => { x.intVariable = new[] { count }; x.stringVariable = new[] { text }; x.gameobjectVariable = new[] { held }; });
-            var after = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "left:right"; x.seporator = ":"; }).outputStr;
-            var before = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "left:right"; x.seporator = ":"; x.before = true; }).outputStr;
+            var after = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "key::value"; x.seporator = "::"; }).outputStr;
+            var before = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "key::value"; x.seporator = "::"; x.before = true; }).outputStr;
             var box = fsm.AddAction<RM_GetBoxColliderSize>("s").storeSize;
             fsm.AddAction<OpenWebPage>("s", x => x.URL = "https://game.local/help");
             var fewApps = fsm.AddAction<CheckVariableForKross>("s").Bool;
@@ -280,8 +280,8 @@ namespace Game.Tests
             Assert.Equal(0, count.Value);
             Assert.Equal("", text.Value);
             Assert.Null(held.Value);
-            Assert.Equal("right", after.Value);
-            Assert.Equal("left", before.Value);
+            Assert.Equal("value", after.Value);
+            Assert.Equal("key", before.Value);
             Assert.Equal(new Vector3(2, 4, 6), box.Value);
             Assert.Equal(new[] { "https://game.local/help" }, EngineHost.OpenedUrls);
             Assert.True(same.Value);

@@ -36,10 +36,9 @@ namespace HutongGames.PlayMaker.Actions
 				}
 				else
 				{
-					// The after-part starts one character past the separator's first index, so a
-					// one-character separator is skipped exactly. For example, "key:value" with
-					// ":" gives "value", and with before set it gives "key".
-					outputStr.Value = inputStr.Value.Substring(seporatorIndex + 1, inputStr.Value.Length - (seporatorIndex + 1));
+					// The after-part starts just past the separator: "key::value" with "::" gives
+					// "value", and with before set it gives "key".
+					outputStr.Value = inputStr.Value.Substring(seporatorIndex + seporator.Value.Length);
 				}
 			}
 			else
