@@ -9,7 +9,6 @@ public class AppSetingsHolder : BaseBehavior<FullSerializerSerializer>
     protected override void Awake()
     {
         base.Awake();
-        if (appSettings == null)
-            appSettings = AppSettings.Instance;
+        appSettings = AppSettings.Instance;
     }
 }

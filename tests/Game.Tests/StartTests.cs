@@ -21,6 +21,7 @@ namespace Game.Tests
 			EngineHost.RegisterScene(0, "Loader", () =>
 			{
 				MainCamera();
+				new GameObject("AppSetingsHolder").AddComponent<AppSetingsHolder>();
 				var loader = new GameObject("Loader");
 				loader.AddComponent<Animation>().clip = EngineHost.MakeAnimationClip("Splash", 1f);
 				loader.AddComponent<LoadScene>();
@@ -30,6 +31,7 @@ namespace Game.Tests
 			EngineHost.LoadScene(0);
 			EngineHost.RunSeconds(0.5f);
 			Assert.Equal(0, Application.loadedLevel);
+			Assert.Equal("org.example.game.lite", Object.FindObjectOfType<AppSetingsHolder>().appSettings.appInfo.AppId);
 			EngineHost.RunSeconds(3f);
 
 			Assert.Equal(1, Application.loadedLevel);
