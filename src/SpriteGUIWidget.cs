@@ -393,8 +393,8 @@ public class SpriteGUIWidget : MonoBehaviour
 		}
 	}
 	
-	static List<SpriteGUIWidget> wrk_child_wdigets = new List<SpriteGUIWidget>();
-	static List<float> wrk_child_positions = new List<float>();
+	List<SpriteGUIWidget> wrk_child_wdigets = new List<SpriteGUIWidget>();
+	List<float> wrk_child_positions = new List<float>();
 	
 	static Comparison<SpriteGUIWidget> compare_by_name = (SpriteGUIWidget widgetA, SpriteGUIWidget widgetB) => 
 	{

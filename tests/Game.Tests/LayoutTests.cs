@@ -99,6 +99,42 @@ namespace Game.Tests
 			Near(width, panel.GetScaledBounds().size.x);
 		}
 
+		// a grid: a widget that distributes its rows along Y, each row distributing its own cells along X
+		[Fact]
+		public void SpriteGUIWidget_GridOfTwoByTwo_LaysOutTwoRowsOfTwo()
+		{
+			var cam = MakeCamera(1024, 768, 384f);
+			var root = Widget("Root", cam.transform, 1024f, 768f, SpriteGUIWidget.DistributeAxes.None);
+			SpriteGUIController.Instance.root_widget = root;
+			var grid = Widget("Grid", root.transform, 200f, 200f, SpriteGUIWidget.DistributeAxes.Y);
+			for (int r = 0; r < 2; r++)
+			{
+				var row = Widget("Row" + r, grid.transform, 200f, 100f, SpriteGUIWidget.DistributeAxes.X);
+				for (int c = 0; c < 2; c++)
+					Widget("Cell" + c, row.transform, 100f, 100f, SpriteGUIWidget.DistributeAxes.None);
+			}
+			EngineHost.RunFrames(2);
+
+			for (int r = 0; r < 2; r++)
+			{
+				Transform row = grid.transform.GetChild(r);
+				Assert.Equal(new Vector3(0f, 100f * r - 50f, 0f), row.localPosition);
+				Assert.Equal(-50f, row.GetChild(0).localPosition.x);
+				Assert.Equal(50f, row.GetChild(1).localPosition.x);
+			}
+		}
+
+		static SpriteGUIWidget Widget(string name, Transform parent, float w, float h, SpriteGUIWidget.DistributeAxes axis)
+		{
+			var go = new GameObject(name);
+			go.transform.parent = parent;
+			var widget = go.AddComponent<SpriteGUIWidget>();
+			widget.NonmeshBounds = new Bounds(Vector3.zero, new Vector3(w, h, 0f));
+			widget.DistributeAxis = axis;
+			widget.DistributeMode = SpriteGUIWidget.DistributeModes.Start;
+			return widget;
+		}
+
 		[Fact]
 		public void TileBuilder_FillsTheUIHeightWithTiles_AndDropsTheTemplate()
 		{
