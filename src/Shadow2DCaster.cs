@@ -85,7 +85,7 @@ public partial class Shadow2DCaster : MonoBehaviour {
 		float lambda = 1.0f;
 		if (shadow_manager.LightObject != null) {
 			light_pos = shadow_manager.LightObject.position;
-			float dist = -light_pos.z - z0;
+			float dist = z0 - light_pos.z;
 			float dist2 = dist - DistanceToPlane;
 			lambda = dist / dist2;
 			if (dist2 <= 0) {

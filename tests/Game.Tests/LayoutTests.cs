@@ -177,17 +177,26 @@ namespace Game.Tests
 			Assert.Equal(600f, strip.transform.localPosition.x);
 		}
 
-		[Fact]
-		public void Shadow2DCaster_ShadowPlacedOnItsPlane_WhileThePlaneCameraRenders()
+		// without a light the shadow shifts by ShadowShifting x distance; a light at z -20 casts on the plane at z 10
+		// (30 away) from 25 away: the shadow grows by 30/25
+		[Theory]
+		[InlineData(false, 15f, 5f, 1f)]
+		[InlineData(true, 12f, 0f, 1.2f)]
+		public void Shadow2DCaster_ShadowPlacedOnItsPlane_WhileThePlaneCameraRenders(bool light, float x, float y, float scale)
 		{
 			var main = MakeCamera(1024, 768, 384f);
-			new GameObject("Shadows").AddComponent<Shadow2DManager>();
+			var manager = new GameObject("Shadows").AddComponent<Shadow2DManager>();
+			if (light)
+			{
+				manager.LightObject = new GameObject("Light").transform;
+				manager.LightObject.position = new Vector3(0f, 0f, -20f);
+			}
 			var planeGo = new GameObject("Plane");
 			planeGo.transform.position = new Vector3(0f, 0f, 10f);
 			var plane = planeGo.AddComponent<Shadow2DPlane>();
 			plane.cam = new GameObject("ShadowCam").AddComponent<Camera>();
 			var caster = MakeSprite("Caster", 100f, 100f).AddComponent<Shadow2DCaster>();
-			caster.transform.position = new Vector3(0f, 0f, 5f);
+			caster.transform.position = new Vector3(10f, 0f, 5f);
 			caster.DistanceToPlane = 5f;
 			caster.ShadowPlane = plane;
 			EngineHost.RunFrames(2);
@@ -199,12 +208,13 @@ namespace Game.Tests
 			Camera.onPreRender += c => { if (c == plane.cam) { seen = caster.transform.position; seenScale = caster.transform.localScale; } };
 			plane.cam.Render();
 
-			// shifted by ShadowShifting x distance, flattened, just in front of the plane
-			Near(5f, seen.x);
-			Near(5f, seen.y);
+			// flattened, just in front of the plane
+			Near(x, seen.x);
+			Near(y, seen.y);
 			Near(10f, seen.z);
+			Near(scale, seenScale.x);
 			Assert.Equal(0f, seenScale.z);
-			Assert.Equal(new Vector3(0f, 0f, 5f), caster.transform.position);
+			Assert.Equal(new Vector3(10f, 0f, 5f), caster.transform.position);
 			Assert.Equal(Vector3.one, caster.transform.localScale);
 		}
 	}
