@@ -804,6 +804,7 @@ public static class ScenarioStages
 			}
 
 			if (source.subentries_count == 0) {
+				is_finished = true;
 				return;
 			}
 
@@ -1796,7 +1797,7 @@ public static class ScenarioStages
 			bool use_timescale = false;
 			float speed = 1f;
 			if (!string.IsNullOrEmpty(sound_time_arg)) {
-				speed = 1f / ParseFloatDefault(sound_time_arg, 1);
+				speed = ParseFloatDefault(sound_time_arg, 1);
 				use_timescale = true;
 			}
 			else {
@@ -2176,7 +2177,7 @@ public static class ScenarioStages
 					string the_name = item.Substring("layers=".Length);
 					string[] layer_names = the_name.Split('+');
 					for (int j = 0; j < layer_names.Length; j++) {
-						layers = layers.HasValue ? (LayerMask?)(layers.Value | LayerMask.NameToLayer(layer_names[j])) : null;
+						layers = (layers ?? 0) | 1 << LayerMask.NameToLayer(layer_names[j]);
 					}
 				}
 				else if (item.StartsWith("children=")) {

@@ -24,6 +24,9 @@ namespace DebugGUIExtension
 				return;
 			}
 
+			// the debug window's < and > buttons set the scale
+			Matrix4x4 matrix = GUI.matrix;
+			GUI.matrix = Matrix4x4.Scale(new Vector3(DebugGUI.GUIScaleFactor, DebugGUI.GUIScaleFactor, 1f));
 			for (int i = 0; i < windows.Count; i++)
 			{
 				if (windows[i].is_visible)
@@ -31,6 +34,7 @@ namespace DebugGUIExtension
 					windows[i].Draw(i);
 				}
 			}
+			GUI.matrix = matrix;
 		}
 	}
 }

@@ -60,6 +60,7 @@ namespace UnityEngine
 		public static Color color = Color.white;
 		public static Color contentColor = Color.white;
 		public static Color backgroundColor = Color.white;
+		public static Matrix4x4 matrix = Matrix4x4.identity;
 
 		// A control is pressed when the host pressed its label (EngineHost.PressGui); each press counts once.
 		internal static bool Pressed(string label)

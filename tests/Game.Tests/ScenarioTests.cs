@@ -22,7 +22,7 @@ namespace Game.Tests
 			DebugGUI.logs.Clear();
 		}
 
-		static ScenarioPlayer Play(string[] lines, params Object[] objects)
+		internal static ScenarioPlayer Play(string[] lines, params Object[] objects)
 		{
 			var player = new GameObject("Scn").AddComponent<ScenarioPlayer>();
 			player.source_code = new TextWithFields { lines = lines, objects = objects };
@@ -30,7 +30,7 @@ namespace Game.Tests
 		}
 
 		// the meta that gives a line the scenario's object N
-		static string Obj(int n) { return "\u0003&object=" + n + "\u0002"; }
+		internal static string Obj(int n) { return "\u0003&object=" + n + "\u0002"; }
 
 		static string Var(string name) { return ScenarioPlayer.GetVar(name, null); }
 
@@ -108,6 +108,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EmptyIfFilterByLayerAndTimedSound()
+		{
+			Fresh();
+			new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			EngineHost.RegisterResource("Sounds/Boing", EngineHost.MakeAudioClip("Boing", 2f));
+			var group = new GameObject("Group").AddComponent<GameObjectGroup>();
+			var wet = new GameObject("Wet") { layer = LayerMask.NameToLayer("Water") }.AddComponent<MeshRenderer>();
+			var dry = new GameObject("Dry").AddComponent<MeshRenderer>();
+			foreach (var r in new[] { wet, dry })
+			{
+				r.transform.parent = group.transform;
+				r.enabled = false;
+			}
+			Play(new[] { "if 1", "filter layers=Water" + Obj(0), "show" + Obj(0), "sound Boing T=4 sync=1", "[s] := 1" }, group);
+
+			EngineHost.RunSeconds(3.5f);
+			Assert.True(wet.enabled);
+			Assert.False(dry.enabled);
+			Assert.Equal(0.5f, Camera.main.transform.Find("Audio:Boing").GetComponent<AudioSource>().pitch);
+			Assert.Null(Var("[s]"));
+			EngineHost.RunSeconds(1f);
+			Assert.Equal("1", Var("[s]"));
+		}
+
+		[Fact]
 		public void MacroLabelAndTwoThreads()
 		{
 			Fresh();
@@ -167,6 +192,17 @@ namespace Game.Tests
 			}
 			Assert.True(DebugGUI.Instance.wndMain.is_visible);
 			Assert.Contains("Load level 0", EngineHost.GuiLabels);
+
+			// the windows are drawn under the scale that > raises
+			float scale = 0f;
+			new GuiWindow("Probe", w => scale = GUI.matrix.m00).Show();
+			EngineHost.RunFrames(1);
+			float before = scale;
+			EngineHost.PressGui(">");
+			EngineHost.RunFrames(1);
+			EngineHost.PressGui(">");
+			EngineHost.RunFrames(2);
+			Assert.Equal(before * Mathf.Pow(2f, 0.25f), scale, 4);
 
 			EngineHost.PressGui("Load level 0");
 			EngineHost.RunFrames(3);
