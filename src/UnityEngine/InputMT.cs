@@ -104,6 +104,7 @@ namespace UnityEngine {
 		private static void Refresh() {
 			int frame = InputMT.frame_count;
 			if (frame == last_frame) return; // no need to refresh during the same frame
+			if (!MouseEmulator.Instance.UserInput) return; // a scenario's pressbtn holds the mouse
 			last_frame = frame;
 		
 			// if faking mouse
@@ -297,7 +298,7 @@ namespace UnityEngine {
 			return result;
 		}
 
-		static void TrySendMessage(GameObject obj, string msg) {
+		internal static void TrySendMessage(GameObject obj, string msg) {
 			if (!obj) return;
 			obj.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
 			string m = "MouseMT/" + msg.Substring(7, msg.Length - 9);

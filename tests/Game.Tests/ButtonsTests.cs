@@ -70,6 +70,22 @@ namespace Game.Tests
             Assert.Equal(0, container.transform.childCount);
         }
 
+        // pressbtn presses OpenUIView, which holds a SpriteGUIWidget, while the player's tap on InfoButton waits;
+        // on InfoButton, which holds none, it does nothing
+        [Fact]
+        public void Scenario_pressbtn_presses_a_SpriteGUIWidget_button_and_the_players_tap_waits()
+        {
+            GameObject container = Setup();
+            GameObject open = GameObject.Find("OpenUIView");
+            open.AddComponent<SpriteGUIWidget>();
+            ScenarioTests.Play(new[] { "pressbtn" + ScenarioTests.Obj(1), "wait 0.05", "pressbtn" + ScenarioTests.Obj(0) }, open, GameObject.Find("InfoButton"));
+            EngineHost.RunFrames(3);
+            EngineHost.Click(360, 680); // pressed as the scenario presses OpenUIView, let go while the scenario holds the mouse
+            EngineHost.RunSeconds(1.5f);
+            Assert.Equal("infoUIViewLite(Clone)", container.transform.GetChild(0).name);
+            Assert.Equal(1, container.transform.childCount);
+        }
+
         [Fact]
         public void ParentalGate_passed_lets_SupportButton_fade_and_open_its_view()
         {
