@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: cameras with real orthographic and perspective projection, nothing drawn (not Unity's code).
+// Stand-in for the Unity engine: cameras with real orthographic and perspective projection that render in the frame loop, nothing drawn (not Unity's code).
 using System;
 using System.Collections.Generic;
 
@@ -51,11 +51,27 @@ namespace UnityEngine
 		public void SetReplacementShader(Shader shader, string replacementTag) { }
 		public void ResetReplacementShader() { }
 
-		// nothing is drawn; the render callbacks run as around a real render
+		// nothing is drawn; the render callbacks run as around a real render, the messages to the behaviours on the camera's object
 		public void Render()
 		{
 			if (onPreRender != null) onPreRender(this);
+			RenderMessage("OnPreRender");
+			RenderMessage("OnPostRender");
 			if (onPostRender != null) onPostRender(this);
+		}
+
+		void RenderMessage(string name)
+		{
+			foreach (Component c in gameObject._components.ToArray())
+				if (c is Behaviour b && b._onEnabled && !b._destroyed) Engine.Message(b, name);
+		}
+
+		// the frame loop's render, after LateUpdate: each enabled camera, lowest depth first
+		internal static void RenderAll()
+		{
+			List<Camera> list = new List<Camera>(allCameras);
+			list.Sort((a, b) => a.depth.CompareTo(b.depth));
+			foreach (Camera c in list) c.Render();
 		}
 
 		public static Camera[] allCameras

@@ -107,6 +107,7 @@ namespace UnityEngine
 				Engine.RunInvokes();
 				Engine.ResumeCoroutines(Coroutine.Wait.Frame);
 				Engine.Broadcast("LateUpdate", b => b._started);
+				Camera.RenderAll();
 				Engine.Broadcast("OnGUI", b => b._started);
 				Engine.ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 				Engine.RunDestroys();

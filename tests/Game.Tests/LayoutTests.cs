@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -141,35 +143,51 @@ namespace Game.Tests
 			Assert.Equal(600f, strip.transform.localPosition.x);
 		}
 
+		// records where the caster is while its camera renders
+		class Seer : MonoBehaviour
+		{
+			public static readonly List<(string cam, Vector3 pos, Vector3 scale)> seen = new List<(string, Vector3, Vector3)>();
+			public Transform caster;
+			void OnPreRender() { seen.Add((name, caster.position, caster.localScale)); }
+		}
+
 		[Fact]
 		public void Shadow2DCaster_ShadowPlacedOnItsPlane_WhileThePlaneCameraRenders()
 		{
 			var main = MakeCamera(1024, 768, 384f);
-			new GameObject("Shadows").AddComponent<Shadow2DManager>();
-			var planeGo = new GameObject("Plane");
-			planeGo.transform.position = new Vector3(0f, 0f, 10f);
-			var plane = planeGo.AddComponent<Shadow2DPlane>();
-			plane.cam = new GameObject("ShadowCam").AddComponent<Camera>();
+			new GameObject("Shadows").AddComponent<Shadow2DManager>().AsFilter = true;
 			var caster = MakeSprite("Caster", 100f, 100f).AddComponent<Shadow2DCaster>();
 			caster.transform.position = new Vector3(0f, 0f, 5f);
 			caster.DistanceToPlane = 5f;
-			caster.ShadowPlane = plane;
+			var planes = new List<Shadow2DPlane>();
+			foreach (float z in new[] { 10f, 20f })
+			{
+				var plane = new GameObject("Plane").AddComponent<Shadow2DPlane>();
+				plane.transform.position = new Vector3(0f, 0f, z);
+				plane.cam = new GameObject("Cam" + z).AddComponent<Camera>();
+				plane.cam.gameObject.AddComponent<Seer>().caster = caster.transform;
+				planes.Add(plane);
+			}
+			main.gameObject.AddComponent<Seer>().caster = caster.transform;
+			caster.ShadowPlane = planes[0];
+			planes[1].cam.depth = -1f;
 			EngineHost.RunFrames(2);
+			Seer.seen.Clear();
+			EngineHost.RunFrames(1);
 
-			Assert.Equal(new Vector3(0f, 0f, 10f), plane.cam.transform.position);
-			Assert.True(plane.cam.orthographic && plane.cam.depth < main.depth);
-
-			Vector3 seen = Vector3.zero, seenScale = Vector3.one;
-			Camera.onPreRender += c => { if (c == plane.cam) { seen = caster.transform.position; seenScale = caster.transform.localScale; } };
-			plane.cam.Render();
-
-			// shifted by ShadowShifting x distance, flattened, just in front of the plane
-			Near(5f, seen.x);
-			Near(5f, seen.y);
-			Near(10f, seen.z);
-			Assert.Equal(0f, seenScale.z);
-			Assert.Equal(new Vector3(0f, 0f, 5f), caster.transform.position);
-			Assert.Equal(Vector3.one, caster.transform.localScale);
+			Assert.Equal(new Vector3(0f, 0f, 10f), planes[0].cam.transform.position);
+			// in depth order; for its plane's camera the caster is shifted by ShadowShifting x distance, flattened, on the plane
+			Assert.Equal(new[] { "Cam20", "Cam10", "Main Camera" }, Seer.seen.Select(s => s.cam));
+			var (_, pos, scale) = Seer.seen[1];
+			Near(5f, pos.x);
+			Near(5f, pos.y);
+			Near(10f, pos.z);
+			Assert.Equal(0f, scale.z);
+			foreach (int i in new[] { 0, 2 })
+				Assert.Equal((new Vector3(0f, 0f, 5f), Vector3.one), (Seer.seen[i].pos, Seer.seen[i].scale));
+			Assert.Equal((new Vector3(0f, 0f, 5f), Vector3.one), (caster.transform.position, caster.transform.localScale));
+			var clearer = Object.FindObjectOfType<Shadow2DAlphaClearer>();
+			Assert.Equal(Color.clear, clearer.AlphaClearMaterial.color);
 		}
 	}
 }
