@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: legacy Animation as clip state that advances with time, and an Animator without a controller (not Unity's code).
+// Stand-in for the Unity engine: legacy Animation as clip state that advances with time, and an Animator playing the states that the host gives it (not Unity's code).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -153,21 +153,37 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo
 	{
+		internal AnimatorClipInfo(AnimationClip clip) { this.clip = clip; }
+
 		public AnimationClip clip { get; }
 	}
 
 	public struct AnimatorStateInfo
 	{
+		internal AnimatorStateInfo(int fullPathHash, float length, float normalizedTime)
+		{
+			this.fullPathHash = fullPathHash;
+			this.length = length;
+			this.normalizedTime = normalizedTime;
+		}
+
 		public int fullPathHash { get; }
 		public float length { get; }
 		public float normalizedTime { get; }
 
-		public bool IsName(string name) { return false; }
+		public bool IsName(string name) { return Animator.StringToHash(name) == fullPathHash || Animator.StringToHash("Base Layer." + name) == fullPathHash; }
 	}
 
-	// No animator controller is loaded here: the animator has no state, so nothing plays and every state and clip info is empty.
+	// No animator controller is loaded here: the host gives the animator its states (EngineHost.AddAnimatorState), all on
+	// "Base Layer", with no default state and no transition. Nothing plays until Play starts a state; its time then runs
+	// on by speed, past the clip's end (normalized time over 1), as in a state that does not loop. Without a state every
+	// state and clip info is empty.
 	public class Animator : Behaviour
 	{
+		internal readonly List<(string name, AnimationClip clip)> states = new List<(string, AnimationClip)>();
+		int current = -1;
+		float time;
+
 		public float speed = 1f;
 		public AnimatorUpdateMode updateMode;
 		public bool applyRootMotion;
@@ -196,16 +212,39 @@ namespace UnityEngine
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
-			Debug.LogWarning("Animator.Play: state could not be found");
+			int found = states.FindIndex(s => StringToHash("Base Layer." + s.name) == stateNameHash);
+			if (found < 0)
+			{
+				Debug.LogWarning("Animator.Play: state could not be found");
+				return;
+			}
+			current = found;
+			time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * states[current].clip.length;
 		}
 
-		public void Update(float deltaTime) { }
+		public void Update(float deltaTime)
+		{
+			if (current >= 0) time += deltaTime * speed;
+		}
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+		void Update()
+		{
+			Update(Time.deltaTime);
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			if (current < 0) return new AnimatorStateInfo();
+			var (name, clip) = states[current];
+			return new AnimatorStateInfo(StringToHash("Base Layer." + name), clip.length, clip.length > 0f ? time / clip.length : 0f);
+		}
 
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
-		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			return current < 0 ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(states[current].clip) };
+		}
 
 		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 	}

@@ -32,6 +32,12 @@ namespace UnityEngine
 			return new AnimationClip { name = name, length = length, wrapMode = wrapMode };
 		}
 
+		// A state of the animator's controller, playing the clip: scene data, as the controller is in Unity.
+		public static void AddAnimatorState(Animator animator, string name, AnimationClip clip)
+		{
+			animator.states.Add((name, clip));
+		}
+
 		static partial void ResetGui()
 		{
 			pressedGui.Clear();

@@ -108,6 +108,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PlaysAnimatorStateAndWaitsForIt()
+		{
+			Fresh();
+			var animator = new GameObject("Actor").AddComponent<Animator>();
+			EngineHost.AddAnimatorState(animator, "Jump", EngineHost.MakeAnimationClip("Jump", 0.5f));
+			Play(new[] { "anim Jump" + Obj(0), "[a] := 1" }, animator.gameObject);
+
+			EngineHost.RunSeconds(0.45f);
+			Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Jump"));
+			Assert.Null(Var("[a]"));
+			EngineHost.RunSeconds(0.1f);
+			Assert.Equal("1", Var("[a]"));
+		}
+
+		[Fact]
 		public void MacroLabelAndTwoThreads()
 		{
 			Fresh();
