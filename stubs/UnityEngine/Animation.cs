@@ -176,8 +176,7 @@ namespace UnityEngine
 
 	// No animator controller is loaded here: the host gives the animator its states (EngineHost.AddAnimatorState), all on
 	// "Base Layer", with no default state and no transition. Nothing plays until Play starts a state; its time then runs
-	// on by speed, past the clip's end (normalized time over 1), as in a state that does not loop. Without a state every
-	// state and clip info is empty.
+	// on by speed, and on past the clip's end (normalized time over 1). Without a state every state and clip info is empty.
 	public class Animator : Behaviour
 	{
 		internal readonly List<(string name, AnimationClip clip)> states = new List<(string, AnimationClip)>();
