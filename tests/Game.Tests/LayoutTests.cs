@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -177,6 +179,14 @@ namespace Game.Tests
 			Assert.Equal(600f, strip.transform.localPosition.x);
 		}
 
+		// records where the caster is while its camera renders
+		class Seer : MonoBehaviour
+		{
+			public static readonly List<(string cam, Vector3 pos, Vector3 scale)> seen = new List<(string, Vector3, Vector3)>();
+			public Transform caster;
+			void OnPreRender() { seen.Add((name, caster.position, caster.localScale)); }
+		}
+
 		// without a light the shadow shifts by ShadowShifting x distance; a light at z -20 casts on the plane at z 10
 		// (30 away) from 25 away: the shadow grows by 30/25
 		[Theory]
@@ -186,36 +196,45 @@ namespace Game.Tests
 		{
 			var main = MakeCamera(1024, 768, 384f);
 			var manager = new GameObject("Shadows").AddComponent<Shadow2DManager>();
+			manager.AsFilter = true;
 			if (light)
 			{
 				manager.LightObject = new GameObject("Light").transform;
 				manager.LightObject.position = new Vector3(0f, 0f, -20f);
 			}
-			var planeGo = new GameObject("Plane");
-			planeGo.transform.position = new Vector3(0f, 0f, 10f);
-			var plane = planeGo.AddComponent<Shadow2DPlane>();
-			plane.cam = new GameObject("ShadowCam").AddComponent<Camera>();
 			var caster = MakeSprite("Caster", 100f, 100f).AddComponent<Shadow2DCaster>();
 			caster.transform.position = new Vector3(10f, 0f, 5f);
 			caster.DistanceToPlane = 5f;
-			caster.ShadowPlane = plane;
+			var planes = new List<Shadow2DPlane>();
+			foreach (float z in new[] { 10f, 20f })
+			{
+				var plane = new GameObject("Plane").AddComponent<Shadow2DPlane>();
+				plane.transform.position = new Vector3(0f, 0f, z);
+				plane.cam = new GameObject("Cam" + z).AddComponent<Camera>();
+				plane.cam.gameObject.AddComponent<Seer>().caster = caster.transform;
+				planes.Add(plane);
+			}
+			main.gameObject.AddComponent<Seer>().caster = caster.transform;
+			caster.ShadowPlane = planes[0];
+			planes[1].cam.depth = -1f;
 			EngineHost.RunFrames(2);
+			Seer.seen.Clear();
+			EngineHost.RunFrames(1);
 
-			Assert.Equal(new Vector3(0f, 0f, 10f), plane.cam.transform.position);
-			Assert.True(plane.cam.orthographic && plane.cam.depth < main.depth);
-
-			Vector3 seen = Vector3.zero, seenScale = Vector3.one;
-			Camera.onPreRender += c => { if (c == plane.cam) { seen = caster.transform.position; seenScale = caster.transform.localScale; } };
-			plane.cam.Render();
-
-			// flattened, just in front of the plane
-			Near(x, seen.x);
-			Near(y, seen.y);
-			Near(10f, seen.z);
+			Assert.Equal(new Vector3(0f, 0f, 10f), planes[0].cam.transform.position);
+			// in depth order; for its plane's camera the caster is moved onto the plane, flattened
+			Assert.Equal(new[] { "Cam20", "Cam10", "Main Camera" }, Seer.seen.Select(s => s.cam));
+			var (_, pos, seenScale) = Seer.seen[1];
+			Near(x, pos.x);
+			Near(y, pos.y);
+			Near(10f, pos.z);
 			Near(scale, seenScale.x);
 			Assert.Equal(0f, seenScale.z);
-			Assert.Equal(new Vector3(10f, 0f, 5f), caster.transform.position);
-			Assert.Equal(Vector3.one, caster.transform.localScale);
+			foreach (int i in new[] { 0, 2 })
+				Assert.Equal((new Vector3(10f, 0f, 5f), Vector3.one), (Seer.seen[i].pos, Seer.seen[i].scale));
+			Assert.Equal((new Vector3(10f, 0f, 5f), Vector3.one), (caster.transform.position, caster.transform.localScale));
+			var clearer = Object.FindObjectOfType<Shadow2DAlphaClearer>();
+			Assert.Equal(Color.clear, clearer.AlphaClearMaterial.color);
 		}
 	}
 }
