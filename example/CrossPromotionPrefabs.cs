@@ -8,6 +8,10 @@ public static class CrossPromotionPrefabs
 	{
 		RegisterCPView("UI/CPUIView");
 		RegisterSwitchAppView("UI/SwitchAppUIView");
+
+		// the project ships no pictures for the bundled list (src/Resources/UI/CP/cp31.json): blank icons and banner
+		foreach (string image in new[] { "farm", "farm_hot", "zoo", "abc" })
+			EngineHost.RegisterResource("UI/CP/" + image, new Texture2D(2, 2) { name = image });
 	}
 
 	// root with CPUIViewManager; AppHotController/AppHot (banner, h1, h2); AppItemController/bgItem (a tile of two items)

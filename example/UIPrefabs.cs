@@ -25,6 +25,9 @@ public static class UIPrefabs
         View("UI/AboutMelrovikLite", new Vector3(41f, -70f, 0f), MageAppUIViewMode.HelpView);
         View("UI/InfoUIViewControl", Vector3.zero, MageAppUIViewMode.InfoView);
 
+        // the project ships no sound for the buttons' click (AppSettings' UI.UriClick): a blank one
+        EngineHost.RegisterResource("Sounds/click", EngineHost.MakeAudioClip("click", 0.2f));
+
         GameObject music = EngineHost.CreatePrefab("Audio/MenuMusic");
         AudioSource source = music.AddComponent<AudioSource>();
         source.clip = EngineHost.MakeAudioClip("menu_music", 60f);

@@ -12,8 +12,7 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		// A blank clip (a placeholder from Resources) lasts one second.
-		public float length { get; internal set; } = 1f;
+		public float length { get; internal set; }
 		public WrapMode wrapMode;
 	}
 

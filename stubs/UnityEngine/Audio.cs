@@ -5,8 +5,7 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		// A blank clip (a placeholder from Resources) lasts one second.
-		public float length { get; internal set; } = 1f;
+		public float length { get; internal set; }
 	}
 
 	public class AudioSource : Behaviour

@@ -65,7 +65,6 @@ namespace UnityEngine
 				Engine.SyncHierarchy(go);
 			}
 			Resources._registered[path] = asset;
-			Resources._missing.Remove(path);
 		}
 
 		// An empty prefab registered for Resources.Load; components added to it (or to children parented
@@ -76,8 +75,6 @@ namespace UnityEngine
 			RegisterResource(path, go);
 			return go;
 		}
-
-		public static void MarkMissing(string path) { Resources._missing.Add(path); }
 
 		public static void RunSeconds(float seconds, float dt = 1f / 60f) { RunFrames((int)Math.Round(seconds / dt), dt); }
 

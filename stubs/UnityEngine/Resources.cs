@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Resources (host-registered assets, files shipped under Resources/, blank placeholders) and TextAsset (not Unity's code).
+// Stand-in for the Unity engine: Resources (host-registered assets and files shipped under Resources/, else null) and TextAsset (not Unity's code).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		readonly byte[] _bytes;
 
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
@@ -21,13 +20,11 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Object> _registered = new Dictionary<string, Object>();
-		internal static readonly HashSet<string> _missing = new HashSet<string>();
 		static readonly Dictionary<(string, Type), Object> _loaded = new Dictionary<(string, Type), Object>();
 
 		internal static void Reset()
 		{
 			_registered.Clear();
-			_missing.Clear();
 			_loaded.Clear();
 		}
 
@@ -36,10 +33,10 @@ namespace UnityEngine
 
 		static Object Load(string path, Type type)
 		{
-			if (path == null || _missing.Contains(path)) return null;
+			if (path == null) return null;
 			if (_registered.TryGetValue(path, out Object asset) && asset && type.IsInstanceOfType(asset)) return asset;
 			if (_loaded.TryGetValue((path, type), out asset) && asset) return asset;
-			asset = FromFile(path, type) ?? Placeholder(path, type);
+			asset = FromFile(path, type);
 			if (asset != null)
 			{
 				asset.name = Path.GetFileName(path);
@@ -67,16 +64,6 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(asset)) return asset;
 			}
 			return null;
-		}
-
-		// a blank asset of the asked type; an untyped load gives an empty prefab
-		static Object Placeholder(string path, Type type)
-		{
-			if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(Path.GetFileName(path), true);
-			if (type.IsAssignableFrom(typeof(Texture2D))) return new Texture2D(2, 2);
-			if (type.IsAbstract || typeof(Component).IsAssignableFrom(type)) return null;
-			try { return (Object)Activator.CreateInstance(type, true); }
-			catch (MissingMethodException) { return null; }
 		}
 
 		public static void UnloadUnusedAssets() { }

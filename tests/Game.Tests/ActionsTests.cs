@@ -203,7 +203,7 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             EngineHost.CreatePrefab("Prefabs/BUY_FORM").AddComponent<PlayMakerFSM>().Fsm.AddState("shown");
-            EngineHost.MarkMissing("Prefabs/nothing");
+            GameObject bannerPrefab = EngineHost.CreatePrefab("Prefabs/CPAppBanner");
             var seed = Obj("seed");
             seed.SetActive(false);
             var template = new FsmTemplate();
@@ -228,7 +228,7 @@ namespace Game.Tests
             Assert.Equal(0, left.Value);
             Assert.Equal(3, holder.transform.childCount);
             Assert.Equal(20f, holder.transform.GetChild(1).position.z);
-            Assert.NotNull(banner.Value);
+            Assert.Same(bannerPrefab, banner.Value);
             Assert.Null(none.Value);
             Assert.Same(holder.transform, form.Value.transform.parent);
             Assert.Equal("BUY_FORM", form.Value.name);

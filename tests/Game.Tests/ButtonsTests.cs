@@ -71,6 +71,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OpenUIView_opens_the_plain_view_when_the_Lite_one_is_missing()
+        {
+            GameObject container = Setup();
+            EngineHost.CreatePrefab("UI/PlainView");
+            Object.FindObjectOfType<OpenUIView>().uriUIView = "UI/PlainView";
+            Click(100, 680);
+            Assert.Equal("PlainView(Clone)", container.transform.GetChild(0).name);
+        }
+
+        [Fact]
         public void ParentalGate_passed_lets_SupportButton_fade_and_open_its_view()
         {
             GameObject container = Setup();
