@@ -133,26 +133,7 @@ public static class Program
 		ribbon.anchor = AnchorWidgetRZ.AnchorType.BottomRight;
 		ribbon.offset[MageAppAspectRatio.Aspect16by9] = new Vector3(-20f, 20f, 0f);
 
-		var menu = new GameObject("MENU");
-		var buttons = Child(menu, "BUTTONS", true);
-		Child(buttons, "Free", true);
-		Child(buttons, "Full", false);
-		var maps = Child(menu, "MAPS", true);
-		var freeMap = Child(maps, "FREE_MAP", true);
-		var form = Child(Child(freeMap, "BUY_FROM", true), "Form", true);
-		Child(maps, "FULL_MAP", false);
-		Child(Child(menu, "LEGEND", true), "CN", false);
-		for (int level = 3; level <= 5; level++)
-		{
-			Child(buttons, "Full" + level, false);
-			Child(form, "buy_button" + level, true);
-			Child(form, "button" + level, false);
-		}
-		var proxy = menu.AddComponent<MageAppUIEventProxy>();
-		proxy.gObject_FREE_MAP = freeMap;
-		proxy.bonus = Child(menu, "BONUS", false);
-
-		UIPrefabs.BuildMenuButtons(menu.transform);
+		UIPrefabs.BuildMenu();
 	}
 
 	// an orthographic camera tagged MainCamera, sized to the UI by CameraSizeToUIView

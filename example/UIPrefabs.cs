@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// The UI prefabs that the menu's buttons open, and the menu's buttons (main scene, 1024x768, camera tagged MainCamera).
+// The UI prefabs that the menu's buttons open, the MENU hierarchy and the menu's buttons (main scene, 1024x768, camera tagged MainCamera).
 // Click points (screen pixels, origin at the bottom left):
 //   y=680: x=100 OpenUIView (info view), 230 SupportButton (about view, parental gate), 360 InfoButton (info view of the language),
 //          490 ActiveUIView (shows the settings panel), 620 ActiveUIView (hides it), 750 AudioModeButton (music off/on),
@@ -47,7 +47,43 @@ public static class UIPrefabs
         button.isHookEsc = true;
     }
 
-    public static void BuildMenuButtons(Transform menu)
+    // The MENU hierarchy that MageAppUIEventProxy, GetFullVersionButton and MillyLevel2..5Button find with GameObject.Find,
+    // which finds active objects only: the full map, the full menus, the legend and the plain level buttons are active,
+    // drawn behind (one unit further from the camera) the free map, menu and buy buttons that an unlock hides; then the buttons.
+    public static void BuildMenu()
+    {
+        GameObject menu = new GameObject("MENU");
+        GameObject buttons = Child(menu, "BUTTONS", 0f);
+        Child(buttons, "Free", 0f);
+        Child(buttons, "Full", 1f);
+        GameObject maps = Child(menu, "MAPS", 0f);
+        GameObject freeMap = Child(maps, "FREE_MAP", 0f);
+        GameObject form = Child(Child(freeMap, "BUY_FROM", 0f), "Form", 0f);
+        Child(maps, "FULL_MAP", 1f);
+        Child(Child(menu, "LEGEND", 0f), "CN", 1f);
+        for (int level = 2; level <= 5; level++)
+        {
+            Child(buttons, "Full" + level, 1f);
+            Child(form, "buy_button" + level, 0f);
+            Child(form, "button" + level, 1f);
+        }
+        MageAppUIEventProxy proxy = menu.AddComponent<MageAppUIEventProxy>();
+        proxy.gObject_FREE_MAP = freeMap;
+        proxy.bonus = Child(menu, "BONUS", 0f);
+        proxy.bonus.SetActive(false);
+
+        BuildMenuButtons(menu.transform);
+    }
+
+    static GameObject Child(GameObject parent, string name, float behind)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.transform.localPosition = new Vector3(0f, 0f, behind);
+        return go;
+    }
+
+    static void BuildMenuButtons(Transform menu)
     {
         Button<OpenUIView>(menu, 100, 680, b => { b.modeUIView = MageAppUIViewMode.InfoView; b.widgetSettings.parentalGate = false; });
         Button<SupportButton>(menu, 230, 680, b => b.modeUIView = MageAppUIViewMode.HelpView);

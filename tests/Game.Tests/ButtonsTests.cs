@@ -26,11 +26,7 @@ namespace Game.Tests
                 ui.transform.parent = cam.transform;
                 ui.transform.localPosition = new Vector3(0f, 0f, 10f);
                 ui.AddComponent<AdaptUIContainer>();
-                GameObject menu = new GameObject("MENU");
-                GameObject bonus = new GameObject("BONUS");
-                bonus.transform.parent = menu.transform;
-                bonus.SetActive(false);
-                UIPrefabs.BuildMenuButtons(menu.transform);
+                UIPrefabs.BuildMenu();
             });
             EngineHost.LoadScene(1);
             EngineHost.RunFrames(2);
@@ -194,20 +190,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Main_scene_loaded_with_level_4_bought_shows_it_and_hides_its_buy_button()
+        {
+            Setup();
+            PlayerPrefs.SetInt("Full4_Unchain", 4);
+            EngineHost.LoadScene(1);
+            EngineHost.RunFrames(2);
+            Transform form = GameObject.Find("MENU/MAPS/FREE_MAP/BUY_FROM/Form").transform;
+            Assert.NotNull(GameObject.Find("MENU/BUTTONS/Full4"));
+            Assert.False(form.Find("buy_button4").gameObject.activeSelf);
+            Assert.True(form.Find("button4").gameObject.activeSelf);
+            Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void Unlock_callbacks_called_by_the_test_unlock()
         {
             Setup();
             GameObject menu = GameObject.Find("MENU");
-            foreach (string path in new[] { "BUTTONS/Full", "BUTTONS/Free", "BUTTONS/Full3", "MAPS/FULL_MAP", "MAPS/FREE_MAP/BUY_FROM/Form/buy_button3", "MAPS/FREE_MAP/BUY_FROM/Form/button3", "LEGEND/CN" })
-            {
-                Transform parent = menu.transform;
-                foreach (string name in path.Split('/'))
-                {
-                    Transform child = parent.Find(name) ?? new GameObject(name).transform;
-                    child.parent = parent;
-                    parent = child;
-                }
-            }
             Object.FindObjectOfType<MillyLevel3Button>().SendMessage("MIBEBEXGetLevel3");
             new GameObject("PayResult").AddComponent<PayResult>().PayBack("4");
             Assert.Equal(3, PlayerPrefs.GetInt("Full3_Unchain"));
