@@ -1,7 +1,8 @@
 using UnityEngine;
 
-// The cross-promotion prefabs that the code loads with Resources.Load, laid out in UI units (1024x768, one unit a pixel):
-// the list view (AppSettings.CP.UriPrefabs) and the view offered when the full edition is installed (UI/SwitchAppUIView).
+// The cross-promotion prefabs that the code loads with Resources.Load: the list view (AppSettings.CP.UriPrefabs), laid out in
+// screen pixels times the menu's UI points a pixel (UIPrefabs.Unit; its close button is at 960,704 on a 1024x768 screen),
+// and the view offered when the full edition is installed (UI/SwitchAppUIView), one unit a pixel under its own camera.
 public static class CrossPromotionPrefabs
 {
 	public static void Register()
@@ -18,26 +19,27 @@ public static class CrossPromotionPrefabs
 	// and CPAppItem/AppItem (icon with its collider and label), copied once per app; a close button kept out of the list's touches
 	static void RegisterCPView(string path)
 	{
+		float u = UIPrefabs.Unit();
 		GameObject root = EngineHost.CreatePrefab(path);
 		root.transform.localPosition = new Vector3(0f, 0f, -5f);
 
-		GameObject hot = Child(Child(root, "AppHotController", new Vector3(-256f, 0f, 0f)), CP31AppInfo.bannerName, Vector3.zero);
-		Quad(hot, 400f, 600f);
+		GameObject hot = Child(Child(root, "AppHotController", new Vector3(-256f * u, 0f, 0f)), CP31AppInfo.bannerName, Vector3.zero);
+		Quad(hot, 400f * u, 600f * u);
 		Child(hot, "h1", Vector3.zero).AddComponent<TextMesh>();
 		Child(hot, "h2", Vector3.zero).AddComponent<TextMesh>();
 		hot.AddComponent<CPAppHotInfo>();
 
-		GameObject items = Child(root, "AppItemController", new Vector3(256f, 0f, 0f));
-		Quad(Child(items, "bgItem", Vector3.zero), 240f, 488f);
-		GameObject item = Child(Child(items, CP31AppInfo.appItemName, new Vector3(0f, 122f, 0f)), "AppItem", Vector3.zero);
-		Quad(item, 200f, 200f);
-		item.AddComponent<BoxCollider>().size = new Vector3(200f, 200f, 1f);
-		Child(item, "Label", new Vector3(0f, -110f, 0f)).AddComponent<TextMesh>();
+		GameObject items = Child(root, "AppItemController", new Vector3(256f * u, 0f, 0f));
+		Quad(Child(items, "bgItem", Vector3.zero), 240f * u, 488f * u);
+		GameObject item = Child(Child(items, CP31AppInfo.appItemName, new Vector3(0f, 122f * u, 0f)), "AppItem", Vector3.zero);
+		Quad(item, 200f * u, 200f * u);
+		item.AddComponent<BoxCollider>().size = new Vector3(200f * u, 200f * u, 1f);
+		Child(item, "Label", new Vector3(0f, -110f * u, 0f)).AddComponent<TextMesh>();
 		item.AddComponent<CPAppItemInfo>();
 
-		GameObject close = Child(root, "CloseButton", new Vector3(448f, 320f, 0f));
+		GameObject close = Child(root, "CloseButton", new Vector3(448f * u, 320f * u, 0f));
 		close.tag = "TKIgnoreBound";
-		close.AddComponent<BoxCollider>().size = new Vector3(96f, 96f, 1f);
+		close.AddComponent<BoxCollider>().size = new Vector3(96f * u, 96f * u, 1f);
 		close.AddComponent<CPUIViewClose>().widgetSettings = new ButtonWidget.ButtonWidgetSettings { touchEffect = new TouchEffectParameters() };
 
 		root.AddComponent<CPUIViewManager>().parentalGate = true;

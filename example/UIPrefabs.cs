@@ -11,6 +11,7 @@ using UnityEngine;
 //   y=200: x=100 GetFullVersionButton, 230 MillyLevel2Button, 360 MillyLevel3Button, 490 MillyLevel4Button, 620 MillyLevel5Button
 //          (each behind the parental gate, then asks the activity for the purchase)
 //   512,384: the close button of an open view (key Escape closes it too).
+//   960,704: the close button of the cross-promotion list (CrossPromotionPrefabs; key Escape closes it too).
 // The parental gate logs "ParentalGate: A x B = ?": `gui <A*B>` passes it, another number or `gui Close` refuses.
 public static class UIPrefabs
 {
@@ -135,12 +136,17 @@ public static class UIPrefabs
         return button;
     }
 
+    // UI points a screen pixel, for the size that CameraSizeToUIView gives the orthographic camera in its Awake
+    internal static float Unit()
+    {
+        return 2f * MgCommonUtils.CalcCamSizeToUIView(Camera.main) / Screen.height;
+    }
+
     // an inactive object at the screen point, 5 units before the camera, with a collider 80 pixels wide; laid out in UI points
-    // for the size that CameraSizeToUIView gives the orthographic camera in its Awake
     static GameObject Place(Transform menu, string name, float x, float y)
     {
         Camera cam = Camera.main;
-        float unit = 2f * MgCommonUtils.CalcCamSizeToUIView(cam) / Screen.height;
+        float unit = Unit();
         GameObject go = new GameObject(name);
         go.SetActive(false);
         go.transform.parent = menu;

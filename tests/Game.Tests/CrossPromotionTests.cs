@@ -16,9 +16,8 @@ namespace Game.Tests
 			var cam = new GameObject("Main Camera");
 			cam.tag = "MainCamera";
 			cam.transform.position = new Vector3(0f, 0f, -10f);
-			var camera = cam.AddComponent<Camera>();
-			camera.orthographic = true;
-			camera.orthographicSize = 384f;
+			cam.AddComponent<Camera>().orthographic = true;
+			cam.AddComponent<CameraSizeToUIView>();
 			CrossPromotionPrefabs.Register();
 			AppState.Instance.CurrentLang = lang;
 			return CPStateController.Instance;
@@ -137,6 +136,21 @@ namespace Game.Tests
 			EngineHost.PressGui((ab[0] * ab[1]).ToString());
 			EngineHost.RunFrames(3);
 			Assert.Equal(new[] { "market://details?id=org.example.zoo" }, EngineHost.OpenedUrls);
+		}
+
+		[Fact]
+		public void List_ClosesByATapOnItsCloseButton()
+		{
+			EngineHost.Reset();
+			new GameObject("InputMT").AddComponent<InputMT>();   // the buttons' touches
+			Start();
+			Messenger.Broadcast<GameObject>(AppState.EventTypes.cpCreateUIView, null);
+			EngineHost.RunSeconds(1.5f);
+			Assert.NotNull(GameObject.Find("CPUIView"));
+
+			EngineHost.Click(960f, 704f);   // the close button (x 448, y 320)
+			EngineHost.RunSeconds(1f);
+			Assert.Null(GameObject.Find("CPUIView"));
 		}
 
 		[Fact]
