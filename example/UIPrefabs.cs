@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// The UI prefabs that the menu's buttons open, and the menu's buttons (main scene, 1024x768, camera tagged MainCamera).
+// The UI prefabs that the menu's buttons open, the MENU hierarchy and the menu's buttons (main scene, 1024x768, camera tagged MainCamera).
 // Click points (screen pixels, origin at the bottom left):
 //   y=680: x=100 OpenUIView (info view), 230 SupportButton (about view, parental gate), 360 InfoButton (info view of the language),
 //          490 ActiveUIView (shows the settings panel), 620 ActiveUIView (hides it), 750 AudioModeButton (music off/on),
@@ -11,6 +11,7 @@ using UnityEngine;
 //   y=200: x=100 GetFullVersionButton, 230 MillyLevel2Button, 360 MillyLevel3Button, 490 MillyLevel4Button, 620 MillyLevel5Button
 //          (each behind the parental gate, then asks the activity for the purchase)
 //   512,384: the close button of an open view (key Escape closes it too).
+//   960,704: the close button of the cross-promotion list (CrossPromotionPrefabs; key Escape closes it too).
 // The parental gate logs "ParentalGate: A x B = ?": `gui <A*B>` passes it, another number or `gui Close` refuses.
 public static class UIPrefabs
 {
@@ -24,6 +25,9 @@ public static class UIPrefabs
         View("UI/infoUIViewLite", Vector3.zero, MageAppUIViewMode.InfoView);
         View("UI/AboutMelrovikLite", new Vector3(41f, -70f, 0f), MageAppUIViewMode.HelpView);
         View("UI/InfoUIViewControl", Vector3.zero, MageAppUIViewMode.InfoView);
+
+        // the project ships no sound for the buttons' click (AppSettings' UI.UriClick): a blank one
+        EngineHost.RegisterResource("Sounds/click", EngineHost.MakeAudioClip("click", 0.2f));
 
         GameObject music = EngineHost.CreatePrefab("Audio/MenuMusic");
         AudioSource source = music.AddComponent<AudioSource>();
@@ -44,7 +48,43 @@ public static class UIPrefabs
         button.isHookEsc = true;
     }
 
-    public static void BuildMenuButtons(Transform menu)
+    // The MENU hierarchy that MageAppUIEventProxy, GetFullVersionButton and MillyLevel2..5Button find with GameObject.Find,
+    // which finds active objects only: the full map, the full menus, the legend and the plain level buttons are active,
+    // drawn behind (one unit further from the camera) the free map, menu and buy buttons that an unlock hides; then the buttons.
+    public static void BuildMenu()
+    {
+        GameObject menu = new GameObject("MENU");
+        GameObject buttons = Child(menu, "BUTTONS", 0f);
+        Child(buttons, "Free", 0f);
+        Child(buttons, "Full", 1f);
+        GameObject maps = Child(menu, "MAPS", 0f);
+        GameObject freeMap = Child(maps, "FREE_MAP", 0f);
+        GameObject form = Child(Child(freeMap, "BUY_FROM", 0f), "Form", 0f);
+        Child(maps, "FULL_MAP", 1f);
+        Child(Child(menu, "LEGEND", 0f), "CN", 1f);
+        for (int level = 2; level <= 5; level++)
+        {
+            Child(buttons, "Full" + level, 1f);
+            Child(form, "buy_button" + level, 0f);
+            Child(form, "button" + level, 1f);
+        }
+        MageAppUIEventProxy proxy = menu.AddComponent<MageAppUIEventProxy>();
+        proxy.gObject_FREE_MAP = freeMap;
+        proxy.bonus = Child(menu, "BONUS", 0f);
+        proxy.bonus.SetActive(false);
+
+        BuildMenuButtons(menu.transform);
+    }
+
+    static GameObject Child(GameObject parent, string name, float behind)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.transform.localPosition = new Vector3(0f, 0f, behind);
+        return go;
+    }
+
+    static void BuildMenuButtons(Transform menu)
     {
         Button<OpenUIView>(menu, 100, 680, b => { b.modeUIView = MageAppUIViewMode.InfoView; b.widgetSettings.parentalGate = false; });
         Button<SupportButton>(menu, 230, 680, b => b.modeUIView = MageAppUIViewMode.HelpView);
@@ -96,12 +136,17 @@ public static class UIPrefabs
         return button;
     }
 
+    // UI points a screen pixel, for the size that CameraSizeToUIView gives the orthographic camera in its Awake
+    internal static float Unit()
+    {
+        return 2f * MgCommonUtils.CalcCamSizeToUIView(Camera.main) / Screen.height;
+    }
+
     // an inactive object at the screen point, 5 units before the camera, with a collider 80 pixels wide; laid out in UI points
-    // for the size that CameraSizeToUIView gives the orthographic camera in its Awake
     static GameObject Place(Transform menu, string name, float x, float y)
     {
         Camera cam = Camera.main;
-        float unit = 2f * MgCommonUtils.CalcCamSizeToUIView(cam) / Screen.height;
+        float unit = Unit();
         GameObject go = new GameObject(name);
         go.SetActive(false);
         go.transform.parent = menu;
