@@ -150,16 +150,9 @@ public static class Program
 	// a flat picture of the given size in world units (a quad whose renderer's bounds the anchors read)
 	static GameObject Picture(GameObject parent, string name, float w, float h)
 	{
-		var go = Child(parent, name, true);
-		CrossPromotionPrefabs.Quad(go, w, h);
-		return go;
-	}
-
-	static GameObject Child(GameObject parent, string name, bool active)
-	{
 		var go = new GameObject(name);
 		go.transform.parent = parent.transform;
-		go.SetActive(active);
+		CrossPromotionPrefabs.Quad(go, w, h);
 		return go;
 	}
 }
