@@ -9,6 +9,7 @@ public class AppSetingsHolder : BaseBehavior<FullSerializerSerializer>
     protected override void Awake()
     {
         base.Awake();
-        appSettings = AppSettings.Instance;
+        if (appSettings == null)
+            appSettings = AppSettings.Instance;
     }
 }

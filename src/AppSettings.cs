@@ -8,7 +8,6 @@ using Mage.AppInfo;
 /// <summary>
 /// Параметры приложения. Читаются один раз из Resources/AppSettings (JSON).
 /// </summary>
-[Serializable]
 public class AppSettings
 {
     private const string UriSettings = "AppSettings";

@@ -18,10 +18,16 @@ namespace Game.Tests
 		public void Scene0_LoadsMainSceneWithAppStateAndServices()
 		{
 			EngineHost.Reset();
+			var ownSettings = new AppSettings();
 			EngineHost.RegisterScene(0, "Loader", () =>
 			{
 				MainCamera();
 				new GameObject("AppSetingsHolder").AddComponent<AppSetingsHolder>();
+				// a holder that the scene gives its own settings before Awake keeps them
+				var own = new GameObject("OwnSettings");
+				own.SetActive(false);
+				own.AddComponent<AppSetingsHolder>().appSettings = ownSettings;
+				own.SetActive(true);
 				var loader = new GameObject("Loader");
 				loader.AddComponent<Animation>().clip = EngineHost.MakeAnimationClip("Splash", 1f);
 				loader.AddComponent<LoadScene>();
@@ -31,7 +37,8 @@ namespace Game.Tests
 			EngineHost.LoadScene(0);
 			EngineHost.RunSeconds(0.5f);
 			Assert.Equal(0, Application.loadedLevel);
-			Assert.Equal("org.example.game.lite", Object.FindObjectOfType<AppSetingsHolder>().appSettings.appInfo.AppId);
+			Assert.Equal("org.example.game.lite", GameObject.Find("AppSetingsHolder").GetComponent<AppSetingsHolder>().appSettings.appInfo.AppId);
+			Assert.Same(ownSettings, GameObject.Find("OwnSettings").GetComponent<AppSetingsHolder>().appSettings);
 			EngineHost.RunSeconds(3f);
 
 			Assert.Equal(1, Application.loadedLevel);
