@@ -79,7 +79,7 @@ public class Shadow2DManager : MonoBehaviourSingleton<Shadow2DManager> {
 
 		// lazily create this
 
-		if (AlphaClearMaterial == null) {
+		if (AsFilter && AlphaClearMaterial == null) {
 			AlphaClearMaterial = new Material(AlphaClearShader);
 		}
 
@@ -151,7 +151,7 @@ public class Shadow2DManager : MonoBehaviourSingleton<Shadow2DManager> {
 			}
 		}
 
-		float next_slice_z = min_z;
+		float next_slice_z = max_z;
 		float next_far_clip = max_z;
 
 		for (int i = 0; i < slice_count; i++) {
@@ -231,7 +231,7 @@ public class Shadow2DManager : MonoBehaviourSingleton<Shadow2DManager> {
 		}
 
 		if (AsFilter) {
-			c.clearFlags = CameraClearFlags.Nothing;
+			c.clearFlags = (slice_count > 0) ? CameraClearFlags.Nothing : clear_flags;
 			c.farClipPlane = next_slice_z - pos.z;
 		}
 

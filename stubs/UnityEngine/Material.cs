@@ -21,6 +21,7 @@ namespace UnityEngine
 
 		public Material(Shader shader)
 		{
+			if (shader == null) throw new System.ArgumentNullException("shader");
 			this.shader = shader;
 			props["_Color"] = Color.white;
 			props["_MainTex"] = null;

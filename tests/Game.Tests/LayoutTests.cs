@@ -188,15 +188,18 @@ namespace Game.Tests
 		}
 
 		// without a light the shadow shifts by ShadowShifting x distance; a light at z -20 casts on the plane at z 10
-		// (30 away) from 25 away: the shadow grows by 30/25
+		// (30 away) from 25 away: the shadow grows by 30/25; filtering or not
 		[Theory]
-		[InlineData(false, 15f, 5f, 1f)]
-		[InlineData(true, 12f, 0f, 1.2f)]
-		public void Shadow2DCaster_ShadowPlacedOnItsPlane_WhileThePlaneCameraRenders(bool light, float x, float y, float scale)
+		[InlineData(true, false, 15f, 5f, 1f)]
+		[InlineData(true, true, 12f, 0f, 1.2f)]
+		[InlineData(false, false, 15f, 5f, 1f)]
+		public void Shadow2DCaster_ShadowPlacedOnItsPlane_WhileThePlaneCameraRenders(bool filter, bool light, float x, float y, float scale)
 		{
 			var main = MakeCamera(1024, 768, 384f);
 			var manager = new GameObject("Shadows").AddComponent<Shadow2DManager>();
-			manager.AsFilter = true;
+			manager.AsFilter = filter;
+			if (filter)
+				manager.AlphaClearShader = Shader.Find("AlphaClear");
 			if (light)
 			{
 				manager.LightObject = new GameObject("Light").transform;
@@ -233,8 +236,16 @@ namespace Game.Tests
 			foreach (int i in new[] { 0, 2 })
 				Assert.Equal((new Vector3(10f, 0f, 5f), Vector3.one), (Seer.seen[i].pos, Seer.seen[i].scale));
 			Assert.Equal((new Vector3(10f, 0f, 5f), Vector3.one), (caster.transform.position, caster.transform.localScale));
+			if (!filter)
+				return;
 			var clearer = Object.FindObjectOfType<Shadow2DAlphaClearer>();
 			Assert.Equal(Color.clear, clearer.AlphaClearMaterial.color);
+
+			// no plane in view: the main camera draws the whole scene again, cleared as before
+			foreach (var plane in planes)
+				plane.gameObject.SetActive(false);
+			EngineHost.RunFrames(1);
+			Assert.Equal((1000f, CameraClearFlags.Skybox), (main.farClipPlane, main.clearFlags));
 		}
 	}
 }
