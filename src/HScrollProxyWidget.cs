@@ -277,7 +277,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 			if (countItem == 0 && Mathf.Abs(r.deltaTranslation.x) > settings.thresholdShortPush)
 				countItem = (r.deltaTranslation.x >= 0) ? 1 : -1;
 
-			float timeMove = Mathf.Clamp(settings.moving.minTime + settings.moving.stepTime * countItem, settings.moving.minTime, settings.moving.maxTime);
+			float timeMove = Mathf.Clamp(settings.moving.minTime + settings.moving.stepTime * Mathf.Abs(countItem), settings.moving.minTime, settings.moving.maxTime);
 			//------ Рассчитываем новую координату, делаем перемещение
 			_v_cached.x = (CurrentItemByPos(_v_cached.x) + countItem) * _itemWFull;
 			_smoothMoving = true;
@@ -377,7 +377,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 	/// <param name="mousePos">Mouse position.</param>
 	void OnTap(Vector3 mousePos) {
 		if (_itemMoving || _smoothMoving || lockScroll || !gameObject.activeSelf) return;
-		if (settings.tapObjects.tapCenter == null) return;
+		if (settings.tapObjects.tapCenter == null && settings.tapObjects.tapLeft == null && settings.tapObjects.tapRight == null) return;
 
 		// Активный
 		RaycastHit hit;
@@ -432,7 +432,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 		return move * moveValue + start;
 	}
 
-	float _Circ(float t) { return 1-Mathf.Sin(Mathf.Acos(t)); }
+	float _Circ(float t) { return 1-Mathf.Sin(Mathf.Acos(Mathf.Min(t, 1))); }
 	Vector3 MovingCircIn(Vector3 start, Vector3 move, float time) {
 		return move * _Circ (time) + start;
 	}
@@ -680,6 +680,14 @@ public class HScrollProxyWidget : MonoBehaviour {
 		
 
 		PrepareUIWidgets();
+	}
+
+	void OnDisable() {
+		//прерванное перемещение не держит блокировку
+		_tapLock = false;
+		_itemMoving = false;
+		_moveItems = false;
+		_smoothMoving = false;
 	}
 
 	void OnDestroy() {

@@ -177,6 +177,15 @@ namespace Game.Tests
 			Near(500f, strip.transform.localPosition.x);
 			EngineHost.RunSeconds(1.5f);
 			Assert.Equal(600f, strip.transform.localPosition.x);
+
+			// the strip switched off in the middle of a move takes pushes again once back on
+			scroll.MoveItems(1);
+			EngineHost.RunFrames(2);
+			strip.SetActive(false);
+			strip.SetActive(true);
+			EngineHost.Drag(500f, 384f, 400f, 384f, 5);
+			EngineHost.RunSeconds(1.5f);
+			Assert.Equal(0f, strip.transform.localPosition.x);
 		}
 
 		// records where the caster is while its camera renders
