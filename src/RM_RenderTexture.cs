@@ -83,7 +83,7 @@ public class RM_RenderTexture : MonoBehaviour
         GameObject shadowgo = new GameObject();
         shadowgo.transform.parent = transform;
         shadowgo.transform.localPosition = new Vector3(0, 0, -50);
-        shadowgo.name = transform.parent.name + "_DARK";
+        shadowgo.name = (transform.parent != null ? transform.parent : transform).name + "_DARK";
 
         var fsmTemplate = GOWithFSMTemplate.GetComponent<PlayMakerFSM>().FsmTemplate;
 

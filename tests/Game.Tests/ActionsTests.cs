@@ -412,21 +412,24 @@ namespace Game.Tests
             Assert.True(sound == null);
         }
 
-        [Fact]
-        public void RenderTextureBakesADarkCopyWithTheTemplatesFsm()
+        // named after the figure's parent, or the figure itself at the scene root
+        [Theory]
+        [InlineData(true, "level_DARK")]
+        [InlineData(false, "figure_DARK")]
+        public void RenderTextureBakesADarkCopyWithTheTemplatesFsm(bool inLevel, string darkName)
         {
             EngineHost.Reset();
             var template = new FsmTemplate();
             template.fsm.AddState("dark");
             var owner = Obj("withTemplate").AddComponent<PlayMakerFSM>();
             owner.SetFsmTemplate(template);
-            var figure = Painted("figure", Mat("skin", Color.white), Obj("level"));
+            var figure = Painted("figure", Mat("skin", Color.white), inLevel ? Obj("level") : null);
             figure.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-2, -1, 0), new Vector3(2, 1, 0) } };
             var bake = figure.AddComponent<RM_RenderTexture>();
             bake.GOWithFSMTemplate = owner.gameObject;
 
             EngineHost.RunFrames(1);
-            var dark = figure.transform.Find("level_DARK").gameObject;
+            var dark = figure.transform.Find(darkName).gameObject;
             Assert.False(dark.activeSelf);
             Assert.Same(template, dark.GetComponent<PlayMakerFSM>().FsmTemplate);
             Assert.Equal(new Vector3(4, 2, 0), dark.GetComponent<MeshFilter>().sharedMesh.bounds.size);
