@@ -350,7 +350,7 @@ public class SpriteGUIWidget : MonoBehaviour
 			return;
 		}
 		
-		int parent_layer = transform.parent.gameObject.layer;
+		int parent_layer = (transform.parent != null) ? transform.parent.gameObject.layer : gameObject.layer;
 		if (parent_layer != gameObject.layer)
 		{
 			gameObject.layer = parent_layer;
@@ -559,7 +559,7 @@ public class SpriteGUIWidget : MonoBehaviour
 				off_x  = 0f;
 				break;
 			case CoordinateUnits.Millimeter:
-				off_x *= PlatformUtils.PixelsPerCm;
+				off_x *= PlatformUtils.PixelsPerCm * 0.1f;
 				break;
 			case CoordinateUnits.Self:
 				off_x *= scaled_bounds.size.x;
@@ -611,7 +611,7 @@ public class SpriteGUIWidget : MonoBehaviour
 				off_y  = 0f;
 				break;
 			case CoordinateUnits.Millimeter:
-				off_y *= PlatformUtils.PixelsPerCm;
+				off_y *= PlatformUtils.PixelsPerCm * 0.1f;
 				break;
 			case CoordinateUnits.Self:
 				off_y *= scaled_bounds.size.y;
@@ -839,6 +839,7 @@ public class SpriteGUIWidget : MonoBehaviour
 		
 		// change ray to local space...
 		var w2l = transform.worldToLocalMatrix;
+		var world_ray = ray;
 			
 		ray.origin    = w2l.MultiplyPoint   (ray.origin);
 		ray.direction = w2l.MultiplyVector(ray.direction);
@@ -850,7 +851,7 @@ public class SpriteGUIWidget : MonoBehaviour
 		if (mesh_collider != null)
 		{
 			RaycastHit hit;
-			if (!mesh_collider.Raycast(ray, out hit, distance))
+			if (!mesh_collider.Raycast(world_ray, out hit, distance))
 			{
 				return false;
 			}

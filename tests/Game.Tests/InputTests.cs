@@ -81,6 +81,22 @@ namespace Game.Tests
 			Assert.Empty(button.GetComponent<Recorder>().got);
 		}
 
+		// a widget moved and scaled away from the origin is hit through its mesh collider where it stands
+		[Fact]
+		public void SpriteGUIWidget_DetectCollision_HitsItsMeshColliderInTheWorld()
+		{
+			EngineHost.Reset();
+			var go = new GameObject("Widget");
+			go.transform.position = new Vector3(200f, 100f, 0f);
+			go.transform.localScale = new Vector3(2f, 2f, 1f);
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-50f, -50f, 0f), new Vector3(50f, 50f, 0f) } };
+			go.AddComponent<MeshCollider>();
+			var widget = go.AddComponent<SpriteGUIWidget>();
+			widget.CollisionMode = SpriteGUIWidget.CollisionModes.Geometry;
+
+			Assert.True(widget.DetectCollision(new Ray(new Vector3(280f, 20f, -10f), Vector3.forward), 100f));
+		}
+
 		[Fact]
 		public void GameObjectGroup_CanPass_FiltersByLayerMaskTagAndName()
 		{

@@ -99,14 +99,21 @@ namespace Game.Tests
 			Near(x, panelGo.transform.localPosition.x);
 			Near(y, panelGo.transform.localPosition.y);
 			Near(width, panel.GetScaledBounds().size.x);
+
+			// 10 mm up at 132 dpi
+			panel.AlignmentUnitsY = SpriteGUIWidget.CoordinateUnits.Millimeter;
+			panel.AlignmentOffset = new Vector2(0f, 10f);
+			EngineHost.RunFrames(1);
+			Near(y + 51.969f, panelGo.transform.localPosition.y);
 		}
 
-		// a grid: a widget that distributes its rows along Y, each row distributing its own cells along X
+		// a grid: a widget that distributes its rows along Y, each row distributing its own cells along X; the root
+		// widget at the top of the hierarchy
 		[Fact]
 		public void SpriteGUIWidget_GridOfTwoByTwo_LaysOutTwoRowsOfTwo()
 		{
-			var cam = MakeCamera(1024, 768, 384f);
-			var root = Widget("Root", cam.transform, 1024f, 768f, SpriteGUIWidget.DistributeAxes.None);
+			MakeCamera(1024, 768, 384f);
+			var root = Widget("Root", null, 1024f, 768f, SpriteGUIWidget.DistributeAxes.None);
 			SpriteGUIController.Instance.root_widget = root;
 			var grid = Widget("Grid", root.transform, 200f, 200f, SpriteGUIWidget.DistributeAxes.Y);
 			for (int r = 0; r < 2; r++)
@@ -124,6 +131,11 @@ namespace Game.Tests
 				Assert.Equal(-50f, row.GetChild(0).localPosition.x);
 				Assert.Equal(50f, row.GetChild(1).localPosition.x);
 			}
+
+			// the grid made taller: laid out again from the root
+			grid.NonmeshBounds = new Bounds(Vector3.zero, new Vector3(200f, 400f, 0f));
+			EngineHost.RunFrames(1);
+			Assert.Equal(-150f, grid.transform.GetChild(0).localPosition.y);
 		}
 
 		static SpriteGUIWidget Widget(string name, Transform parent, float w, float h, SpriteGUIWidget.DistributeAxes axis)
