@@ -123,8 +123,8 @@ public class AnchorWidget : BaseBehavior
 			if (aw)
 			{
 				aw.ResizeWidget();
-				rndRelative = relativeWidget.GetComponent<Renderer>();
 			}
+			rndRelative = relativeWidget.GetComponent<Renderer>();
 
 			posRelative = relativeWidget.transform.position;
 		}
@@ -259,6 +259,6 @@ public class AnchorWidget : BaseBehavior
 	void Start()
 	{
 		//-------------------- Обновить позицию
-		this.StartCoroutine(MgCoroutineHelper.WaitThenCallback(this.waitFrameToResize, ()=>{_ResizeWidget();}));
+		this.StartCoroutine(MgCoroutineHelper.WaitThenCallback(this.waitFrameToResize, ()=>{ResizeWidget();}));
 	}
 }

@@ -137,8 +137,8 @@ public class AnchorWidgetRZ : BaseBehavior
 			if (relativeAnchoredWidgetScript)
 			{
 				relativeAnchoredWidgetScript.ResizeWidget();
-				relativeComponentRendderer = relativeWidget.GetComponent<Renderer>();
 			}
+			relativeComponentRendderer = relativeWidget.GetComponent<Renderer>();
 
 			relativeWüdgetPosition = relativeWidget.transform.position;
 		}

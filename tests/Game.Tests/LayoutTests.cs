@@ -48,6 +48,19 @@ namespace Game.Tests
 			Near(768f, cam.orthographicSize);
 			Near(x, sprite.transform.position.x);
 			Near(y, sprite.transform.position.y);
+
+			// a halved banner, first resized by the label placed below it, is resized once
+			var banner = MakeSprite("Banner", 200f, 100f).AddComponent<AnchorWidget>();
+			banner.anchor = AnchorWidget.AnchorType.TopLeft;
+			banner.applyScaleCoef = true;
+			banner.scaleCoef[MageAppAspectRatio.AspectOthers] = new Vector3(0.5f, 0.5f, 1f);
+			banner.waitFrameToResize = 2;
+			var label = MakeSprite("Label", 100f, 20f).AddComponent<AnchorWidget>();
+			label.anchor = AnchorWidget.AnchorType.RelativeBottom;
+			label.relativeWidget = banner.gameObject;
+			EngineHost.RunFrames(3);
+			Assert.Equal(new Vector3(0.5f, 0.5f, 1f), banner.transform.localScale);
+			Near(banner.transform.position.y - 35f, label.transform.position.y);
 		}
 
 		[Theory]
