@@ -83,7 +83,7 @@ public abstract class AnimBasic {
 		float l = length;
 
         WrapMode wm = wrapMode;
-        if (wm == WrapMode.Default) {
+        if (wm == WrapMode.Default && clip != null) {
             wm = clip.wrapMode;
         }
 
@@ -367,7 +367,7 @@ public class AnimNew : AnimBasic {
 	public override WrapMode wrapMode {
 
         get {
-            return clip.wrapMode;
+            return clip == null ? _wrap_mode : clip.wrapMode;
 		}
 
         set {

@@ -145,6 +145,8 @@ namespace Game.Tests
 			Assert.Null(Var("[a]"));
 			EngineHost.RunSeconds(0.1f);
 			Assert.Equal("1", Var("[a]"));
+			AnimBasic missing = AnimBasic.Create(animator.gameObject, "Fall");
+			Assert.Equal((WrapMode.Default, 0f), (missing.wrapMode, missing.WrapAnimTime()));
 		}
 
 		[Fact]
