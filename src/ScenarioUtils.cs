@@ -63,7 +63,7 @@ public static class ScenarioUtils {
         audio_source.loop = loop;
 		audio_source.pitch = speed;
 		if (!loop) {
-			Object.Destroy(go, wait_time + 0.5f);
+			Object.Destroy(go, Mathf.Abs(wait_time) + 0.5f);
 		}
 		audio_source.Play();
 

@@ -105,6 +105,11 @@ namespace Game.Tests
 			Assert.True(Camera.main.transform.Find("Audio:Boing").GetComponent<AudioSource>().isPlaying);
 			EngineHost.RunSeconds(0.5f);
 			Assert.Equal("1", Var("[s]"));
+
+			EngineHost.RegisterResource("Sounds/Jump", EngineHost.MakeAudioClip("Jump", 0.5f));
+			ScenarioUtils.PlayWithSound(actor, "Jump", -1);
+			EngineHost.RunSeconds(0.5f);
+			Assert.Equal(-1f, Camera.main.transform.Find("Audio:Jump").GetComponent<AudioSource>().pitch);
 		}
 
 		[Fact]
