@@ -161,13 +161,15 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			int fired = 0;
-			var l = new ChangeListener<Vector3>(() => fired++);
+			Vector3 seen = Vector3.zero;
+			ChangeListener<Vector3> l = null;
+			l = new ChangeListener<Vector3>(() => { fired++; seen = l.saved; });
 			l.Update(Vector3.one);
 			Assert.Equal((1, false), (fired, l.changed));
 			l.Update(Vector3.one);
 			Assert.Equal(1, fired);
 			l.Update(Vector3.one * 1.000001f);
-			Assert.Equal((2, true), (fired, l.changed));
+			Assert.Equal((2, true, Vector3.one * 1.000001f), (fired, l.changed, seen));
 		}
 	}
 }

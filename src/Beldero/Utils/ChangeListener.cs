@@ -27,9 +27,8 @@ namespace Beldero.Utils
       if (initialized) {
         if (EqualityComparer<T>.Default.Equals(new_value, saved)) return;
         changed = true;
-        // Runs before saved is replaced, so the callback still sees the old value there.
-        on_change();
         saved = new_value;
+        on_change();
       } 
       else {
         saved = new_value;
