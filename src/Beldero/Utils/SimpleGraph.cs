@@ -131,11 +131,11 @@ namespace Beldero.Utils
       }
       public bool LinkedToAny (IEnumerable<Node> nodes, bool self_linked = false) // any passed node is linked to
       {
-        if (links == null) return false;
+        if (links == null && !self_linked) return false;
         foreach (Node node in nodes) {
           if (node.Valid == false) continue;
           if (self_linked && node == this) return true;
-          foreach (Node link in links) if (link == node) return true;
+          if (links != null) foreach (Node link in links) if (link == node) return true;
         }
         return false;
       }
@@ -145,13 +145,13 @@ namespace Beldero.Utils
       /// </summary>
       public bool LinkedToAll (IEnumerable<Node> nodes, bool self_linked = false) // every passed node is linked to
       {
-        if (links == null) return false;
+        if (links == null && !self_linked) return false;
         bool linked = false;
         foreach (Node node in nodes) {
           if (node.Valid == false) continue;
           linked = false;
           if (self_linked && node == this) linked = true;
-          else foreach (Node link in links) if (link == node) {
+          else if (links != null) foreach (Node link in links) if (link == node) {
               linked = true;
               break;
             }
