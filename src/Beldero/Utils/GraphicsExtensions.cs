@@ -350,8 +350,12 @@ namespace Beldero.Utils {
                 case TextureFormat.RGBA32:
                 {
                     var pinnedPixels = System.Runtime.InteropServices.GCHandle.Alloc( pixmap.pixels, System.Runtime.InteropServices.GCHandleType.Pinned );
-                    System.Runtime.InteropServices.Marshal.Copy( data, i, pinnedPixels.AddrOfPinnedObject(), pixelCount*4  );
-                    pinnedPixels.Free();
+                    try {
+                        System.Runtime.InteropServices.Marshal.Copy( data, i, pinnedPixels.AddrOfPinnedObject(), pixelCount*4  );
+                    }
+                    finally {
+                        pinnedPixels.Free();
+                    }
                     break;
                 }
 
