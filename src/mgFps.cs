@@ -29,8 +29,8 @@ public class MgFps : MonoBehaviour
 
     private void Update()
     {
-        _timeleft -= Time.deltaTime;
-        _accum += Time.timeScale/Time.deltaTime;
+        _timeleft -= Time.unscaledDeltaTime;
+        _accum += 1f/Time.unscaledDeltaTime;
         ++_frames;
         if (_timeleft <= 0.0)
         {

@@ -5,6 +5,7 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
 		public static float smoothDeltaTime { get; internal set; }
 		internal static float fixedDeltaTime = 0.02f;
 		public static float timeScale { get; set; } = 1f;
@@ -15,7 +16,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = deltaTime = smoothDeltaTime = realtimeSinceStartup = _fixedTime = 0f;
+			time = deltaTime = unscaledDeltaTime = smoothDeltaTime = realtimeSinceStartup = _fixedTime = 0f;
 			fixedDeltaTime = 0.02f;
 			timeScale = 1f;
 			frameCount = 0;
@@ -25,6 +26,7 @@ namespace UnityEngine
 		{
 			frameCount++;
 			realtimeSinceStartup += dt;
+			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
 			smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
