@@ -105,6 +105,11 @@ namespace Game.Tests
 			Assert.True(Camera.main.transform.Find("Audio:Boing").GetComponent<AudioSource>().isPlaying);
 			EngineHost.RunSeconds(0.5f);
 			Assert.Equal("1", Var("[s]"));
+
+			EngineHost.RegisterResource("Sounds/Jump", EngineHost.MakeAudioClip("Jump", 0.5f));
+			ScenarioUtils.PlayWithSound(actor, "Jump", -1);
+			EngineHost.RunSeconds(0.5f);
+			Assert.Equal(-1f, Camera.main.transform.Find("Audio:Jump").GetComponent<AudioSource>().pitch);
 		}
 
 		[Fact]
@@ -145,6 +150,8 @@ namespace Game.Tests
 			Assert.Null(Var("[a]"));
 			EngineHost.RunSeconds(0.1f);
 			Assert.Equal("1", Var("[a]"));
+			AnimBasic missing = AnimBasic.Create(animator.gameObject, "Fall");
+			Assert.Equal((WrapMode.Default, 0f), (missing.wrapMode, missing.WrapAnimTime()));
 		}
 
 		[Fact]
