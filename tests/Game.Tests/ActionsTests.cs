@@ -72,16 +72,25 @@ namespace Game.Tests
             var byPath = fsm.AddAction<GetChildNumNum>("s", x => x.childIndexes = new FsmInt[] { 1, 0 }).store;
             var last = fsm.AddAction<GetLastChild>("s");
             var up = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 2; }).storeResult;
+            var aboveRoot = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 4; }).storeResult;
             var near = fsm.AddAction<CaltavelGetNearestChild>("s", x => x.ParentGO = root).StoreGO;
             var any = fsm.AddAction<RZ_GetRandomChild>("s", x => { x.gameObject = Of(b); x.noRepeat = true; }).storeResult;
             fsm.AddAction<LoockerControl>("s", x => x.Vedro = a);
             fsm.AddAction<DestroyAllChildrenGO>("s", x => x.gameObject = Of(b));
+            var picker = On(Obj("picker"));
+            var again = picker.AddAction<RZ_GetRandomChild>("pick", x => { x.gameObject = Of(root); x.noRepeat = true; }).storeResult;
+            picker.AddAction<RZ_FOR>("pick", x => { x.To = 5; x.loop = Ev("again"); x.exit = Ev("done"); });
+            picker.AddTransition("pick", "again", "pick");
+            picker.AddTransition("pick", "done", "done");
 
             EngineHost.RunFrames(1);
             Assert.Equal("b1", byPath.Value.name);
             Assert.Equal("c", last.store.Value.name);
             Assert.Equal(2, last.lastChildIndex.Value);
             Assert.Same(root, up.Value);
+            Assert.Null(aboveRoot.Value);
+            Assert.Equal("done", picker.ActiveStateName);
+            Assert.Same(root.transform, again.Value.transform.parent);
             Assert.Same(b, near.Value);
             Assert.StartsWith("b", any.Value.name);
             Assert.Same(root.transform, eye.lookObject);

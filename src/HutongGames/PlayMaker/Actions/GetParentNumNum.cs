@@ -41,8 +41,8 @@ namespace HutongGames.PlayMaker.Actions
 
             // The first step up happens above, so this loop runs parentLevel minus one more times.
             // A level of 3 moves to the parent and then up twice more, to the great-grandparent. A
-            // level of 1 or less returns the direct parent.
-            for (int i = 0; i < parentLevel.Value - 1; i++)
+            // level of 1 or less returns the direct parent. Past the root the result is null.
+            for (int i = 0; i < parentLevel.Value - 1 && storeResult.Value != null; i++)
             {
                 storeResult.Value = storeResult.Value.transform.parent == null ? null : storeResult.Value.transform.parent.gameObject;
             }

@@ -17,7 +17,8 @@ namespace HutongGames.PlayMaker.Actions
         int index;
         /// <summary>
         /// Holds the indices already handed out. It lives on the action instance, so the list keeps
-        /// growing across every entry to the state.
+        /// growing across entries to the state until every child has been handed out; then it starts
+        /// afresh.
         /// </summary>
         List<int> tempInt = new List<int>();
 
@@ -44,6 +45,11 @@ namespace HutongGames.PlayMaker.Actions
 
             if (noRepeat.Value)
             {
+                if (tempInt.Count >= go.transform.childCount)
+                {
+                    tempInt.Clear();
+                }
+
                 // With noRepeat, the pick is rolled again until its index is not in tempInt; for
                 // example, with children 0 to 2 and index 1 already used, only 0 or 2 is accepted.
                 do
