@@ -348,6 +348,8 @@ namespace Game.Tests
             FsmVector2 p1 = new Vector2(), p2 = new Vector2();
             var fsm = On(go);
             fsm.AddAction<AddBoolToRightObj>("s", x => { x.CorrectNum = 3; x.CorrectGObjParent = right; x.InCorrectGObjParent = wrong; });
+            var seven = Obj("7");
+            fsm.AddAction<AddBoolToRightObj>("s", x => { x.gameObject = Of(seven); x.CorrectNum = 3; x.CorrectGObjParent = right; x.InCorrectGObjParent = wrong; });
             fsm.AddAction<AddSpot>("s");
             var change = fsm.AddAction<ChangerToCorrectNum>("s", x => { x.gameObject = Of(numbers); x.CorrectNumber = 4; });
             var free = fsm.AddAction<CheckPosForPikabooGO>("s", x => { x.Parent1 = right; x.Parent2 = wrong; x.distance = 1f; }).storeValue;
@@ -361,6 +363,7 @@ namespace Game.Tests
             EngineHost.RunFrames(1);
             Assert.Equal("R3apple", go.name);
             Assert.Same(right.transform, go.transform.parent);
+            Assert.Equal("N7", seven.name);
             Assert.Same(four, change.storeResult.Value);
             Assert.InRange(change.TimeForWait.Value, 1.28f, 1.92f);
             Assert.False(free.Value);

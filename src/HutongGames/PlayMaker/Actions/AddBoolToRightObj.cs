@@ -27,7 +27,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             var go = Fsm.GetOwnerDefaultTarget(gameObject);
             int num = int.Parse(string.Empty + go.name[0]);
-            if (go.name[1] == '0')
+            if (go.name.Length > 1 && go.name[1] == '0')
                 num = 10;
             bool isCorrect = num == CorrectNum.Value;
             if (isCorrect)
