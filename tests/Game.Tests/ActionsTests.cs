@@ -356,6 +356,10 @@ namespace Game.Tests
             var peek = fsm.AddAction<Pryatki_SetAnim>("s", x => { x.anims = new FsmString[] { "a", "b", "c", "d" }; x.boolRight = true; }).storeAnimName;
             fsm.AddAction<RZ_motherDayParticle>("s", x => { x.GO = slab; x.particle = particle.gameObject; });
             var ends = fsm.AddAction<Caltavel_MeshSliser_GetShaderProp>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; });
+            var steep = Painted("steep", Mat("cut", Color.white));
+            steep.AddComponent<MeshFilter>().sharedMesh = mesh;
+            steep.GetComponent<Renderer>().material.SetFloat("_Angle", -60f);
+            var falling = fsm.AddAction<Caltavel_MeshSliser_GetShaderProp>("s", x => x.owner = Of(steep));
             fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; x.inY = 0.5f; x.outX = 1f; x.outY = 0.5f; x.maxNormalizzedDistance = 0.1f; x.goodResult = Ev("cut"); x.badResult = Ev("miss"); });
             fsm.AddTransition("s", "cut", "cake");
             fsm.AddAction<MotherDay_LEVEL_CONTROL>("cake", x => { x.TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.POMADKA; x.IngrAlgoritm = 2; });
@@ -371,6 +375,9 @@ namespace Game.Tests
             Assert.Same(mesh, particle.mesh);
             Assert.Equal(new Vector2(0, 0.5f), p1.Value);
             Assert.Equal(new Vector3(-1, 0, 0), ends.p1.Value);
+            Assert.Equal(-0.577f, falling.p1.Value.x, 3);
+            Assert.Equal(1f, falling.p1.Value.y, 3);
+            Assert.Equal(-1f, falling.p2.Value.y, 3);
             Assert.Equal("cake", fsm.ActiveStateName);
             Assert.Equal("POMADKA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
             Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_ZavitkiColor").Value);

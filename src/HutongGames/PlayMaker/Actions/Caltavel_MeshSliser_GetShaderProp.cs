@@ -60,7 +60,8 @@ namespace HutongGames.PlayMaker.Actions
             d=(vec.y+sY/2f+(sX/2f-vec.x)*k)/sY;           
             // For a rising line, a bottom crossing is used only if it lies strictly inside 0..1;
             // otherwise the left-edge crossing is used. The 45 degree example therefore gives
-            // point1 (0,0) and point2 (1,1).
+            // point1 (0,0) and point2 (1,1). A falling line's left end is its top crossing or
+            // left-edge crossing, and its right end its bottom crossing or right-edge crossing.
             if (k>0)
             {
               if (a>0 && a<1)
@@ -81,17 +82,17 @@ namespace HutongGames.PlayMaker.Actions
               }
             }else
             {
-              if (a>0 && a<1)
+              if (b>0 && b<1)
               {
-                point1.Value=new Vector2(a,1);    
+                point1.Value=new Vector2(b,1);    
               }
               else
               {
               point1.Value=new Vector2(0,c);    
               }
-              if (b>0 && b<1)
+              if (a>0 && a<1)
               {
-                    point2.Value=new Vector2(b,0);    
+                    point2.Value=new Vector2(a,0);    
               }
               else
               {
