@@ -316,7 +316,7 @@ namespace Game.Tests
             fsm.AddAction<RZ_CreateShadowObject>("s", x => { x.obj = Of(figure); x.color = Color.black; });
             var found = fsm.AddAction<PickShadowEventScript>("s", x => { x.ParentShadow = shadows; x.ParentGO = Obj("pear"); x.Distance = 1f; x.CorrectShadowFounded = Ev("found"); x.Not = Ev("not"); }).store;
             fsm.AddTransition("s", "found", "found");
-            fsm.AddTransition("s", "not", "lost");
+            fsm.AddGlobalTransition("not", "lost");
 
             EngineHost.RunFrames(1);
             Assert.Equal("1thShadow", owner.transform.GetChild(0).name);

@@ -35,6 +35,8 @@ namespace HutongGames.PlayMaker.Actions
           if (range(child.transform.position-currentGO.transform.position)<Distance.Value) {
             store.Value = child;
             Fsm.Event(CorrectShadowFounded);
+            Finish();
+            return;
           }          
         }
       }
