@@ -126,6 +126,10 @@ namespace Game.Tests
             fsm.AddTransition("fade", "faded", "show");
             fsm.AddAction<RZ_AppearDisappearGO>("show", x => { x.objs = new[] { new FsmOwnerDefault() }; x.appare = true; x.timeToFinish = 0.5f; x.finishEvent = Ev("shown"); });
             fsm.AddTransition("show", "shown", "end");
+            var pair = On(Obj("pair"));
+            pair.AddAction<RZ_AppearDisappearGO>("hide", x => { x.objs = new[] { Of(Painted("l", Mat("l", Color.white))), Of(Painted("r", Mat("r", Color.white))) }; x.dissappare = true; x.timeToFinish = 0.12f; x.finishEvent = Ev("hidden"); });
+            pair.AddTransition("hide", "hidden", "hid");
+            pair.AddTransition("hid", "hidden", "twice");
 
             EngineHost.RunFrames(1);
             Material m = go.GetComponent<Renderer>().material;
@@ -143,6 +147,7 @@ namespace Game.Tests
             Assert.Equal("fade", fsm.ActiveStateName);
             EngineHost.RunSeconds(1.1f);
             Assert.Equal("show", fsm.ActiveStateName);
+            Assert.Equal("hid", pair.ActiveStateName);
             Assert.Equal(0f, m.color.r);
             EngineHost.RunSeconds(0.6f);
             Assert.Equal("end", fsm.ActiveStateName);

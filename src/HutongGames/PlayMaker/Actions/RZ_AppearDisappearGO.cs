@@ -22,11 +22,13 @@ namespace HutongGames.PlayMaker.Actions
         private int childCount;
         private  int updateCount;
         private GameObject child;
+        private bool done;
 
         public override void OnEnter()
         {
             i = 0f;
             currentI = 0f;
+            done = false;
             // Exactly one of appare and dissappare is expected; if both or neither are set, it
             // only logs an error and the state still runs.
             if (appare.Value && dissappare.Value || !appare.Value  && !dissappare.Value) { Debug.LogError("Ты уже как то определись!"); };
@@ -83,8 +85,9 @@ namespace HutongGames.PlayMaker.Actions
 						// 2 s.
 						currentI = 1 - i / (timeToFinish.Value * childCount);
 						if (currentI < 0) {currentI = 0;}
-						if (currentI <= 0) 
+						if (currentI <= 0 && !done) 
 						{
+							done = true;
 							GameObj.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 0);
 							Finish();
 							if (finishEvent != null)
@@ -102,8 +105,9 @@ namespace HutongGames.PlayMaker.Actions
 						currentI = i / (timeToFinish.Value * childCount);
 						// After Finish and the event, the lines below still write currentI as
 						// alpha, so that value is what remains.
-						if (currentI >= 1) 
+						if (currentI >= 1 && !done) 
 						{
+							done = true;
 							GameObj.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 1);
 							Finish();
 							if (finishEvent != null)
