@@ -72,16 +72,25 @@ namespace Game.Tests
             var byPath = fsm.AddAction<GetChildNumNum>("s", x => x.childIndexes = new FsmInt[] { 1, 0 }).store;
             var last = fsm.AddAction<GetLastChild>("s");
             var up = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 2; }).storeResult;
+            var aboveRoot = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 4; }).storeResult;
             var near = fsm.AddAction<CaltavelGetNearestChild>("s", x => x.ParentGO = root).StoreGO;
             var any = fsm.AddAction<RZ_GetRandomChild>("s", x => { x.gameObject = Of(b); x.noRepeat = true; }).storeResult;
             fsm.AddAction<LoockerControl>("s", x => x.Vedro = a);
             fsm.AddAction<DestroyAllChildrenGO>("s", x => x.gameObject = Of(b));
+            var picker = On(Obj("picker"));
+            var again = picker.AddAction<RZ_GetRandomChild>("pick", x => { x.gameObject = Of(root); x.noRepeat = true; }).storeResult;
+            picker.AddAction<RZ_FOR>("pick", x => { x.To = 5; x.loop = Ev("again"); x.exit = Ev("done"); });
+            picker.AddTransition("pick", "again", "pick");
+            picker.AddTransition("pick", "done", "done");
 
             EngineHost.RunFrames(1);
             Assert.Equal("b1", byPath.Value.name);
             Assert.Equal("c", last.store.Value.name);
             Assert.Equal(2, last.lastChildIndex.Value);
             Assert.Same(root, up.Value);
+            Assert.Null(aboveRoot.Value);
+            Assert.Equal("done", picker.ActiveStateName);
+            Assert.Same(root.transform, again.Value.transform.parent);
             Assert.Same(b, near.Value);
             Assert.StartsWith("b", any.Value.name);
             Assert.Same(root.transform, eye.lookObject);
@@ -117,6 +126,10 @@ namespace Game.Tests
             fsm.AddTransition("fade", "faded", "show");
             fsm.AddAction<RZ_AppearDisappearGO>("show", x => { x.objs = new[] { new FsmOwnerDefault() }; x.appare = true; x.timeToFinish = 0.5f; x.finishEvent = Ev("shown"); });
             fsm.AddTransition("show", "shown", "end");
+            var pair = On(Obj("pair"));
+            pair.AddAction<RZ_AppearDisappearGO>("hide", x => { x.objs = new[] { Of(Painted("l", Mat("l", Color.white))), Of(Painted("r", Mat("r", Color.white))) }; x.dissappare = true; x.timeToFinish = 0.12f; x.finishEvent = Ev("hidden"); });
+            pair.AddTransition("hide", "hidden", "hid");
+            pair.AddTransition("hid", "hidden", "twice");
 
             EngineHost.RunFrames(1);
             Material m = go.GetComponent<Renderer>().material;
@@ -134,6 +147,7 @@ namespace Game.Tests
             Assert.Equal("fade", fsm.ActiveStateName);
             EngineHost.RunSeconds(1.1f);
             Assert.Equal("show", fsm.ActiveStateName);
+            Assert.Equal("hid", pair.ActiveStateName);
             Assert.Equal(0f, m.color.r);
             EngineHost.RunSeconds(0.6f);
             Assert.Equal("end", fsm.ActiveStateName);
@@ -307,7 +321,7 @@ namespace Game.Tests
             fsm.AddAction<RZ_CreateShadowObject>("s", x => { x.obj = Of(figure); x.color = Color.black; });
             var found = fsm.AddAction<PickShadowEventScript>("s", x => { x.ParentShadow = shadows; x.ParentGO = Obj("pear"); x.Distance = 1f; x.CorrectShadowFounded = Ev("found"); x.Not = Ev("not"); }).store;
             fsm.AddTransition("s", "found", "found");
-            fsm.AddTransition("s", "not", "lost");
+            fsm.AddGlobalTransition("not", "lost");
 
             EngineHost.RunFrames(1);
             Assert.Equal("1thShadow", owner.transform.GetChild(0).name);
@@ -339,12 +353,18 @@ namespace Game.Tests
             FsmVector2 p1 = new Vector2(), p2 = new Vector2();
             var fsm = On(go);
             fsm.AddAction<AddBoolToRightObj>("s", x => { x.CorrectNum = 3; x.CorrectGObjParent = right; x.InCorrectGObjParent = wrong; });
+            var seven = Obj("7");
+            fsm.AddAction<AddBoolToRightObj>("s", x => { x.gameObject = Of(seven); x.CorrectNum = 3; x.CorrectGObjParent = right; x.InCorrectGObjParent = wrong; });
             fsm.AddAction<AddSpot>("s");
             var change = fsm.AddAction<ChangerToCorrectNum>("s", x => { x.gameObject = Of(numbers); x.CorrectNumber = 4; });
             var free = fsm.AddAction<CheckPosForPikabooGO>("s", x => { x.Parent1 = right; x.Parent2 = wrong; x.distance = 1f; }).storeValue;
             var peek = fsm.AddAction<Pryatki_SetAnim>("s", x => { x.anims = new FsmString[] { "a", "b", "c", "d" }; x.boolRight = true; }).storeAnimName;
             fsm.AddAction<RZ_motherDayParticle>("s", x => { x.GO = slab; x.particle = particle.gameObject; });
             var ends = fsm.AddAction<Caltavel_MeshSliser_GetShaderProp>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; });
+            var steep = Painted("steep", Mat("cut", Color.white));
+            steep.AddComponent<MeshFilter>().sharedMesh = mesh;
+            steep.GetComponent<Renderer>().material.SetFloat("_Angle", -60f);
+            var falling = fsm.AddAction<Caltavel_MeshSliser_GetShaderProp>("s", x => x.owner = Of(steep));
             fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; x.inY = 0.5f; x.outX = 1f; x.outY = 0.5f; x.maxNormalizzedDistance = 0.1f; x.goodResult = Ev("cut"); x.badResult = Ev("miss"); });
             fsm.AddTransition("s", "cut", "cake");
             fsm.AddAction<MotherDay_LEVEL_CONTROL>("cake", x => { x.TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.POMADKA; x.IngrAlgoritm = 2; });
@@ -352,6 +372,7 @@ namespace Game.Tests
             EngineHost.RunFrames(1);
             Assert.Equal("R3apple", go.name);
             Assert.Same(right.transform, go.transform.parent);
+            Assert.Equal("N7", seven.name);
             Assert.Same(four, change.storeResult.Value);
             Assert.InRange(change.TimeForWait.Value, 1.28f, 1.92f);
             Assert.False(free.Value);
@@ -359,6 +380,9 @@ namespace Game.Tests
             Assert.Same(mesh, particle.mesh);
             Assert.Equal(new Vector2(0, 0.5f), p1.Value);
             Assert.Equal(new Vector3(-1, 0, 0), ends.p1.Value);
+            Assert.Equal(-0.577f, falling.p1.Value.x, 3);
+            Assert.Equal(1f, falling.p1.Value.y, 3);
+            Assert.Equal(-1f, falling.p2.Value.y, 3);
             Assert.Equal("cake", fsm.ActiveStateName);
             Assert.Equal("POMADKA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
             Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_ZavitkiColor").Value);
