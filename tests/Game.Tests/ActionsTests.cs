@@ -109,7 +109,7 @@ namespace Game.Tests
             fsm.AddAction<RZ_SetMaterial>("s", x => { x.GameObject = other; x.materials = both; x.Name = "Blue"; });
             fsm.AddAction<RZ_SetMaterials>("s", x => { x.GameObject = Of(group); x.material = blue; });
             var random = fsm.AddAction<RZ_GetRandomMaterial>("s", x => { x.materials = new FsmMaterial[] { blue }; x.noRepeat = true; }).resultMaterial;
-            fsm.AddAction<RZ_SetRandMaterial>("s", x => { x.gameObject = Of(p1); x.materials = new FsmMaterial[] { red }; });
+            var setRandom = fsm.AddAction<RZ_SetRandMaterial>("s", x => { x.gameObject = Of(p1); x.materials = new FsmMaterial[] { red }; x.noRepeat = true; });
             var clamped = fsm.AddAction<Caltavel_SetAlphaVar>("s", x => { x.objs = new FsmGameObject[] { go }; x.alpha = -1f; }).alpha;
             fsm.AddAction<Velverel_CutAlpha>("s", x => { x.alpha = 30f; x.Wscale = 2f; });
             fsm.AddTransition("s", "FINISHED", "fade");
@@ -126,6 +126,8 @@ namespace Game.Tests
             Assert.Same(blue, picked.Value);
             Assert.Same(blue, random.Value);
             Assert.Same(blue, other.GetComponent<Renderer>().material);
+            Assert.Same(red, p1.GetComponent<Renderer>().material);
+            setRandom.OnEnter(); // every name used: a second entry still ends
             Assert.Same(red, p1.GetComponent<Renderer>().material);
             Assert.Equal("BLIK1_CTRL (Instance)", blik.GetComponent<Renderer>().material.name);
             Assert.Equal(0f, clamped.Value);

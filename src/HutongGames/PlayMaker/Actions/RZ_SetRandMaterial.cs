@@ -53,11 +53,12 @@ namespace HutongGames.PlayMaker.Actions
             if (noRepeat.Value)
             {
                 // For example, with materials Red, Green and Blue and Red already used, only Green
-                // or Blue ends this loop.
+                // or Blue ends this loop. Once every name is used, the 500th try is taken.
+                int tries = 0;
                 do
                 {
                     mat = materials[Random.Range(0, materials.Length)].Value;
-                } while (tempString.Contains(mat.name));
+                } while (tempString.Contains(mat.name) && ++tries < 500);
 
                 Fsm.GetOwnerDefaultTarget(gameObject).GetComponent<MeshRenderer>().material = mat;
             }
