@@ -1,7 +1,8 @@
 /*
  * Stores the last child of the target in a GameObject variable, once on entry, and also writes
  * that child's index, childCount minus one, to lastChildIndex. The action finishes straight away,
- * so it never runs per frame. A null target stores null and leaves lastChildIndex as it was.
+ * so it never runs per frame. A null target stores null and leaves lastChildIndex as it was; a
+ * target with no children stores null and sets lastChildIndex to -1.
  */
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -52,7 +53,7 @@ namespace HutongGames.PlayMaker.Actions
             // With five children the index is 4, and 4 % 5 is still 4, so the modulo below keeps
             // the same child.
             lastChildIndex.Value = (go.transform.childCount - 1);
-            return go == null ? null : go.transform.GetChild((lastChildIndex.Value) % (go.transform.childCount)).gameObject;
+            return go == null || go.transform.childCount == 0 ? null : go.transform.GetChild((lastChildIndex.Value) % (go.transform.childCount)).gameObject;
         }
     }
 
