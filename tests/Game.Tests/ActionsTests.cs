@@ -71,6 +71,7 @@ namespace Game.Tests
             var fsm = On(root);
             var byPath = fsm.AddAction<GetChildNumNum>("s", x => x.childIndexes = new FsmInt[] { 1, 0 }).store;
             var last = fsm.AddAction<GetLastChild>("s");
+            var noChild = fsm.AddAction<GetLastChild>("s", x => { x.gameObject = Of(b1); x.store = b1; }).store;
             var up = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 2; }).storeResult;
             var near = fsm.AddAction<CaltavelGetNearestChild>("s", x => x.ParentGO = root).StoreGO;
             var any = fsm.AddAction<RZ_GetRandomChild>("s", x => { x.gameObject = Of(b); x.noRepeat = true; }).storeResult;
@@ -81,6 +82,7 @@ namespace Game.Tests
             Assert.Equal("b1", byPath.Value.name);
             Assert.Equal("c", last.store.Value.name);
             Assert.Equal(2, last.lastChildIndex.Value);
+            Assert.Null(noChild.Value);
             Assert.Same(root, up.Value);
             Assert.Same(b, near.Value);
             Assert.StartsWith("b", any.Value.name);
@@ -272,6 +274,7 @@ namespace Game.Tests
             fsm.AddAction<ResetGlobalVariables>("s", x => { x.intVariable = new[] { count }; x.stringVariable = new[] { text }; x.gameobjectVariable = new[] { held }; });
             var after = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "key::value"; x.seporator = "::"; }).outputStr;
             var before = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "key::value"; x.seporator = "::"; x.before = true; }).outputStr;
+            fsm.AddAction<RM_GetBoxColliderSize>("s", x => x.obj = Of(null));
             var box = fsm.AddAction<RM_GetBoxColliderSize>("s").storeSize;
             fsm.AddAction<OpenWebPage>("s", x => x.URL = "https://game.local/help");
             var fewApps = fsm.AddAction<CheckVariableForKross>("s").Bool;

@@ -52,7 +52,7 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			this._go = Fsm.GetOwnerDefaultTarget(this.obj);
-			if (obj != null)
+			if (_go != null)
 			{
 				Vector3 v = new Vector3();
 				_bc = _go.GetComponent<BoxCollider>();
