@@ -61,6 +61,8 @@ namespace HutongGames.PlayMaker.Actions
             // Only the current number is copied, so a later change to IngrAlgoritm reaches the
             // global only if this action runs again.
             FsmVariables.GlobalVariables.GetFsmInt("Velverel_motherDay_IngrAlgoritm").Value = IngrAlgoritm.Value;
+
+            Finish();
         }
     }
 }
