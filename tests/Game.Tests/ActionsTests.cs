@@ -226,9 +226,10 @@ namespace Game.Tests
             fsm.AddAction<RZ_FastDestroyObject>("last", x => x.gameObject = seed);
             fsm.AddAction<SetGOTemplate>("last", x => { x.GameObject = Of(other); x.template = template; });
             var form = fsm.AddAction<RM_LoadBuyFormFromPrefab>("last", x => x.newPos = new Vector3(1, 2, 0)).storeBuyForm;
+            fsm.AddTransition("last", "FINISHED", "bought");
 
             EngineHost.RunFrames(1);
-            Assert.Equal("last", fsm.ActiveStateName);
+            Assert.Equal("bought", fsm.ActiveStateName);
             Assert.Equal(0, left.Value);
             Assert.Equal(3, holder.transform.childCount);
             Assert.Equal(20f, holder.transform.GetChild(1).position.z);
@@ -353,6 +354,7 @@ namespace Game.Tests
             fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; x.inY = 0.5f; x.outX = 1f; x.outY = 0.5f; x.maxNormalizzedDistance = 0.1f; x.goodResult = Ev("cut"); x.badResult = Ev("miss"); });
             fsm.AddTransition("s", "cut", "cake");
             fsm.AddAction<MotherDay_LEVEL_CONTROL>("cake", x => { x.TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.POMADKA; x.IngrAlgoritm = 2; });
+            fsm.AddTransition("cake", "FINISHED", "baked");
 
             EngineHost.RunFrames(1);
             Assert.Equal("R3apple", go.name);
@@ -364,7 +366,7 @@ namespace Game.Tests
             Assert.Same(mesh, particle.mesh);
             Assert.Equal(new Vector2(0, 0.5f), p1.Value);
             Assert.Equal(new Vector3(-1, 0, 0), ends.p1.Value);
-            Assert.Equal("cake", fsm.ActiveStateName);
+            Assert.Equal("baked", fsm.ActiveStateName);
             Assert.Equal("POMADKA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
             Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_ZavitkiColor").Value);
             Assert.Equal(2, FsmVariables.GlobalVariables.GetFsmInt("Velverel_motherDay_IngrAlgoritm").Value);

@@ -54,7 +54,7 @@ namespace HutongGames.PlayMaker.Actions
 					storeBuyForm.Value.transform.position = newPos.Value;
 				}
 			}
-			
+			Finish();
 		}
 	}
 }
