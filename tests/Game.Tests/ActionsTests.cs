@@ -136,6 +136,7 @@ namespace Game.Tests
             Assert.Equal(30f, m.GetFloat("_Angle"));
             Assert.Equal(new Vector4(0, 0, 1, 2), m.GetVector("_PosScale"));
             Assert.Equal("fade", fsm.ActiveStateName);
+            Assert.Equal("Standard", m.shader.name); // it has a colour: no outline shader
             EngineHost.RunSeconds(1.1f);
             Assert.Equal("show", fsm.ActiveStateName);
             Assert.Equal(0f, m.color.r);

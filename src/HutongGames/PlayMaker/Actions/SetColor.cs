@@ -50,9 +50,9 @@ namespace HutongGames.PlayMaker.Actions
 
                 if (material)
                 {
-                    // A material that reports no "color" property gets the Custom/OutlineShader,
+                    // A material that has no "_Color" property gets the Custom/OutlineShader,
                     // found by name, before the outline properties below are set.
-                    if (!material.HasProperty("color"))
+                    if (!material.HasProperty("_Color"))
                     {
                         material.shader = Shader.Find("Custom/OutlineShader");
                     }
