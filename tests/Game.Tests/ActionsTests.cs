@@ -305,6 +305,7 @@ namespace Game.Tests
             var near = Obj("pear", shadows, 0.5f);
             Obj("apple", shadows, 0.1f);
             var figure = Painted("figure", Mat("skin", Color.white));
+            var skin = figure.GetComponent<Renderer>().material;
             Painted("arm", Mat("skin", Color.white), figure);
             var seed = Obj("seed");
             var owner = Obj("owner", null, 0.2f);
@@ -319,6 +320,7 @@ namespace Game.Tests
             EngineHost.RunFrames(1);
             Assert.Equal("1thShadow", owner.transform.GetChild(0).name);
             Assert.Equal("SHADOW", figure.name);
+            Assert.True(skin == null); // the replaced material is released
             var shade = figure.transform.GetChild(0).GetComponent<Renderer>().material;
             Assert.Equal("Unlit/AlphaSelfIllumWithFade", shade.shader.name);
             Assert.Equal(Color.black, shade.color);

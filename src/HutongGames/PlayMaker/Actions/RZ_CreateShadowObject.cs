@@ -68,6 +68,7 @@ namespace HutongGames.PlayMaker.Actions
                 newMat.SetFloat("_TexInfluence", 0);
                 newMat.SetVector("_OutlineColor", new Vector4(0, 0, 0, 0));
                 shadowRenderer.material = newMat;
+                Object.Destroy(mat);
             }
         }
         void RecursiveCreateShadowObject(Transform trans)
