@@ -354,6 +354,8 @@ namespace Game.Tests
             var peek = fsm.AddAction<Pryatki_SetAnim>("s", x => { x.anims = new FsmString[] { "a", "b", "c", "d" }; x.boolRight = true; }).storeAnimName;
             fsm.AddAction<RZ_motherDayParticle>("s", x => { x.GO = slab; x.particle = particle.gameObject; });
             var ends = fsm.AddAction<Caltavel_MeshSliser_GetShaderProp>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; });
+            var steep = fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.inX = 0.375f; x.inY = 0.75f; x.outX = 0.625f; x.outY = 0.25f; });
+            var shallow = fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.inX = 0.125f; x.inY = 0.375f; x.outX = 0.375f; x.outY = 0.25f; });
             fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; x.inY = 0.5f; x.outX = 1f; x.outY = 0.5f; x.maxNormalizzedDistance = 0.1f; x.goodResult = Ev("cut"); x.badResult = Ev("miss"); });
             fsm.AddTransition("s", "cut", "cake");
             fsm.AddAction<MotherDay_LEVEL_CONTROL>("cake", x => { x.TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.POMADKA; x.IngrAlgoritm = 2; });
@@ -369,6 +371,9 @@ namespace Game.Tests
             Assert.Same(mesh, particle.mesh);
             Assert.Equal(new Vector2(0, 0.5f), p1.Value);
             Assert.Equal(new Vector3(-1, 0, 0), ends.p1.Value);
+            // falling swipes, extended to the edges they cross: top and bottom, left and bottom
+            Assert.Equal((new Vector2(0.25f, 1), new Vector2(0.75f, 0)), (steep.storeIn.Value, steep.storeOut.Value));
+            Assert.Equal((new Vector2(0, 0.4375f), new Vector2(0.875f, 0)), (shallow.storeIn.Value, shallow.storeOut.Value));
             Assert.Equal("baked", fsm.ActiveStateName);
             Assert.Equal("POMADKA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
             Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_ZavitkiColor").Value);

@@ -111,17 +111,19 @@ namespace HutongGames.PlayMaker.Actions
                     }
                 }else
                 {
-                    if (a>0 && a<1)
+                    // A falling line's left end is on the top edge (b) or the left edge, and its
+                    // right end on the bottom edge (a) or the right edge.
+                    if (b>0 && b<1)
                     {
-                        pIn=new Vector2(a,1);    
+                        pIn=new Vector2(b,1);    
                     }
                     else
                     {
                         pIn=new Vector2(0,c);    
                     }
-                    if (b>0 && b<1)
+                    if (a>0 && a<1)
                     {
-                        pOut=new Vector2(b,0);    
+                        pOut=new Vector2(a,0);    
                     }
                     else
                     {
