@@ -24,10 +24,10 @@ namespace HutongGames.PlayMaker.Actions
         {
             if (Index.Value >= To.Value - 1)
             {
-                // Resetting lets the next run of the loop count up from 0 again.
+                // Resetting lets the next run of the loop count up from From again.
                 if (ResetIndexOnExit.Value)
                 {
-                    Index.Value = 0;
+                    Index.Value = From.Value;
                 }
 
                 if (exit == null)
