@@ -71,6 +71,7 @@ namespace Game.Tests
             var fsm = On(root);
             var byPath = fsm.AddAction<GetChildNumNum>("s", x => x.childIndexes = new FsmInt[] { 1, 0 }).store;
             var last = fsm.AddAction<GetLastChild>("s");
+            var noChild = fsm.AddAction<GetLastChild>("s", x => { x.gameObject = Of(b1); x.store = b1; }).store;
             var up = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 2; }).storeResult;
             var aboveRoot = fsm.AddAction<GetParentNumNum>("s", x => { x.gameObject = Of(b1); x.parentLevel = 4; }).storeResult;
             var near = fsm.AddAction<CaltavelGetNearestChild>("s", x => x.ParentGO = root).StoreGO;
@@ -87,6 +88,7 @@ namespace Game.Tests
             Assert.Equal("b1", byPath.Value.name);
             Assert.Equal("c", last.store.Value.name);
             Assert.Equal(2, last.lastChildIndex.Value);
+            Assert.Null(noChild.Value);
             Assert.Same(root, up.Value);
             Assert.Null(aboveRoot.Value);
             Assert.Equal("done", picker.ActiveStateName);
@@ -118,7 +120,7 @@ namespace Game.Tests
             fsm.AddAction<RZ_SetMaterial>("s", x => { x.GameObject = other; x.materials = both; x.Name = "Blue"; });
             fsm.AddAction<RZ_SetMaterials>("s", x => { x.GameObject = Of(group); x.material = blue; });
             var random = fsm.AddAction<RZ_GetRandomMaterial>("s", x => { x.materials = new FsmMaterial[] { blue }; x.noRepeat = true; }).resultMaterial;
-            fsm.AddAction<RZ_SetRandMaterial>("s", x => { x.gameObject = Of(p1); x.materials = new FsmMaterial[] { red }; });
+            var setRandom = fsm.AddAction<RZ_SetRandMaterial>("s", x => { x.gameObject = Of(p1); x.materials = new FsmMaterial[] { red }; x.noRepeat = true; });
             var clamped = fsm.AddAction<Caltavel_SetAlphaVar>("s", x => { x.objs = new FsmGameObject[] { go }; x.alpha = -1f; }).alpha;
             fsm.AddAction<Velverel_CutAlpha>("s", x => { x.alpha = 30f; x.Wscale = 2f; });
             fsm.AddTransition("s", "FINISHED", "fade");
@@ -140,11 +142,14 @@ namespace Game.Tests
             Assert.Same(blue, random.Value);
             Assert.Same(blue, other.GetComponent<Renderer>().material);
             Assert.Same(red, p1.GetComponent<Renderer>().material);
+            setRandom.OnEnter(); // every name used: a second entry still ends
+            Assert.Same(red, p1.GetComponent<Renderer>().material);
             Assert.Equal("BLIK1_CTRL (Instance)", blik.GetComponent<Renderer>().material.name);
             Assert.Equal(0f, clamped.Value);
             Assert.Equal(30f, m.GetFloat("_Angle"));
             Assert.Equal(new Vector4(0, 0, 1, 2), m.GetVector("_PosScale"));
             Assert.Equal("fade", fsm.ActiveStateName);
+            Assert.Equal("Standard", m.shader.name); // it has a colour: no outline shader
             EngineHost.RunSeconds(1.1f);
             Assert.Equal("show", fsm.ActiveStateName);
             Assert.Equal("hid", pair.ActiveStateName);
@@ -236,9 +241,10 @@ namespace Game.Tests
             fsm.AddAction<RZ_FastDestroyObject>("last", x => x.gameObject = seed);
             fsm.AddAction<SetGOTemplate>("last", x => { x.GameObject = Of(other); x.template = template; });
             var form = fsm.AddAction<RM_LoadBuyFormFromPrefab>("last", x => x.newPos = new Vector3(1, 2, 0)).storeBuyForm;
+            fsm.AddTransition("last", "FINISHED", "bought");
 
             EngineHost.RunFrames(1);
-            Assert.Equal("last", fsm.ActiveStateName);
+            Assert.Equal("bought", fsm.ActiveStateName);
             Assert.Equal(0, left.Value);
             Assert.Equal(3, holder.transform.childCount);
             Assert.Equal(20f, holder.transform.GetChild(1).position.z);
@@ -284,6 +290,7 @@ namespace Game.Tests
             fsm.AddAction<ResetGlobalVariables>("s", x => { x.intVariable = new[] { count }; x.stringVariable = new[] { text }; x.gameobjectVariable = new[] { held }; });
             var after = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "key::value"; x.seporator = "::"; }).outputStr;
             var before = fsm.AddAction<RM_GetSubstringBeforeAfterSeporator>("s", x => { x.inputStr = "key::value"; x.seporator = "::"; x.before = true; }).outputStr;
+            fsm.AddAction<RM_GetBoxColliderSize>("s", x => x.obj = Of(null));
             var box = fsm.AddAction<RM_GetBoxColliderSize>("s").storeSize;
             fsm.AddAction<OpenWebPage>("s", x => x.URL = "https://game.local/help");
             var fewApps = fsm.AddAction<CheckVariableForKross>("s").Bool;
@@ -312,6 +319,7 @@ namespace Game.Tests
             var near = Obj("pear", shadows, 0.5f);
             Obj("apple", shadows, 0.1f);
             var figure = Painted("figure", Mat("skin", Color.white));
+            var skin = figure.GetComponent<Renderer>().material;
             Painted("arm", Mat("skin", Color.white), figure);
             var seed = Obj("seed");
             var owner = Obj("owner", null, 0.2f);
@@ -326,6 +334,7 @@ namespace Game.Tests
             EngineHost.RunFrames(1);
             Assert.Equal("1thShadow", owner.transform.GetChild(0).name);
             Assert.Equal("SHADOW", figure.name);
+            Assert.True(skin == null); // the replaced material is released
             var shade = figure.transform.GetChild(0).GetComponent<Renderer>().material;
             Assert.Equal("Unlit/AlphaSelfIllumWithFade", shade.shader.name);
             Assert.Equal(Color.black, shade.color);
@@ -365,9 +374,12 @@ namespace Game.Tests
             steep.AddComponent<MeshFilter>().sharedMesh = mesh;
             steep.GetComponent<Renderer>().material.SetFloat("_Angle", -60f);
             var falling = fsm.AddAction<Caltavel_MeshSliser_GetShaderProp>("s", x => x.owner = Of(steep));
+            var steepSwipe = fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.inX = 0.375f; x.inY = 0.75f; x.outX = 0.625f; x.outY = 0.25f; });
+            var shallow = fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.inX = 0.125f; x.inY = 0.375f; x.outX = 0.375f; x.outY = 0.25f; });
             fsm.AddAction<Caltavel_MeshSliser_VerifyInOutPoints>("s", x => { x.owner = Of(slab); x.point1 = p1; x.point2 = p2; x.inY = 0.5f; x.outX = 1f; x.outY = 0.5f; x.maxNormalizzedDistance = 0.1f; x.goodResult = Ev("cut"); x.badResult = Ev("miss"); });
             fsm.AddTransition("s", "cut", "cake");
             fsm.AddAction<MotherDay_LEVEL_CONTROL>("cake", x => { x.TortMaterial = MotherDay_LEVEL_CONTROL.CakeMaterial.POMADKA; x.IngrAlgoritm = 2; });
+            fsm.AddTransition("cake", "FINISHED", "baked");
 
             EngineHost.RunFrames(1);
             Assert.Equal("R3apple", go.name);
@@ -383,7 +395,10 @@ namespace Game.Tests
             Assert.Equal(-0.577f, falling.p1.Value.x, 3);
             Assert.Equal(1f, falling.p1.Value.y, 3);
             Assert.Equal(-1f, falling.p2.Value.y, 3);
-            Assert.Equal("cake", fsm.ActiveStateName);
+            // falling swipes, extended to the edges they cross: top and bottom, left and bottom
+            Assert.Equal((new Vector2(0.25f, 1), new Vector2(0.75f, 0)), (steepSwipe.storeIn.Value, steepSwipe.storeOut.Value));
+            Assert.Equal((new Vector2(0, 0.4375f), new Vector2(0.875f, 0)), (shallow.storeIn.Value, shallow.storeOut.Value));
+            Assert.Equal("baked", fsm.ActiveStateName);
             Assert.Equal("POMADKA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_TortColor").Value);
             Assert.Equal("VANILLA", FsmVariables.GlobalVariables.GetFsmString("Velverel_motherDay_ZavitkiColor").Value);
             Assert.Equal(2, FsmVariables.GlobalVariables.GetFsmInt("Velverel_motherDay_IngrAlgoritm").Value);
