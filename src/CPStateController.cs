@@ -99,7 +99,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		}
 		
 		set {
-			var oldState = _updateState;
+			var oldState = UpdateState;
 			_updateState = value;
 			if (_updateState != oldState) {
 				PlayerPrefs.SetString(AppState.EventTypes.cpRemoteUpdateData, Enum.GetName(value.GetType(), value));

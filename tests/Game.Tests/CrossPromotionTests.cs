@@ -70,6 +70,7 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			Remote(NewConfig, "n1", "n1_hot", "n2", "n2_hot");
+			PlayerPrefs.SetString(AppState.EventTypes.cpRemoteUpdateData, "Run");   // the last run ended during an update
 			var cp = Start();
 			Assert.Equal("farm", cp.appDataHolder.Apps[0].shortBundleId);
 			EngineHost.RunFrames(2);
