@@ -313,7 +313,7 @@ public class ParentalGateService : IParentalGateService
         {
             _uiView                     = (GameObject)GameObject.Instantiate(_uiView);
             _uiView.transform.parent    = parentUIView.transform;
-            _uiView.transform.position  = Vector3.back ;
+            _uiView.transform.localPosition = Vector3.back ;
             _uiView.transform.localScale = Vector3.one;
 
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent +=

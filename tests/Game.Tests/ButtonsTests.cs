@@ -128,6 +128,12 @@ namespace Game.Tests
             Assert.Equal(0, container.transform.childCount);
             Assert.False(AppState.Instance.IsShowUIView);
             Assert.Null(Object.FindObjectOfType<BaseParentalGateController>());
+
+            // a gate made under a parent stands just in front of it
+            GameObject parent = new GameObject("Parent");
+            parent.transform.position = new Vector3(200f, 100f, 0f);
+            AppState.Instance.parentalGateSvc.CreateUIView2(m => { }, parent);
+            Assert.Equal(new Vector3(200f, 100f, -1f), Object.FindObjectOfType<BaseParentalGateController>().transform.position);
         }
 
         [Fact]
