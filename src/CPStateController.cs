@@ -270,9 +270,9 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		var dlcSettings = AppSettings.Instance.DLC;
 		//dlc settings
 		_remoteCPUri = dlcSettings.SuffixContentUri + cpSubFolder;
-		_remoteCPAppConfigUri = "file://" + Application.dataPath + "/newIcon/" + cpConfigName + ".json";
-		_remoteCPCatConfigUri = "file://" + Application.dataPath + "/newIcon/" + cpConfigName + ".json";
-		_remoteCPConfigUri = "file://" + Application.dataPath + "/newIcon/" + cpConfigName + ".json";
+		_remoteCPAppConfigUri = _remoteCPUri + cpConfigFile;
+		_remoteCPCatConfigUri = _remoteCPUri + cpConfigFile;
+		_remoteCPConfigUri = _remoteCPUri + cpConfigFile;
 		_localCPAppConfigUri = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
 		_localCPResConfigUri = cpResFolder + "/" + cpConfigName;
 		

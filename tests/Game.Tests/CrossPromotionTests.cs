@@ -25,14 +25,13 @@ namespace Game.Tests
 
 		static string[] Ids(List<CP31AppInfo> apps) { return apps.Select(a => a.shortBundleId).ToArray(); }
 
-		// the "remote" server: a folder of this machine under Application.dataPath
+		// the "remote" server (DLC.SuffixContentUri): a folder of this machine under Application.dataPath
 		static void Remote(string config, params string[] images)
 		{
 			EngineHost.DataPath = Path.Combine(Path.GetDirectoryName(EngineHost.PersistentDataPath), "data");
-			Directory.CreateDirectory(Path.Combine(EngineHost.DataPath, "newIcon"));
-			File.WriteAllText(Path.Combine(EngineHost.DataPath, "newIcon", "cp31.json"), config);
 			string folder = Path.Combine(EngineHost.DataPath, AppSettings.Instance.DLC.SuffixContentUri, "UI", "CP");
 			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "cp31.json"), config);
 			foreach (string name in images)
 				File.WriteAllBytes(Path.Combine(folder, name + ".png"), new Texture2D(4, 4).EncodeToPNG());
 		}
