@@ -142,9 +142,12 @@ public class ActiveUIView : ButtonWidget
                 } , 
                 r =>
                 {
-                    if (makeActive && Messenger.eventTable.ContainsKey(AppState.EventTypes.cancelCreateUIView) )
+                    if (makeActive)
                     {
                         _appState.UIViewMode &= ~modeUIView;
+                    }
+                    if (makeActive && Messenger.eventTable.ContainsKey(AppState.EventTypes.cancelCreateUIView) )
+                    {
                         Messenger.Broadcast(AppState.EventTypes.cancelCreateUIView , modeUIView );
                     }
                 }

@@ -106,6 +106,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
         this._appLinkLocal[appKey] = false;
         MgCommonUtils.GetAppInStore(sid);
       }
+      return true;
     }
 
     return false;

@@ -37,7 +37,7 @@ public class AudioModeButton : ButtonWidget
 	public float pauseTimeWait = 15f;
 
 	private Renderer _widgetRenderer;
-	private int _mode = 1;
+	private static int _mode = 1;
 
 	protected override bool DoBreakTouch()
 	{

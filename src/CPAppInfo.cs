@@ -321,7 +321,7 @@ public class CP31CfgInfo {// each of lang can has own store uri
 				}
 				else {
 					cpData.parsedCode = -1;// badseq
-					return new CP31CfgInfo();// no next parsing
+					return cpData;// no next parsing
 				}
 			}
 			
@@ -346,7 +346,7 @@ public class CP31CfgInfo {// each of lang can has own store uri
 				}
 				else {
 					cpData.parsedCode = -2;// bad apps
-					return new CP31CfgInfo();// no next parsing
+					return cpData;// no next parsing
 				}
 			}
 		}

@@ -186,6 +186,8 @@ public class MageAppUIEventProxy : MonoBehaviour
   /// </summary>
   public GameObject gObject_FREE_MAP;
 
+  private bool _isListenIAPOrGFV;
+
   void Awake ()
   {
     // CROSS-PROMOTION SPECIFIC EVENT HANDLERS    
@@ -195,7 +197,8 @@ public class MageAppUIEventProxy : MonoBehaviour
     Messenger.AddListener(AppState.EventTypes.cpAfterCloseUIView, new Callback(OnAfterCloseUIView_CP));            
 
     // check if this app is not full version
-    if(AppSettings.Instance.appInfo.ActiveAppType != MageAppType.Full)
+    _isListenIAPOrGFV = AppSettings.Instance.appInfo.ActiveAppType != MageAppType.Full;
+    if(_isListenIAPOrGFV)
     {
       // subscribe IAP view    
       if(AppSettings.Instance.IAP.enabled)
@@ -320,8 +323,8 @@ public class MageAppUIEventProxy : MonoBehaviour
   }
   
   /// <summary>
-  /// Mirrors Awake by reading the app type and IAP flag again to choose which set to remove, so any
-  /// change to one side needs the same change on the other.
+  /// Removes the IAP or GFV set that Awake added, even when the app has become Full since; reads the
+  /// IAP flag again to choose which set, so any change to one side needs the same change on the other.
   /// </summary>
   void OnDestroy()
   {
@@ -339,8 +342,8 @@ public class MageAppUIEventProxy : MonoBehaviour
       Messenger.RemoveListener(AppState.EventTypes.cpAfterCloseUIView, new Callback(OnAfterCloseUIView_CP));    
     //-------------- Cross-Promotion events
 
-    // check if this app is not full version
-    if(AppSettings.Instance.appInfo.ActiveAppType != MageAppType.Full)
+    // check if the IAP or GFV set was added in Awake
+    if(_isListenIAPOrGFV)
     { 
       // region IAP
       if(AppSettings.Instance.IAP.enabled)
