@@ -74,7 +74,7 @@ public class FVTSwitchAppButton : MonoBehaviour
                 return;
             }
             
-            this._mousePos2D = ((TKAbstractGestureRecognizer)r).touchLocation();
+            this._mousePos2D = r.touchLocation();
             this._mousePos3D = new Vector3(_mousePos2D.x, _mousePos2D.y , 0);
             this._ray = workCamera.ScreenPointToRay(_mousePos3D);
 

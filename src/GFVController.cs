@@ -23,7 +23,7 @@ public class GFVController : GlobalSingletonBehaviourStd<GFVController> {
 		if (gfvUIViewPrefab == null)
             return false;
 
-		_gfvUIViewInstance = Instantiate(gfvUIViewPrefab) as GameObject;
+		_gfvUIViewInstance = Instantiate(gfvUIViewPrefab);
 		_gfvUIViewMode = AppSettings.Instance.IAP.GetFullVersionViewMode;
         AppState.Instance.UIViewMode |= _gfvUIViewMode;
 		_gfvUIViewInstance.name = gfvUIViewPrefab.name;

@@ -101,7 +101,7 @@ public class InfoButton : ButtonWidget
         }
 
         //Базовая функциональная установка UIView
-        var nInstanceUIView = Instantiate(fView) as GameObject;
+        var nInstanceUIView = Instantiate(fView);
         AppState.Instance.UIViewMode |= infoSettings.infoUIViewMode;
 
         nInstanceUIView.name = fView.name;

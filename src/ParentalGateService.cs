@@ -94,7 +94,7 @@ public class ParentalGateService : IParentalGateService
                     
         if (_uiView != null)
         {
-            _uiView                 = (GameObject)GameObject.Instantiate(_uiView);
+            _uiView                 = GameObject.Instantiate(_uiView);
             _uiView.transform.position  = maincamera.transform.position + Vector3.forward;
                 
             _uiView.transform.localScale = MgCommonUtils.ScaleUnitToPoint(maincamera) * _uiView.transform.localScale;
@@ -134,7 +134,7 @@ public class ParentalGateService : IParentalGateService
                     
         if (_uiView != null)
         {
-            _uiView                 = (GameObject)GameObject.Instantiate(_uiView);
+            _uiView                 = GameObject.Instantiate(_uiView);
             _uiView.transform.position  = positionUIView;
 
             _uiView.GetComponent<BaseParentalGateController>().parentalGateSuccessEvent +=
@@ -173,7 +173,7 @@ public class ParentalGateService : IParentalGateService
                     
         if (_uiView != null)
         {
-            _uiView                     = (GameObject)GameObject.Instantiate(_uiView);
+            _uiView                     = GameObject.Instantiate(_uiView);
             _uiView.transform.position  = positionUIView;
             _uiView.transform.localScale  = localScaleUIView;
 
@@ -215,7 +215,7 @@ public class ParentalGateService : IParentalGateService
                     
         if (_uiView != null)
         {
-            _uiView                     = (GameObject)GameObject.Instantiate(_uiView);
+            _uiView                     = GameObject.Instantiate(_uiView);
             _uiView.transform.position  = maincamera.transform.position + Vector3.forward;
 
             _uiView.transform.localScale = MgCommonUtils.ScaleUnitToPoint(maincamera) * _uiView.transform.localScale;
@@ -261,7 +261,7 @@ public class ParentalGateService : IParentalGateService
                     
         if (_uiView != null)
         {
-            _uiView                     = (GameObject)GameObject.Instantiate(_uiView);
+            _uiView                     = GameObject.Instantiate(_uiView);
             _uiView.transform.position  = positionUIView;
             _uiView.transform.localScale = localScaleUIView;
 
@@ -311,7 +311,7 @@ public class ParentalGateService : IParentalGateService
                     
         if (_uiView != null)
         {
-            _uiView                     = (GameObject)GameObject.Instantiate(_uiView);
+            _uiView                     = GameObject.Instantiate(_uiView);
             _uiView.transform.parent    = parentUIView.transform;
             _uiView.transform.localPosition = Vector3.back ;
             _uiView.transform.localScale = Vector3.one;

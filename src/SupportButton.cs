@@ -159,7 +159,7 @@ public class SupportButton : ButtonWidget
         //Генерирует событие по которому должен вставится UIView
         if (isLoad)
         {
-            var gView = Instantiate(_handleView) as GameObject;
+            var gView = Instantiate(_handleView);
             if (UIContainer)
             {
                 positionUIView.z = -7f;
