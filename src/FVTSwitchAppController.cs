@@ -9,7 +9,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
     #region Static data
     
     //признак, что первый запуск для рестаунтуемого сцен
-    private static bool __firstParce = true;
+    private static bool __firstRun = true;
     
     #endregion
     
@@ -29,9 +29,9 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
     /// </summary>
     private void RestartLevel()
     {
-        if (__firstParce)
+        if (__firstRun)
         {
-            __firstParce = false;
+            __firstRun = false;
         }
         
         if (Messenger.eventTable.ContainsKey(AppState.EventTypes.sysRestartApp) )
@@ -75,7 +75,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
             return;
         }
             
-        var components = transforms
+        var rootObjects = transforms
             .Where(item => item.parent == null 
                         && item.gameObject != this.gameObject 
                         && item.gameObject.name != "prime[31]"
@@ -85,12 +85,12 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
                         && !item.gameObject.name.StartsWith("_auto_"))
             .Select(item => item.gameObject).ToArray();
         
-        if (components != null )
+        if (rootObjects != null )
         {
-            for (int i = 0, max = components.Length; i < max; i++)
+            for (int i = 0, max = rootObjects.Length; i < max; i++)
             {
-                components[i].SetActive(false);
-                Destroy(components[i]);components[i] = null;
+                rootObjects[i].SetActive(false);
+                Destroy(rootObjects[i]);rootObjects[i] = null;
             }
         }
     }
@@ -233,7 +233,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
         this._afvUrl = AppSettings.Instance.appInfo.GetFullVersionAppUrl();
 
         //Защита от жесткого рестарта
-        if (__firstParce && SysUtilsProxy.AppIsInstalled(this._afvUrl) )
+        if (__firstRun && SysUtilsProxy.AppIsInstalled(this._afvUrl) )
         {
             StartCoroutine(this.AsyncTrackApp(5));
         } 
@@ -249,7 +249,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
             Messenger.RemoveListener<FVTAction>(AppState.EventTypes.fvtAction, this.OnAction);
         }
             
-        __firstParce = true;
+        __firstRun = true;
         base.DoDestroy();
     }
     
