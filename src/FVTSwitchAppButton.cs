@@ -131,8 +131,8 @@ public class FVTSwitchAppButton : MonoBehaviour
             
         while (this.__asyncReaction)
         {
-            float tw = Random.Range(this.inactivityTime, this.inactivityTime + 2.1f);
-            yield return new WaitForSeconds(tw); 
+            float delay = Random.Range(this.inactivityTime, this.inactivityTime + 2.1f);
+            yield return new WaitForSeconds(delay); 
             
             this._startTime = Time.time;
             isReaction = true;
