@@ -66,7 +66,7 @@ public class GFVController : GlobalSingletonBehaviourStd<GFVController> {
 		//в PlayMaker перед действительным удалением UIView
 		base.StartCoroutine(MgCoroutineHelper.WaitThenCallback(settings.timeWaitBeforeClose,
 			() => {
-                if (RealaseUIView()) {
+                if (ReleaseUIView()) {
 				    if (Messenger.eventTable.ContainsKey(AppState.EventTypes.gfvAfterCloseUIView))
 					    Messenger.Broadcast(AppState.EventTypes.gfvAfterCloseUIView);
 				    if (settings.broadcastPMEvents)
@@ -79,7 +79,7 @@ public class GFVController : GlobalSingletonBehaviourStd<GFVController> {
 	/// <summary>
 	/// Удаляет открытое UIView gfv.
 	/// </summary>
-	public bool RealaseUIView()
+	public bool ReleaseUIView()
 	{
 		var state = AppState.Instance;
 		state.UIViewMode &= ~_gfvUIViewMode;
