@@ -94,22 +94,22 @@ public class InfoButton : ButtonWidget
             uri += "_P";
         }
 
-        var fView = Resources.Load(uri) as GameObject;
-        if (fView == null)
+        var viewPrefab = Resources.Load(uri) as GameObject;
+        if (viewPrefab == null)
         {
             return false;
         }
 
         //Базовая функциональная установка UIView
-        var nInstanceUIView = Instantiate(fView);
+        var uiView = Instantiate(viewPrefab);
         AppState.Instance.UIViewMode |= infoSettings.infoUIViewMode;
 
-        nInstanceUIView.name = fView.name;
+        uiView.name = viewPrefab.name;
         if (parentUIView)
         {
-            nInstanceUIView.transform.parent = parentUIView.transform;
-            nInstanceUIView.transform.localPosition = fView.transform.localPosition;
-            nInstanceUIView.transform.localScale = fView.transform.localScale;
+            uiView.transform.parent = parentUIView.transform;
+            uiView.transform.localPosition = viewPrefab.transform.localPosition;
+            uiView.transform.localScale = viewPrefab.transform.localScale;
         }
 
         return true;
@@ -146,10 +146,10 @@ public class InfoButton : ButtonWidget
     {
         if (infoSettings.parentUIView == null)
         {
-            var gView = AppState.Instance.UIContainer;
-            if (gView)
+            var uiContainer = AppState.Instance.UIContainer;
+            if (uiContainer)
             {
-                infoSettings.parentUIView = gView;
+                infoSettings.parentUIView = uiContainer;
             }
         }
     }
