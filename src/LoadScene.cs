@@ -68,15 +68,15 @@ public class LoadScene : MonoBehaviour
     yield return new WaitForSeconds(0.2f);
 
     // Polls every 0.5 s for at most 7 s, which is up to 14 waits.
-    float startDownloadingTime = 7f;
+    float waitTimeLeft = 7f;
 
     while ( GlobalSingletonBehaviourStd<CPStateController>.Instance.UpdateState != DLCLoader.LoadingState.Ready && 
             GlobalSingletonBehaviourStd<CPStateController>.Instance.UpdateState != DLCLoader.LoadingState.Stop && 
-            startDownloadingTime > 0)
+            waitTimeLeft > 0)
     {
       yield return new WaitForSeconds(0.5f);
 
-      startDownloadingTime -= 0.5f;
+      waitTimeLeft -= 0.5f;
     }
 
     Application.LoadLevel(GlobalSingletonBehaviourStd<AppState>.Instance.loadingSceneIndex);
