@@ -55,8 +55,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
                 Destroy(tmpCamera);tmpCamera = null;
             }
                 
-            var state = GlobalSingletonBehaviourStd<AppState>.Instance;
-            state.ResetState();
+            GlobalSingletonBehaviourStd<AppState>.Instance.ResetState();
 
             //перезаускаем проект
             UnityEngine.Application.LoadLevel(0);

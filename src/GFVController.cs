@@ -81,8 +81,7 @@ public class GFVController : GlobalSingletonBehaviourStd<GFVController> {
 	/// </summary>
 	public bool ReleaseUIView()
 	{
-		var state = AppState.Instance;
-		state.UIViewMode &= ~_gfvUIViewMode;
+		AppState.Instance.UIViewMode &= ~_gfvUIViewMode;
         var result = (_gfvUIViewMode != 0);
 		
 		_gfvUIViewMode = MageAppUIViewMode.None;

@@ -122,8 +122,7 @@ public class GetCrossPromotionButton : ButtonWidget
 
     protected override bool DoBreakTouch()
     {
-        bool breakAction = !widgetSettings.canExecute || _appState.IsShowUIView || _appState.lockWidgets;
-        return breakAction;
+        return !widgetSettings.canExecute || _appState.IsShowUIView || _appState.lockWidgets;
     }
 
     protected override void DoTouch()

@@ -83,10 +83,8 @@ public class InfoButton : ButtonWidget
     //Возвращает успешность создания объекта по префабу
     bool CreateUIView(GameObject parentUIView)
     {
-        var lptr = infoSettings.UriPrefabs;
-
         //Default - словарь подразумевает наличие данного ключа
-        var uri = lptr.SafeGetByDefKey(AppState.Instance.CurrentLang, AppSettings.Instance.UI.DefaultLang);
+        var uri = infoSettings.UriPrefabs.SafeGetByDefKey(AppState.Instance.CurrentLang, AppSettings.Instance.UI.DefaultLang);
 
         //Общий случай, для языка, но не для планшета
         if (Screen.width < Screen.height)

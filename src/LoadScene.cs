@@ -37,9 +37,7 @@ public class LoadScene : MonoBehaviour
       {          
         _isFirstRun = false;
         
-        AppState dummy = GlobalSingletonBehaviourStd<AppState>.Instance;
-        
-        dummy.loadingSceneIndex = AppSettings.Instance.Scene.MainIndex;
+        GlobalSingletonBehaviourStd<AppState>.Instance.loadingSceneIndex = AppSettings.Instance.Scene.MainIndex;
         
         yield return new WaitForSeconds(0.2f);
       }

@@ -52,8 +52,7 @@ public class ParentalGateService : IParentalGateService
     {
         get
         {
-            var state   = GlobalSingletonBehaviourStd<AppState>.Instance;
-            var lang    = state.CurrentLang;
+            var lang    = GlobalSingletonBehaviourStd<AppState>.Instance.CurrentLang;
             var uriPath = UriParentalPrefab;
                     
             if (( lang != MageAppUILang.en ) &&
