@@ -26,10 +26,10 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnEnter()
         {
             var go = Fsm.GetOwnerDefaultTarget(gameObject);
-            int num = int.Parse(string.Empty + go.name[0]);
+            int clickedNumber = int.Parse(string.Empty + go.name[0]);
             if (go.name.Length > 1 && go.name[1] == '0')
-                num = 10;
-            bool isCorrect = num == CorrectNum.Value;
+                clickedNumber = 10;
+            bool isCorrect = clickedNumber == CorrectNum.Value;
             if (isCorrect)
             {
                 go.name = "R" + go.name;

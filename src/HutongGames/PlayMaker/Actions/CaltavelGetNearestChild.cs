@@ -19,24 +19,24 @@ namespace HutongGames.PlayMaker.Actions
 		public FsmBool Z = true;
 		
 		private GameObject go;
-        private GameObject go1;
+        private GameObject parentGo;
 		private Vector3 pos;
-        private Vector3 pos1;
+        private Vector3 childPos;
 
 		//初始化
 		public override void OnEnter()
         {
 			go = Fsm.GetOwnerDefaultTarget(gameObject);
-            go1 = ParentGO.Value;
+            parentGo = ParentGO.Value;
             pos = go.transform.position;
             float MinDistance = 99999;
-            for (int ii = 0; ii < go1.transform.childCount;ii++ )
+            for (int ii = 0; ii < parentGo.transform.childCount;ii++ )
             {
-                GameObject subgo = go1.transform.GetChild(ii).gameObject;
-                pos1 = subgo.transform.position;
-                float x = pos1.x - pos.x;
-                float y = pos1.y - pos.y;
-                float z = pos1.z - pos.z;
+                GameObject subgo = parentGo.transform.GetChild(ii).gameObject;
+                childPos = subgo.transform.position;
+                float x = childPos.x - pos.x;
+                float y = childPos.y - pos.y;
+                float z = childPos.z - pos.z;
 
                 if (!X.Value) x = 0;
                 if (!Y.Value) y = 0;

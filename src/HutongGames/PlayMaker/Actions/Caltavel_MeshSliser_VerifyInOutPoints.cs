@@ -135,11 +135,11 @@ namespace HutongGames.PlayMaker.Actions
             storeIn.Value=pIn;
             storeOut.Value=pOut;
             storeCenter.Value=(pIn+pOut)/2;
-            float value=maxNormalizzedDistance.Value;
+            float maxDistance=maxNormalizzedDistance.Value;
             // Direction does not matter: both the in-to-point1 and the in-to-point2 pairings are
             // accepted. Each distance must be strictly below the limit.
-            if ((pIn-point1.Value).magnitude<value&&(pOut-point2.Value).magnitude<value
-                              || (pIn-point2.Value).magnitude<value && (pOut-point1.Value).magnitude<value )
+            if ((pIn-point1.Value).magnitude<maxDistance&&(pOut-point2.Value).magnitude<maxDistance
+                              || (pIn-point2.Value).magnitude<maxDistance && (pOut-point1.Value).magnitude<maxDistance )
             {
             
                 Fsm.Event(goodResult);

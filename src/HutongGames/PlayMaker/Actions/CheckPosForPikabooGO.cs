@@ -28,29 +28,29 @@ namespace HutongGames.PlayMaker.Actions
       storeValue.Value = true;
       good=true;
 
-      var G1 = Parent1.Value;
-      var G2 = Parent2.Value;
+      var parent1 = Parent1.Value;
+      var parent2 = Parent2.Value;
 
-      var c1 = G1.transform.childCount;
-      var c2 = G2.transform.childCount;
+      var childCount1 = parent1.transform.childCount;
+      var childCount2 = parent2.transform.childCount;
 
 
       // Both parents are dereferenced without a null check, so both must be assigned. A parent
       // with no children adds no constraint.
-      if (c1 > 0)
+      if (childCount1 > 0)
       {
-        for (int i = 0; i < c1; i++)
+        for (int i = 0; i < childCount1; i++)
         {
-          if (CheckDistance(posToTest.Value-G1.transform.GetChild(i).position ))
+          if (CheckDistance(posToTest.Value-parent1.transform.GetChild(i).position ))
             good = false;
         }
       }
 
-      if (c2 > 0)
+      if (childCount2 > 0)
       {
-        for (int i = 0; i < c2; i++)
+        for (int i = 0; i < childCount2; i++)
         {
-          if (CheckDistance(posToTest.Value - G2.transform.GetChild(i).position))
+          if (CheckDistance(posToTest.Value - parent2.transform.GetChild(i).position))
             good = false;
         }
       }
@@ -60,14 +60,14 @@ namespace HutongGames.PlayMaker.Actions
       Finish();
     }
 
-    public bool CheckDistance(Vector3 V1)
+    public bool CheckDistance(Vector3 offset)
     {
 
       // A gap exactly equal to distance counts as far enough, because the test is strictly
       // less-than.
-      float T = Mathf.Sqrt(V1.x * V1.x + V1.y * V1.y);
+      float planarDistance = Mathf.Sqrt(offset.x * offset.x + offset.y * offset.y);
 
-      return T < distance.Value;
+      return planarDistance < distance.Value;
     }
 
 

@@ -36,9 +36,9 @@ namespace HutongGames.PlayMaker.Actions
       // E.g. indexes {5, 0} on a root with 3 children pick child 2, then that child's first child.
       // An empty array stores the owner itself. A level with no children makes the modulo divide
       // by zero.
-      foreach (var FsmChidlNum in childIndexes)
+      foreach (var childIndex in childIndexes)
       {
-        go = go.transform.GetChild(FsmChidlNum.Value % go.transform.childCount).gameObject;
+        go = go.transform.GetChild(childIndex.Value % go.transform.childCount).gameObject;
       }
       return go; 
     }

@@ -17,7 +17,7 @@ namespace HutongGames.PlayMaker.Actions
     public FsmInt Counter;
     public FsmVector3 StartPos, deltaPos;
 
-    Shader S;
+    Shader shader;
     GameObject go;
     string shaderName = "Custom/OutlineShader";
     public override void OnEnter()

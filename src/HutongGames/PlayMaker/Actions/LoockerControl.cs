@@ -23,11 +23,11 @@ namespace HutongGames.PlayMaker.Actions
       go = Fsm.GetOwnerDefaultTarget(gameObject);
 
       // Called without the includeInactive flag, this skips Lookers on inactive children.
-      var Looks = Vedro.Value.GetComponentsInChildren<Looker>();
+      var lookers = Vedro.Value.GetComponentsInChildren<Looker>();
 
-      foreach (var _looktemp in Looks)
+      foreach (var looker in lookers)
       {
-        _looktemp.lookObject = go.transform;            
+        looker.lookObject = go.transform;            
       }
 
       Finish();

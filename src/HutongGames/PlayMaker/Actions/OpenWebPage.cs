@@ -14,11 +14,11 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{		 
 			string pattern = @"(http|https):\/\/[\w\-_]+(\.[\w\-_]+)+([\w\-\.,@?^=%&amp;:/~\+#]*[\w\-\@?^=%&amp;/~\+#])?";
-			var myMatch = new Regex(pattern);
+			var regex = new Regex(pattern);
 			
 			if(URL.IsNone == false && URL.Value.Length != 0)
 			{
-				MatchCollection matches = myMatch.Matches(URL.Value);
+				MatchCollection matches = regex.Matches(URL.Value);
 				// The pattern only has to match somewhere in the string; the full, unchanged
 				// string is what gets opened.
 				if( matches.Count != 0 )

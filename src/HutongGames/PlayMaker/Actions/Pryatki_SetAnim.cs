@@ -10,7 +10,7 @@ namespace HutongGames.PlayMaker.Actions
 	[ActionCategory("Monster_GameObject")]
 	public class Pryatki_SetAnim : FsmStateAction
 	{
-		int num;
+		int animIndex;
 		public FsmString[] anims;
 		public FsmBool boolBottom;
 		public FsmBool boolRight;
@@ -37,26 +37,26 @@ namespace HutongGames.PlayMaker.Actions
 
 				if(boolRight.Value)
 				{
-					num = 0;
+					animIndex = 0;
 				}
 				else
 				{
-					num = 1;
+					animIndex = 1;
 				}
 			}
 			else
 			{
 				if(boolRight.Value)
 				{
-					num = 2;
+					animIndex = 2;
 				}
 				else
 				{
-					num = 3;
+					animIndex = 3;
 				}
 			}
 			// anims must hold at least four entries for every index to resolve.
-			storeAnimName.Value = anims[num].Value;
+			storeAnimName.Value = anims[animIndex].Value;
 		}
 	}
 }

@@ -23,10 +23,10 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnEnter()
 		{
-			float fFloat = Camera.main.aspect;
+			float aspect = Camera.main.aspect;
 			// 16:9 is about 1.78 and lands here, as does anything wider. 3:2 is 1.5 and falls
 			// between 1.49 and 1.55. 4:3 is about 1.33 and reaches the last branch.
-			if( fFloat >= 1.55f )
+			if( aspect >= 1.55f )
 			{
 				saveAspectName.Value = "16on9";
 				if(_16on9 != null)
@@ -34,7 +34,7 @@ namespace HutongGames.PlayMaker.Actions
 					Fsm.Event(_16on9);
 				}
 			}
-			else if( fFloat >= 1.49f )
+			else if( aspect >= 1.49f )
 			{
 				saveAspectName.Value = "3on2";
 				if(_3on2 != null)
