@@ -2,7 +2,7 @@
  * Fades target objects, and optionally every descendant, by setting the alpha of each
  * MeshRenderer's material color over timeToFinish seconds, then finishes the state and sends
  * finishEvent. The first OnUpdate only counts renderers into childCount. Later updates advance one
- * shared timer i per renderer.
+ * shared timer, elapsed, per renderer.
  */
 using UnityEngine;
 using HutongGames;
@@ -17,8 +17,8 @@ namespace HutongGames.PlayMaker.Actions
         public FsmBool appare,dissappare;
         public FsmBool recursive;
         public FsmEvent finishEvent;
-        private float i;
-        private float currentI;
+        private float elapsed;
+        private float currentAlpha;
         private int childCount;
         private  int updateCount;
         private GameObject child;
@@ -26,8 +26,8 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
-            i = 0f;
-            currentI = 0f;
+            elapsed = 0f;
+            currentAlpha = 0f;
             done = false;
             // Exactly one of appare and dissappare is expected; if both or neither are set, it
             // only logs an error and the state still runs.
@@ -67,7 +67,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 
 				// Each SetAlpha call on the first update adds one to childCount, which matches how
-				// many times i is advanced in every later update.
+				// many times elapsed is advanced in every later update.
 				if (updateCount == 1) 
 				{
 					childCount++;
@@ -77,15 +77,15 @@ namespace HutongGames.PlayMaker.Actions
 					GameObj.GetComponent<Renderer>().material.shader = Shader.Find("BlendMode/Alpha");
 					if (dissappare.Value) 
 					{
-						i += Time.deltaTime;
-						// Because i grows by deltaTime for every renderer each frame, dividing by
+						elapsed += Time.deltaTime;
+						// Because elapsed grows by deltaTime for every renderer each frame, dividing by
 						// timeToFinish times childCount gives elapsed time over timeToFinish. For
 						// example, with 3 renderers, timeToFinish 2 and 0.1 s frames, each frame
 						// adds 0.3 against 6, so alpha drops 0.05 per frame and reaches zero after
 						// 2 s.
-						currentI = 1 - i / (timeToFinish.Value * childCount);
-						if (currentI < 0) {currentI = 0;}
-						if (currentI <= 0 && !done) 
+						currentAlpha = 1 - elapsed / (timeToFinish.Value * childCount);
+						if (currentAlpha < 0) {currentAlpha = 0;}
+						if (currentAlpha <= 0 && !done) 
 						{
 							done = true;
 							GameObj.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 0);
@@ -96,16 +96,16 @@ namespace HutongGames.PlayMaker.Actions
 							}
 						}
 						Color temp = GameObj.GetComponent<Renderer>().material.color;
-						temp.a = currentI;
+						temp.a = currentAlpha;
 						GameObj.GetComponent<Renderer>().material.color = temp;
 					}
 					if (appare.Value)
 					{
-						i += Time.deltaTime;
-						currentI = i / (timeToFinish.Value * childCount);
-						// After Finish and the event, the lines below still write currentI as
+						elapsed += Time.deltaTime;
+						currentAlpha = elapsed / (timeToFinish.Value * childCount);
+						// After Finish and the event, the lines below still write currentAlpha as
 						// alpha, so that value is what remains.
-						if (currentI >= 1 && !done) 
+						if (currentAlpha >= 1 && !done) 
 						{
 							done = true;
 							GameObj.GetComponent<Renderer>().material.color = new Color(1, 1, 1, 1);
@@ -116,7 +116,7 @@ namespace HutongGames.PlayMaker.Actions
 							}
 						}
 						Color temp = GameObj.GetComponent<Renderer>().material.color;
-						temp.a = currentI;
+						temp.a = currentAlpha;
 						GameObj.GetComponent<Renderer>().material.color = temp;
 					}
 				}

@@ -1,7 +1,6 @@
 /*
  * Copies the colour of the target Renderer's material into a colour variable, once, or every frame
- * while the state is active when everyFrame is set. Despite its name, DoSetBackgroundColor only
- * reads the colour.
+ * while the state is active when everyFrame is set.
  */
 using UnityEngine;
 
@@ -23,7 +22,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
-            DoSetBackgroundColor();
+            DoGetColor();
 
             if (!everyFrame)
             {
@@ -33,10 +32,10 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnUpdate()
         {
-            DoSetBackgroundColor();
+            DoGetColor();
         }
 
-        void DoSetBackgroundColor()
+        void DoGetColor()
         {
             var go = Fsm.GetOwnerDefaultTarget(gameObject);
             color.Value = go.GetComponent<Renderer>().material.color;

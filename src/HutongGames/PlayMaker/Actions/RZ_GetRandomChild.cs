@@ -20,7 +20,7 @@ namespace HutongGames.PlayMaker.Actions
         /// growing across entries to the state until every child has been handed out; then it starts
         /// afresh.
         /// </summary>
-        List<int> tempInt = new List<int>();
+        List<int> usedIndices = new List<int>();
 
         public override void OnEnter()
         {
@@ -45,18 +45,18 @@ namespace HutongGames.PlayMaker.Actions
 
             if (noRepeat.Value)
             {
-                if (tempInt.Count >= go.transform.childCount)
+                if (usedIndices.Count >= go.transform.childCount)
                 {
-                    tempInt.Clear();
+                    usedIndices.Clear();
                 }
 
-                // With noRepeat, the pick is rolled again until its index is not in tempInt; for
+                // With noRepeat, the pick is rolled again until its index is not in usedIndices; for
                 // example, with children 0 to 2 and index 1 already used, only 0 or 2 is accepted.
                 do
                 {
                     index = Random.Range(0, go.transform.childCount);
                     tempGO = go.transform.GetChild(index).gameObject;
-                } while (tempInt.Contains(index));
+                } while (usedIndices.Contains(index));
 
                 storeResult.Value = tempGO;
             }
@@ -66,7 +66,7 @@ namespace HutongGames.PlayMaker.Actions
                 storeResult.Value = tempGO;
             }
 
-            tempInt.Add(index);
+            usedIndices.Add(index);
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Stores a random entry of materials in resultMaterial, once on entry. Each picked name is
- * appended to temp, so with noRepeat later entries reroll until they get a name not found in that
+ * appended to usedNames, so with noRepeat later entries reroll until they get a name not found in that
  * string.
  */
 using UnityEngine;
@@ -14,8 +14,8 @@ namespace HutongGames.PlayMaker.Actions
         public FsmMaterial resultMaterial;
         public FsmBool noRepeat;
 
-        private int index;
-        private string temp = string.Empty;
+        private int tries;
+        private string usedNames = string.Empty;
 
         public override void OnEnter()
         {
@@ -25,17 +25,17 @@ namespace HutongGames.PlayMaker.Actions
                 do
                 {
                     resultMaterial.Value = materials[Random.Range(0, materials.Length)].Value;
-                    index++;
-                } while (temp.Contains(resultMaterial.Value.name) && index < 500);
+                    tries++;
+                } while (usedNames.Contains(resultMaterial.Value.name) && tries < 500);
             }
             else
             {
                 resultMaterial.Value = materials[Random.Range(0, materials.Length)].Value;
             }
 
-            temp += resultMaterial.Value.name;
+            usedNames += resultMaterial.Value.name;
             // Cleared so that the 500-try cap starts afresh on each entry.
-            index = 0;
+            tries = 0;
 
             Finish();
         }

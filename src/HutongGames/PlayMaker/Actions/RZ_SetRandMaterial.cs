@@ -17,7 +17,7 @@ namespace HutongGames.PlayMaker.Actions
         /// Names picked with noRepeat are appended here and kept for the life of the action, so
         /// later entries avoid them; the check is a substring match.
         /// </summary>
-        string tempString = string.Empty;
+        string usedNames = string.Empty;
 
         public override void Reset()
         {
@@ -58,7 +58,7 @@ namespace HutongGames.PlayMaker.Actions
                 do
                 {
                     mat = materials[Random.Range(0, materials.Length)].Value;
-                } while (tempString.Contains(mat.name) && ++tries < 500);
+                } while (usedNames.Contains(mat.name) && ++tries < 500);
 
                 Fsm.GetOwnerDefaultTarget(gameObject).GetComponent<MeshRenderer>().material = mat;
             }
@@ -69,7 +69,7 @@ namespace HutongGames.PlayMaker.Actions
 
             if (mat != null)
             {
-                tempString += mat.name;
+                usedNames += mat.name;
             }
         }
     }
