@@ -102,18 +102,18 @@ namespace HutongGames.PlayMaker.Actions
             
             // Converts the fraction back to local bounds coordinates, multiplies by lossyScale and
             // adds the world position. The object's rotation is not applied.
-            Vector2 p=min;
-            p.x+=(max.x-min.x)*point1.Value.x;
-            p.y+=(max.y-min.y)*point1.Value.y;
-            p.x*=go.transform.lossyScale.x;
-            p.y*=go.transform.lossyScale.y;
-            p1.Value=go.transform.position+(Vector3)p;
-            Vector2 p2=min;
-            p2.x+=(max.x-min.x)*point2.Value.x;
-            p2.y+=(max.y-min.y)*point2.Value.y;
-            p2.x*=go.transform.lossyScale.x;
-            p2.y*=go.transform.lossyScale.y;
-            this.p2.Value=go.transform.position+(Vector3)p2;
+            Vector2 offset1=min;
+            offset1.x+=(max.x-min.x)*point1.Value.x;
+            offset1.y+=(max.y-min.y)*point1.Value.y;
+            offset1.x*=go.transform.lossyScale.x;
+            offset1.y*=go.transform.lossyScale.y;
+            p1.Value=go.transform.position+(Vector3)offset1;
+            Vector2 offset2=min;
+            offset2.x+=(max.x-min.x)*point2.Value.x;
+            offset2.y+=(max.y-min.y)*point2.Value.y;
+            offset2.x*=go.transform.lossyScale.x;
+            offset2.y*=go.transform.lossyScale.y;
+            p2.Value=go.transform.position+(Vector3)offset2;
            Finish();
         }
     }

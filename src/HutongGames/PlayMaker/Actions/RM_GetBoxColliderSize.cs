@@ -43,10 +43,9 @@ namespace HutongGames.PlayMaker.Actions
 		/// </summary>
 		public override void Reset()
 		{
-			RM_GetBoxColliderSize rM_GetBoxColliderSize = this;
 			FsmBool fsmBool = new FsmBool();
 			fsmBool.UseVariable = false;
-			rM_GetBoxColliderSize.considerScale = fsmBool;
+			considerScale = fsmBool;
 			this.considerScale.Value = true;
 		}
 		public override void OnEnter()
@@ -62,8 +61,7 @@ namespace HutongGames.PlayMaker.Actions
 					v = _bc.size;
 					if (considerScale.Value)
 					{
-						Vector3 sv = new Vector3();
-						sv = _go.transform.localScale;
+						Vector3 sv = _go.transform.localScale;
 						// The scaling uses only localScale, one axis at a time. For example, a
 						// size of (1,2,1) with a scale of (2,2,2) gives (2,4,2).
 						v = new Vector3(v.x * sv.x, v.y * sv.y, v.z * sv.z);

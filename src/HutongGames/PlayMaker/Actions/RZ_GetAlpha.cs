@@ -15,8 +15,7 @@ namespace HutongGames.PlayMaker.Actions
         {
             var go = Fsm.GetOwnerDefaultTarget(owner);
 
-            var trans = go.transform;
-            var r = trans.GetComponent<MeshRenderer>();
+            var r = go.transform.GetComponent<MeshRenderer>();
 
             if (r != null && r.material.HasProperty("_Color"))
             {
