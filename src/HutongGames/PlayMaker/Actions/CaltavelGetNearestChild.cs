@@ -32,8 +32,8 @@ namespace HutongGames.PlayMaker.Actions
             float MinDistance = 99999;
             for (int ii = 0; ii < parentGo.transform.childCount;ii++ )
             {
-                GameObject subgo = parentGo.transform.GetChild(ii).gameObject;
-                childPos = subgo.transform.position;
+                GameObject child = parentGo.transform.GetChild(ii).gameObject;
+                childPos = child.transform.position;
                 float x = childPos.x - pos.x;
                 float y = childPos.y - pos.y;
                 float z = childPos.z - pos.z;
@@ -42,12 +42,12 @@ namespace HutongGames.PlayMaker.Actions
                 if (!Y.Value) y = 0;
                 if (!Z.Value) z = 0;
 
-                float disShort = Mathf.Sqrt(x * x + y * y + z * z);
+                float distance = Mathf.Sqrt(x * x + y * y + z * z);
 
-                if (disShort < MinDistance)
+                if (distance < MinDistance)
                 {
-                    StoreGO.Value = subgo;
-                    MinDistance = disShort;
+                    StoreGO.Value = child;
+                    MinDistance = distance;
                 }
             }
 
