@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
-using MgManager = MgUnityExtension;
 using ObjectUtils = Beldero.Utils.ObjectUtils;
 
 
@@ -1018,7 +1017,7 @@ public static class ScenarioStages
 			if (scenario_player.PrintTrace) {
 				DebugGUI.LogTag = scenario_thread.tag;
 				if (Debug.isDebugBuild) {
-					Debug.Log(MgManager.AddTime(source_data_orig));
+					Debug.Log(MgUnityExtension.AddTime(source_data_orig));
 				}
 			}
 
@@ -1297,7 +1296,7 @@ public static class ScenarioStages
 				return;
 			}
 
-			Beldero.Utils.MonoBehaviourSingleton<SpriteGUIController>.Instance.EmulateMouseCollision(sprite_widget, MgManager.MouseTouch.MouseButton);
+			Beldero.Utils.MonoBehaviourSingleton<SpriteGUIController>.Instance.EmulateMouseCollision(sprite_widget, MgUnityExtension.MouseTouch.MouseButton);
 
 			MouseEmulator mouse_emu = Beldero.Utils.MonoBehaviourSingleton<MouseEmulator>.Instance;
 
