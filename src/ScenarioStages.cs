@@ -428,21 +428,21 @@ public static class ScenarioStages
 
 		private T ObjOrTfmTo<T>(UnityEngine.Object obj, Transform tfm) where T : class
 		{
-			T cor = obj as T;
-			if (cor != null) {
-				return cor;
+			T result = obj as T;
+			if (result != null) {
+				return result;
 			}
-			cor = tfm as T;
-			if (cor != null) {
-				return cor;
+			result = tfm as T;
+			if (result != null) {
+				return result;
 			}
-			cor = tfm.gameObject as T;
-			if (cor != null) {
-				return cor;
+			result = tfm.gameObject as T;
+			if (result != null) {
+				return result;
 			}
-			cor = tfm.GetComponent(typeof(T)) as T;
-			if (cor != null) {
-				return cor;
+			result = tfm.GetComponent(typeof(T)) as T;
+			if (result != null) {
+				return result;
 			}
 			return null;
 		}
@@ -640,16 +640,16 @@ public static class ScenarioStages
 				double old_value = 0;
 				double value = 0;
 
-				string[] new_tags = v.Split(' ');
-				for (int i = 0; i < new_tags.Length; i++) {
-					string var_value = new_tags[i];
+				string[] tokens = v.Split(' ');
+				for (int i = 0; i < tokens.Length; i++) {
+					string var_value = tokens[i];
 
 					if ("+-*/".Contains(var_value)) {
 						current_op = var_value;
 						continue;
 					}
 					if (!TryParseNumber(ref var_value, ref value)) {
-						new_tags[i] = var_value;
+						tokens[i] = var_value;
 						continue;
 					}
 
@@ -671,14 +671,14 @@ public static class ScenarioStages
 					}
 
 					old_value = value;
-					new_tags[i] = var_value;
+					tokens[i] = var_value;
 				}
 
 				if (process_math) {
 					v = value.ToString();
 				}
 				else {
-					v = string.Join(" ", new_tags);
+					v = string.Join(" ", tokens);
 				}
 
 				vars[key] = v;
@@ -2173,27 +2173,27 @@ public static class ScenarioStages
 					tag = item.Substring("tag=".Length);
 				}
 				else if (item.StartsWith("layers=")) {
-					string the_name = item.Substring("layers=".Length);
-					string[] layer_names = the_name.Split('+');
+					string arg_value = item.Substring("layers=".Length);
+					string[] layer_names = arg_value.Split('+');
 					for (int j = 0; j < layer_names.Length; j++) {
 						layers = (layers ?? 0) | 1 << LayerMask.NameToLayer(layer_names[j]);
 					}
 				}
 				else if (item.StartsWith("children=")) {
-					string the_name = item.Substring("children=".Length);
-					children = (ParseIntDefault(the_name, 0) != 0);
+					string arg_value = item.Substring("children=".Length);
+					children = (ParseIntDefault(arg_value, 0) != 0);
 				}
 				else if (item.StartsWith("inverse=")) {
-					string the_name = item.Substring("inverse=".Length);
-					inverse = (ParseIntDefault(the_name, 0) != 0);
+					string arg_value = item.Substring("inverse=".Length);
+					inverse = (ParseIntDefault(arg_value, 0) != 0);
 				}
 				else if (item.StartsWith("regex=")) {
-					string the_name = item.Substring("regex=".Length);
-					regex = (ParseIntDefault(the_name, 0) != 0);
+					string arg_value = item.Substring("regex=".Length);
+					regex = (ParseIntDefault(arg_value, 0) != 0);
 				}
 				else if (item.StartsWith("path=")) {
-					string the_name = item.Substring("path=".Length);
-					path = (ParseIntDefault(the_name, 0) != 0);
+					string arg_value = item.Substring("path=".Length);
+					path = (ParseIntDefault(arg_value, 0) != 0);
 				}
 			}
 
@@ -2435,16 +2435,16 @@ public static class ScenarioStages
 				string subdata = subentry.val_data;
 				args = subdata.Split(Stage_Nested.delimiters, StringSplitOptions.RemoveEmptyEntries);
 
-				string vn = FindArg(args, "var", target_var);
-				bool bb = ArgsContain(args, "all");
-				float a = FindFloatArg(args, "alpha", -1);
+				string sub_var = FindArg(args, "var", target_var);
+				bool sub_bubbling = ArgsContain(args, "all");
+				float sub_alpha = FindFloatArg(args, "alpha", -1);
 
-				if (!declared_target_vars.Contains(vn)) {
-					ScenarioPlayer.SetBoolVar(vn, false, true);
-					declared_target_vars.Add(vn);
+				if (!declared_target_vars.Contains(sub_var)) {
+					ScenarioPlayer.SetBoolVar(sub_var, false, true);
+					declared_target_vars.Add(sub_var);
 				}
 
-				DetectTouch_Entry(subentry, a, ray, distance, vn, bb);
+				DetectTouch_Entry(subentry, sub_alpha, ray, distance, sub_var, sub_bubbling);
 			}
 
 			is_finished = true;
