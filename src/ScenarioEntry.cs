@@ -85,9 +85,7 @@ public class ScenarioEntry {
 
 		var lines = new List<string>();
 		ToText(lines, String.Empty, ignore_level_0);
-		var code = System.Environment.NewLine;
-		var text = String.Join(code, lines.ToArray());
-		return text;
+		return String.Join(System.Environment.NewLine, lines.ToArray());
 
 	}
 	
@@ -118,10 +116,7 @@ public class ScenarioEntry {
 			path = FileUtils.GetAssetPath(obj_data);
 			if (path == null) { path = String.Empty; }
 		}
-		var s1 = TableProcssorEscape(tname + hcode);
-		var s2 = TableProcssorEscape(path);
-		var s3 = TableProcssorEscape(name);
-		return s1 + "\t" + s2 + "\t" + s3;
+		return TableProcssorEscape(tname + hcode) + "\t" + TableProcssorEscape(path) + "\t" + TableProcssorEscape(name);
 	}
 
 	string TableProcssorEscape(string text) {

@@ -585,8 +585,7 @@ public static class ScenarioStages
 				return false;
 			}
 
-			int id = Array.IndexOf(args, key, i0);
-			return (id != -1);
+			return Array.IndexOf(args, key, i0) != -1;
 		}
 
 		public void AssignVariable(string source_data, ScenarioEntry source)

@@ -94,8 +94,7 @@ public partial class TextWithFields
 		{
 			return null;
 		}
-		string tag = s.Substring(split_idx+1, s.Length-1-(split_idx+1));
-		return tag;
+		return s.Substring(split_idx+1, s.Length-1-(split_idx+1));
 	}
 	
 	public struct DisplayElement
