@@ -125,10 +125,10 @@ public class AnchorWidgetRZ : BaseBehavior
 
 		Vector3 localOffset = offset[aspect];
 		Vector3 resultPosition = transform.position;
-		Vector3 relativeWüdgetPosition = Vector3.zero;
+		Vector3 relativeWidgetPosition = Vector3.zero;
 		AnchorWidget relativeAnchoredWidgetScript = null;
-		Renderer componentRendderer = GetComponent<Renderer>();
-		Renderer relativeComponentRendderer = null;
+		Renderer componentRenderer = GetComponent<Renderer>();
+		Renderer relativeComponentRenderer = null;
 
 
 		if (relativeWidget)
@@ -138,12 +138,12 @@ public class AnchorWidgetRZ : BaseBehavior
 			{
 				relativeAnchoredWidgetScript.ResizeWidget();
 			}
-			relativeComponentRendderer = relativeWidget.GetComponent<Renderer>();
+			relativeComponentRenderer = relativeWidget.GetComponent<Renderer>();
 
-			relativeWüdgetPosition = relativeWidget.transform.position;
+			relativeWidgetPosition = relativeWidget.transform.position;
 		}
 
-		if (componentRendderer)
+		if (componentRenderer)
 		{
 			// определение координат якоря
 			switch (anchor)
@@ -155,8 +155,8 @@ public class AnchorWidgetRZ : BaseBehavior
 				case AnchorType.BottomLeft:
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(Vector3.zero);
-					resultPosition.x = position.x + 0.5f * componentRendderer.bounds.size.x;
-					resultPosition.y = position.y + 0.5f * componentRendderer.bounds.size.y;
+					resultPosition.x = position.x + 0.5f * componentRenderer.bounds.size.x;
+					resultPosition.y = position.y + 0.5f * componentRenderer.bounds.size.y;
 				}
 					break;
 
@@ -164,23 +164,23 @@ public class AnchorWidgetRZ : BaseBehavior
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(0.5f * Screen.width * Vector3.right);
 					resultPosition.x = position.x;
-					resultPosition.y = position.y + 0.5f * componentRendderer.bounds.size.y;
+					resultPosition.y = position.y + 0.5f * componentRenderer.bounds.size.y;
 				}
 					break;
 
 				case AnchorType.BottomRight:
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(Screen.width * Vector3.right);
-					resultPosition.x = position.x - 0.5f * componentRendderer.bounds.size.x;
-					resultPosition.y = position.y + 0.5f * componentRendderer.bounds.size.y;
+					resultPosition.x = position.x - 0.5f * componentRenderer.bounds.size.x;
+					resultPosition.y = position.y + 0.5f * componentRenderer.bounds.size.y;
 				}
 					break;
 
 				case AnchorType.TopLeft:
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(Screen.height * Vector3.up);
-					resultPosition.x = position.x + 0.5f * componentRendderer.bounds.size.x;
-					resultPosition.y = position.y - 0.5f * componentRendderer.bounds.size.y;
+					resultPosition.x = position.x + 0.5f * componentRenderer.bounds.size.x;
+					resultPosition.y = position.y - 0.5f * componentRenderer.bounds.size.y;
 				}
 					break;
 
@@ -189,7 +189,7 @@ public class AnchorWidgetRZ : BaseBehavior
 					Vector3 position = WorkCamera.ScreenToWorldPoint(
 						new Vector3(0.5f * Screen.width, Screen.height, 0.0f));
 					resultPosition.x = position.x;
-					resultPosition.y = position.y - 0.5f * componentRendderer.bounds.size.y;
+					resultPosition.y = position.y - 0.5f * componentRenderer.bounds.size.y;
 				}
 					break;
 
@@ -197,8 +197,8 @@ public class AnchorWidgetRZ : BaseBehavior
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(
 						new Vector3(Screen.width, Screen.height, 0.0f));
-					resultPosition.x = position.x - 0.5f * componentRendderer.bounds.size.x;
-					resultPosition.y = position.y - 0.5f * componentRendderer.bounds.size.y;
+					resultPosition.x = position.x - 0.5f * componentRenderer.bounds.size.x;
+					resultPosition.y = position.y - 0.5f * componentRenderer.bounds.size.y;
 				}
 					break;
 
@@ -214,7 +214,7 @@ public class AnchorWidgetRZ : BaseBehavior
 				case AnchorType.LeftMidle:
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(0.5f * Screen.height * Vector3.up);
-					resultPosition.x = position.x + 0.5f * componentRendderer.bounds.size.x;
+					resultPosition.x = position.x + 0.5f * componentRenderer.bounds.size.x;
 					resultPosition.y = position.y;
 				}
 					break;
@@ -223,59 +223,59 @@ public class AnchorWidgetRZ : BaseBehavior
 				{
 					Vector3 position = WorkCamera.ScreenToWorldPoint(
 						new Vector3(Screen.width, 0.5f * Screen.height, 0.0f));
-					resultPosition.x = position.x - 0.5f * componentRendderer.bounds.size.x;
+					resultPosition.x = position.x - 0.5f * componentRenderer.bounds.size.x;
 					resultPosition.y = position.y;
 				}
 					break;
 
 				case AnchorType.RelativeLeft:
 				{
-					if (relativeWidget && relativeComponentRendderer)
+					if (relativeWidget && relativeComponentRenderer)
 					{
 						resultPosition.x
-							= relativeWüdgetPosition.x + 0.5f *
-								(relativeComponentRendderer.bounds.size.x
-									+ componentRendderer.bounds.size.x);
-						resultPosition.y = relativeWüdgetPosition.y;
+							= relativeWidgetPosition.x + 0.5f *
+								(relativeComponentRenderer.bounds.size.x
+									+ componentRenderer.bounds.size.x);
+						resultPosition.y = relativeWidgetPosition.y;
 					}
 				}
 					break;
 
 				case AnchorType.RelativeRight:
 				{
-					if (relativeWidget && relativeComponentRendderer)
+					if (relativeWidget && relativeComponentRenderer)
 					{
 						resultPosition.x
-							= relativeWüdgetPosition.x - 0.5f *
-								(relativeComponentRendderer.bounds.size.x
-									+ componentRendderer.bounds.size.x);
-						resultPosition.y = relativeWüdgetPosition.y;
+							= relativeWidgetPosition.x - 0.5f *
+								(relativeComponentRenderer.bounds.size.x
+									+ componentRenderer.bounds.size.x);
+						resultPosition.y = relativeWidgetPosition.y;
 					}
 				}
 					break;
 
 				case AnchorType.RelativeBottom:
 				{
-					if (relativeWidget && relativeComponentRendderer)
+					if (relativeWidget && relativeComponentRenderer)
 					{
-						resultPosition.x = relativeWüdgetPosition.x;
+						resultPosition.x = relativeWidgetPosition.x;
 						resultPosition.y
-							= relativeWüdgetPosition.y - 0.5f *
-								(relativeComponentRendderer.bounds.size.y
-									+ componentRendderer.bounds.size.y);
+							= relativeWidgetPosition.y - 0.5f *
+								(relativeComponentRenderer.bounds.size.y
+									+ componentRenderer.bounds.size.y);
 					}
 				}
 					break;
 
 				case AnchorType.RelativeTop:
 				{
-					if (relativeWidget && relativeComponentRendderer)
+					if (relativeWidget && relativeComponentRenderer)
 					{
-						resultPosition.x = relativeWüdgetPosition.x;
+						resultPosition.x = relativeWidgetPosition.x;
 						resultPosition.y
-							= relativeWüdgetPosition.y + 0.5f *
-								(relativeComponentRendderer.bounds.size.y
-									+ componentRendderer.bounds.size.y);
+							= relativeWidgetPosition.y + 0.5f *
+								(relativeComponentRenderer.bounds.size.y
+									+ componentRenderer.bounds.size.y);
 					}
 				}
 					break;
