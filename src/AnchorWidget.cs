@@ -106,7 +106,7 @@ public class AnchorWidget : BaseBehavior
 		{
 			aspectType = MageAppAspectRatio.AspectOthers;
 		}
-		Vector3 addX = offset[aspectType];
+		Vector3 aspectOffset = offset[aspectType];
 		
 		Vector3 posAnchor = transform.position;
 		Vector3 posRelative = Vector3.zero;
@@ -221,7 +221,7 @@ public class AnchorWidget : BaseBehavior
 		transform.position = posAnchor;
 		
 		//--------------- позиционирование по смещению в аспектах в помощь виртуальной камере
-		transform.localPosition = transform.localPosition + addX;
+		transform.localPosition = transform.localPosition + aspectOffset;
 		
 		//---------------- корректировка scale для обьекта
 		if (applyScaleCoef)
@@ -231,7 +231,7 @@ public class AnchorWidget : BaseBehavior
 			{
 				aspectType = MageAppAspectRatio.AspectOthers;
 			}
-			Vector3 scaleAdd = (Vector3)scaleCoef[aspectType];
+			Vector3 scaleAdd = scaleCoef[aspectType];
 			this.transform.localScale = Vector3.Scale(this.transform.localScale, scaleAdd);
 		}
 		
