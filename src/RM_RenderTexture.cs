@@ -10,7 +10,7 @@ public class RM_RenderTexture : MonoBehaviour
     private Camera rendCam;
     private GameObject go;
     private Bounds b;
-    private int i;
+    private int framesSinceStart;
 
     void GetBounds(GameObject obj)
     {
@@ -61,8 +61,8 @@ public class RM_RenderTexture : MonoBehaviour
 
         Camera rendCam = go.GetComponent<Camera>();
         rendCam.orthographic = true;
-        rendCam.orthographicSize = (float)height / 2f;
-        rendCam.aspect = (float)width / (float)height;
+        rendCam.orthographicSize = height / 2f;
+        rendCam.aspect = width / height;
         rendCam.backgroundColor = new Color(0, 0, 0, 0);
         rendCam.nearClipPlane = 300;
         rendCam.farClipPlane = 100000;
@@ -137,12 +137,11 @@ public class RM_RenderTexture : MonoBehaviour
 
     void Update()
     {
-        i++;
-        if (i > 50)
+        framesSinceStart++;
+        if (framesSinceStart > 50)
         {
             Destroy(go);
-            var toDestroy = transform.GetComponent<RM_RenderTexture>();
-            Destroy(toDestroy);
+            Destroy(transform.GetComponent<RM_RenderTexture>());
         }
     }
 }
