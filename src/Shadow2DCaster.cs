@@ -46,18 +46,18 @@ public partial class Shadow2DCaster : MonoBehaviour {
 	public bool ShadowPossible(float z_min, float z_max, float z0, float alpha, Shadow2DManager shadow_manager, ref Bounds bounds, ref int vertex_count, Matrix4x4 matrix) {
 
 		float z = transform.position.z;
-		bool flag = z > z_min && z < z_max && CanCast;
-		if (flag && vertex_count >= 0) {
+		bool possible = z > z_min && z < z_max && CanCast;
+		if (possible && vertex_count >= 0) {
 
 			shadow_calculated = false;
 			ToShadow(z0, alpha, shadow_manager);
 			UpdateBounds(ref bounds, ref vertex_count, matrix, transform);
 			FromShadow();
 
-			flag = vertex_count > 0;
+			possible = vertex_count > 0;
 		}
 
-		return flag;
+		return possible;
 
 	}
 
