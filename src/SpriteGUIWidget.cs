@@ -364,7 +364,7 @@ public class SpriteGUIWidget : MonoBehaviour
 		
 		if (do_distribute)
 		{
-			wrk_child_wdigets.Clear();
+			wrk_child_widgets.Clear();
 			wrk_child_positions.Clear();
 		}
 
@@ -383,7 +383,7 @@ public class SpriteGUIWidget : MonoBehaviour
 		
 			if (do_distribute)
 			{
-				wrk_child_wdigets.Add(child_widget);
+				wrk_child_widgets.Add(child_widget);
 			}
 		}
 		
@@ -393,7 +393,7 @@ public class SpriteGUIWidget : MonoBehaviour
 		}
 	}
 	
-	List<SpriteGUIWidget> wrk_child_wdigets = new List<SpriteGUIWidget>();
+	List<SpriteGUIWidget> wrk_child_widgets = new List<SpriteGUIWidget>();
 	List<float> wrk_child_positions = new List<float>();
 	
 	static Comparison<SpriteGUIWidget> compare_by_name = (SpriteGUIWidget widgetA, SpriteGUIWidget widgetB) => 
@@ -408,13 +408,13 @@ public class SpriteGUIWidget : MonoBehaviour
 			return;
 		}
 		
-		int child_count = wrk_child_wdigets.Count;
+		int child_count = wrk_child_widgets.Count;
 		if (child_count == 0)
 		{
 			return;
 		}
 		
-		wrk_child_wdigets.Sort(compare_by_name);
+		wrk_child_widgets.Sort(compare_by_name);
 		
 		var ref_bounds = GetBounds();
 		var ref_size = ref_bounds.size;
@@ -426,9 +426,9 @@ public class SpriteGUIWidget : MonoBehaviour
 		}
 		
 		float sum_size = 0f;
-		for (var i=0; i<wrk_child_wdigets.Count; i++)
+		for (var i=0; i<wrk_child_widgets.Count; i++)
 		{
-			var child_widget = wrk_child_wdigets[i];
+			var child_widget = wrk_child_widgets[i];
 			var child_bounds = child_widget.GetScaledBounds();
 			
 			wrk_child_positions.Add(sum_size - child_bounds.min[axis_index]);
@@ -475,7 +475,7 @@ public class SpriteGUIWidget : MonoBehaviour
 		
 		for (var i=0; i<child_count; i++)
 		{
-			var child_widget = wrk_child_wdigets[i];
+			var child_widget = wrk_child_widgets[i];
 			
 			Transform child_trans = child_widget.transform;
 			Vector3 child_loc_pos = child_trans.localPosition;
