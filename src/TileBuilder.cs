@@ -34,12 +34,12 @@ public class TileBuilder : MonoBehaviour
 		if (!fillWidth)
 		{
 			float h = tileInstance.GetComponent<Renderer>().bounds.size.y;
-			float h_1 = 0.5f * h;
+			float halfHeight = 0.5f * h;
 			Vector3 posHolder = tileInstance.transform.localPosition;
 			
 			// кол-во
 			int countExtrude = (int)(0.5f + 2f * MgCommonUtils.baseOrtographicSizeToUI/ h);
-			posHolder.y = MgCommonUtils.baseOrtographicSizeToUI - h_1;
+			posHolder.y = MgCommonUtils.baseOrtographicSizeToUI - halfHeight;
 		
 			for(int i=0; i<countExtrude; i++)
 			{
