@@ -170,7 +170,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 	public Camera workCamera;		//Камера для определения колайдера
 	private AppState _appState;
 
-	private const float PI05 = 1.5707964f;		//PI/2
+	private const float PI05 = Mathf.PI / 2;
 
 	[Header("Параметры HScroll:")]
 	public HScrollSettings settings;
