@@ -9,7 +9,7 @@ namespace Beldero.Utils {
 
         public static Vector2 size( this Texture tex )
         {
-            return new Vector2( (float) tex.width, (float) tex.height );
+            return new Vector2( tex.width, tex.height );
         }
 
         // Pixmap extensions
@@ -199,7 +199,7 @@ namespace Beldero.Utils {
         }
 
         public static byte[] ToBytes( this Pixmap<Color32> pixmap, TextureFormat format ) {
-            return pixmap.ToBytes( (byte[])null, 0, format );
+            return pixmap.ToBytes( null, 0, format );
         }
 
         public static byte[] ToBytes( this Pixmap<Color32> pixmap, byte[] data, TextureFormat format ) {

@@ -32,7 +32,7 @@ namespace Beldero.Utils {
 
 		public static Pixmap<Color32> CircleBrush( float size, float feather=1.0f )
 		{
-            return CircleBrush( size, feather, (Color32) Color.white );
+            return CircleBrush( size, feather, Color.white );
 		}
 
 		public static Pixmap<Color32> CircleBrush( float size, float feather, Color32 color )

@@ -134,7 +134,7 @@ namespace Beldero.Utils {
                         } else {
                             // Track the last non-skipped pixel for this offset.
                             // Pack x and y into a single int.
-                            int payload = (int) x0 | (int) y0 << 16;
+                            int payload = x0 | y0 << 16;
 
                             positions[ddx] = payload;
                             skipmaps[ddx][k] = 0x00000000;
