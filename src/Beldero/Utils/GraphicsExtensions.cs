@@ -653,11 +653,11 @@ namespace Beldero.Utils {
             var dest = df.pixels;
 
             int count = df.count;
-            int Y = ( df.w + 1 )*( df.w + 1 ) + ( df.h + 1 )*( df.h + 1 ) + 1;
+            int infinity = ( df.w + 1 )*( df.w + 1 ) + ( df.h + 1 )*( df.h + 1 ) + 1;
             for ( int i = 0; i < count; ++i )
             {
                 int value = conversion( src[ i ] );
-                dest[i] = (value >= 0) ? value : Y;
+                dest[i] = (value >= 0) ? value : infinity;
             }
 
             DistanceTransform( df );
@@ -766,11 +766,11 @@ namespace Beldero.Utils {
             var src = pixmap.pixels;
             var dest = df.pixels;
             int count = df.count;
-            float Y = ( df.w + 1 )*( df.w + 1 ) + ( df.h + 1 )*( df.h + 1 ) + 1;
+            float infinity = ( df.w + 1 )*( df.w + 1 ) + ( df.h + 1 )*( df.h + 1 ) + 1;
             for ( int i = 0; i < count; ++i )
             {
                 float value = conversion( src[ i ] );
-                dest[i] = (value >= 0) ? value : Y;
+                dest[i] = (value >= 0) ? value : infinity;
             }
 
             DistanceTransform( df );
@@ -849,10 +849,10 @@ namespace Beldero.Utils {
 
                 for ( int q = 1; q < end; ++q )
                 {
-                    float z_1 = q*q + line[ q ];
+                    float row_q = q*q + line[ q ];
                     while( true ) {
-                        int line_q = v[ line_end ];
-                        var newZ = ( z_1 - ( line_q*line_q + line[ line_q ] ) ) / ( 2*(q - line_q) );
+                        int v_line_end = v[ line_end ];
+                        var newZ = ( row_q - ( v_line_end*v_line_end + line[ v_line_end ] ) ) / ( 2*(q - v_line_end) );
 
                         if ( newZ <= z[ line_end ]) {
                             line_end -= 1;

@@ -363,9 +363,9 @@ namespace Beldero.Utils
 			int src_index	= xMin + yMin * w;
 			int dst_index	= xMin - rx + (yMin - ry) * rw;
 			int copy_count	= xMax - xMin;
-			int maxY		= xMin + yMax * w;
+			int src_end		= xMin + yMax * w;
 
-			while(src_index < maxY)
+			while(src_index < src_end)
 			{
 				Array.Copy(pixels, src_index, dst_pixels, dst_index, copy_count);
 				src_index	+= w;
@@ -391,9 +391,9 @@ namespace Beldero.Utils
 			int src_index	= xMin + yMin * w2;
 			int dst_index	= intxMin + intyMin * w;
 			int copy_count	= intxMax - intxMin;
-			int maxY		= xMin + yMax * w2;
+			int src_end		= xMin + yMax * w2;
 
-			while(src_index < maxY)
+			while(src_index < src_end)
 			{
 				Array.Copy(pixmap.pixels, src_index, pixels, dst_index, copy_count);
 				src_index	+= w2;
