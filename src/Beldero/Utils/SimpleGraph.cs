@@ -222,17 +222,17 @@ namespace Beldero.Utils
       int best_value2 = int.MaxValue;
       foreach (Node node in nodes) {
         if (node.Valid == false) continue;
-        int value1 = node.ClusterLinksCount;
-        int value2 = cluster_only ? value1 : node.LinksCount;
-        if (best_node1 == null || value2 < best_value1) {
+        int cluster_links_count = node.ClusterLinksCount;
+        int links_count = cluster_only ? cluster_links_count : node.LinksCount;
+        if (best_node1 == null || links_count < best_value1) {
           best_node1 = node;
-          best_value1 = value2;
+          best_value1 = links_count;
           if (best_value1 == 0) return best_node1;
         }
         if (cluster_only) continue;
-        if (best_node2 == null || value1 < best_value2) {
+        if (best_node2 == null || cluster_links_count < best_value2) {
           best_node2 = node;
-          best_value2 = value1;
+          best_value2 = cluster_links_count;
         }
       }
       if (cluster_only == false && best_value2 < best_value1) return best_node2;
