@@ -27,8 +27,7 @@ public class GlobalSingletonBehavior<T> : BaseBehavior<FullSerializerSerializer>
     /// <remarks> Если объект был еще не создан, то Лоадер срабатывает только здесь и получим False </remarks>
     public static bool Run()
     {
-        T _o = Instance;
-        return _o != null;
+        return Instance != null;
     }
 
     /// <summary> Отмена объекта. Объект возможно не уничтожится, а просто компонент. </summary>
@@ -46,17 +45,17 @@ public class GlobalSingletonBehavior<T> : BaseBehavior<FullSerializerSerializer>
 
     private static T Load()
     {
-        T _o = FindObjectOfType<T>();
-        if (_o == null)
+        T instance = FindObjectOfType<T>();
+        if (instance == null)
         {
             GameObject container = new GameObject("_auto_" + typeof(T).Name);
-            _o = container.AddComponent<T>();
+            instance = container.AddComponent<T>();
             if (_objectHideFlags != HideFlags.None)
                 container.hideFlags = _objectHideFlags;
         }
-        _o.Awake();
+        instance.Awake();
 
-        return _o;
+        return instance;
     }
 
     protected virtual void DoAwake()

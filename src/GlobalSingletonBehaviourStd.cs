@@ -26,10 +26,10 @@ public class GlobalSingletonBehaviourStd<T> : MonoBehaviour where T : GlobalSing
     /// <remarks> Если объект был еще не создан, то Лоадер срабатывает только здесь и получим False </remarks>
     public static bool Run(bool forceActivateObject = false)
     {
-        T _o = Instance;
-        if (forceActivateObject && !_o.gameObject.activeSelf)
-            _o.gameObject.SetActive(true);
-        return _o != null;
+        T instance = Instance;
+        if (forceActivateObject && !instance.gameObject.activeSelf)
+            instance.gameObject.SetActive(true);
+        return instance != null;
     }
 
     /// <summary> Отмена объекта. Объект возможно не уничтожится, а просто компонент. </summary>
@@ -47,17 +47,17 @@ public class GlobalSingletonBehaviourStd<T> : MonoBehaviour where T : GlobalSing
 
     private static T Load()
     {
-        T _o = FindObjectOfType<T>();
-        if (_o == null)
+        T instance = FindObjectOfType<T>();
+        if (instance == null)
         {
             GameObject container = new GameObject("_auto_" + typeof(T).Name);
-            _o = container.AddComponent<T>();
+            instance = container.AddComponent<T>();
             if (_objectHideFlags != HideFlags.None)
                 container.hideFlags = _objectHideFlags;
         }
-        _o.Awake();
+        instance.Awake();
 
-        return _o;
+        return instance;
     }
 
     protected virtual void DoAwake()
