@@ -82,13 +82,13 @@ public class DebugGUI : MonoBehaviourSingleton<DebugGUI>
 
 	public static void NinjaLog(object message, UnityEngine.Object context = null)
 	{
-		bool e = LoggingEnabled;
+		bool wasEnabled = LoggingEnabled;
 		LoggingEnabled = false;
 		if (UnityEngine.Debug.isDebugBuild)
 		{
 			Debug.Log(message, context);
 		}
-		LoggingEnabled = e;
+		LoggingEnabled = wasEnabled;
 	}
 
 	public class MainDebugWindow : GuiWindow

@@ -4,25 +4,25 @@ public static class MgAudioHelper
 {
     private static AudioSource _audioSourceClick = null;
 
-    private static bool _InitAudioClick(string audioObjectName = defAudioObjectName, string audioClip = "")
+    private static bool _InitAudioClick(string audioObjectName = defAudioObjectName, string audioClipPath = "")
     {
-        if (string.IsNullOrEmpty(audioClip))
-            audioClip = AppSettings.Instance.UI.UriClick;
+        if (string.IsNullOrEmpty(audioClipPath))
+            audioClipPath = AppSettings.Instance.UI.UriClick;
 
-        GameObject newClickButton = GameObject.Find(audioObjectName);
-        if (!newClickButton)
+        GameObject clickObject = GameObject.Find(audioObjectName);
+        if (!clickObject)
         {
-            newClickButton = new GameObject(audioObjectName, typeof(AudioSource));
-            Object.DontDestroyOnLoad(newClickButton);
+            clickObject = new GameObject(audioObjectName, typeof(AudioSource));
+            Object.DontDestroyOnLoad(clickObject);
 
-            _audioSourceClick = newClickButton.GetComponent<AudioSource>();
+            _audioSourceClick = clickObject.GetComponent<AudioSource>();
             _audioSourceClick.playOnAwake = false;
             _audioSourceClick.rolloffMode = AudioRolloffMode.Custom;
             _audioSourceClick.maxDistance = 1000000;
-            _audioSourceClick.clip = Resources.Load<AudioClip>(audioClip);
+            _audioSourceClick.clip = Resources.Load<AudioClip>(audioClipPath);
         }
         else
-            _audioSourceClick = newClickButton.GetComponent<AudioSource>();
+            _audioSourceClick = clickObject.GetComponent<AudioSource>();
 
         return _audioSourceClick != null;
     }

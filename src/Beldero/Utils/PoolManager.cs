@@ -87,8 +87,8 @@ namespace Beldero.Utils {
 
 		void ParseHints() {
 			for (var i = 0; i < Hints.Length; ++i) {
-				string k;
-				ParseHint(Hints[i], out k);
+				string name;
+				ParseHint(Hints[i], out name);
 			}
 		}
 
