@@ -371,10 +371,10 @@ public class DebugGUI : MonoBehaviourSingleton<DebugGUI>
 
 			if (clicks.Count == 3)
 			{
-				Vector2 check_1 = clicks[1] - clicks[0];
-				Vector2 check_2 = clicks[0] - clicks[2];
+				Vector2 step_away = clicks[1] - clicks[0];
+				Vector2 step_back = clicks[0] - clicks[2];
 
-				if (check_1.magnitude > thresholdFar && check_2.magnitude < thresholdNear)
+				if (step_away.magnitude > thresholdFar && step_back.magnitude < thresholdNear)
 				{
 					wndMain.Show();
 				}

@@ -122,12 +122,12 @@ namespace Beldero.Utils {
                             if ( p == -1 ) {
                                 skipmaps[ddx][k] = uint.MaxValue;
                             } else {
-                                int x2 = (p & 0xffff);
-                                int y2 = (p >> 16);
+                                int nextX = (p & 0xffff);
+                                int nextY = (p >> 16);
 
-                                ushort x3 = (ushort)(x2 - x0);
-                                ushort y3 = (ushort)(y2 - y0);
-                                uint skipPayload = ( x3 | ( (uint) y3 )<<16 );
+                                ushort skipX = (ushort)(nextX - x0);
+                                ushort skipY = (ushort)(nextY - y0);
+                                uint skipPayload = ( skipX | ( (uint) skipY )<<16 );
 
                                 skipmaps[ddx][k] = skipPayload;
                             }
