@@ -82,13 +82,13 @@ public class DebugGUI : MonoBehaviourSingleton<DebugGUI>
 
 	public static void NinjaLog(object message, UnityEngine.Object context = null)
 	{
-		bool e = LoggingEnabled;
+		bool wasEnabled = LoggingEnabled;
 		LoggingEnabled = false;
 		if (UnityEngine.Debug.isDebugBuild)
 		{
 			Debug.Log(message, context);
 		}
-		LoggingEnabled = e;
+		LoggingEnabled = wasEnabled;
 	}
 
 	public class MainDebugWindow : GuiWindow
@@ -371,10 +371,10 @@ public class DebugGUI : MonoBehaviourSingleton<DebugGUI>
 
 			if (clicks.Count == 3)
 			{
-				Vector2 check_1 = clicks[1] - clicks[0];
-				Vector2 check_2 = clicks[0] - clicks[2];
+				Vector2 step_away = clicks[1] - clicks[0];
+				Vector2 step_back = clicks[0] - clicks[2];
 
-				if (check_1.magnitude > thresholdFar && check_2.magnitude < thresholdNear)
+				if (step_away.magnitude > thresholdFar && step_back.magnitude < thresholdNear)
 				{
 					wndMain.Show();
 				}

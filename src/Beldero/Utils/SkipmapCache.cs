@@ -122,19 +122,19 @@ namespace Beldero.Utils {
                             if ( p == -1 ) {
                                 skipmaps[ddx][k] = uint.MaxValue;
                             } else {
-                                int x2 = (p & 0xffff);
-                                int y2 = (p >> 16);
+                                int nextX = (p & 0xffff);
+                                int nextY = (p >> 16);
 
-                                ushort x3 = (ushort)(x2 - x0);
-                                ushort y3 = (ushort)(y2 - y0);
-                                uint skipPayload = ( x3 | ( (uint) y3 )<<16 );
+                                ushort skipX = (ushort)(nextX - x0);
+                                ushort skipY = (ushort)(nextY - y0);
+                                uint skipPayload = ( skipX | ( (uint) skipY )<<16 );
 
                                 skipmaps[ddx][k] = skipPayload;
                             }
                         } else {
                             // Track the last non-skipped pixel for this offset.
                             // Pack x and y into a single int.
-                            int payload = (int) x0 | (int) y0 << 16;
+                            int payload = x0 | y0 << 16;
 
                             positions[ddx] = payload;
                             skipmaps[ddx][k] = 0x00000000;
