@@ -52,7 +52,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
 
     // 2. Определяю, что только группа Full или Single, то только одно или есть Single и Lite, то дополнительная настроика.
 
-    string uriID;
+    string fullSid;
     string unityBundle;
     string sid;
 
@@ -75,7 +75,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
         this._appLinkLocal[appKey] = true;
         SysUtilsProxy.OpenApp(unityBundle, true);
       } else if (appLinks.ContainsKey(MageAppType.Lite)) {
-        uriID = sid; // save sid of Full
+        fullSid = sid; // save sid of Full
         sid = appLinks[MageAppType.Lite].appId;
         unityBundle = MgCommonUtils.GetAppLocalUri(sid);
         if (SysUtilsProxy.AppIsInstalled(unityBundle)) {
@@ -85,7 +85,7 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
         } else {
           this._appLinkLocal[appKey] = false;
           if (AppSettings.Instance.appInfo.ActiveAppType == MageAppType.Full) // Если текущее приложение Full, то устанавливаем full
-            MgCommonUtils.GetAppInStore(uriID);
+            MgCommonUtils.GetAppInStore(fullSid);
           else // Если текущее приложение или Lite то только Lite
             MgCommonUtils.GetAppInStore(sid);
         }

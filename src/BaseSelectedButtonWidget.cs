@@ -7,7 +7,7 @@ public class BaseSelectedButtonWidget : MonoBehaviour
 {
 	private Material _mat;
 
-	private bool _isLeaveMouse;
+	private bool _isSelected;
 
 	public Renderer renderObject;
 	public int waitFrameBeforeInit;
@@ -16,9 +16,9 @@ public class BaseSelectedButtonWidget : MonoBehaviour
 
 	private Color _baseColor = Color.white;
 
-	protected void SetSelectedState(bool isLeaveMouse)
+	protected void SetSelectedState(bool isSelected)
 	{
-		_isLeaveMouse = isLeaveMouse;
+		_isSelected = isSelected;
 
 		if (_mat == null)
 			return;
@@ -26,7 +26,7 @@ public class BaseSelectedButtonWidget : MonoBehaviour
 		if (!_mat.HasProperty("_Color"))
 			return;
 
-		if (isLeaveMouse) {
+		if (isSelected) {
 			_mat.SetColor ("_Color", selectingColor);
 		} else {
 			_mat.SetColor("_Color", _baseColor);
@@ -84,7 +84,7 @@ public class BaseSelectedButtonWidget : MonoBehaviour
 	private void OnMouseUpAsButtonMT()
 	{
 		//Нажата отпущена когда объект в состоянии OnMouseExit
-		if (_isLeaveMouse)
+		if (_isSelected)
 		{
 			TouchAction ();
 		}

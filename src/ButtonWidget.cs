@@ -23,7 +23,7 @@ public class ButtonWidget : BaseBehavior
 	private Vector3 _initialScale = Vector3.one;
 	private Vector3 _selectedScale = Vector3.one;
 	private Vector3 _deltaScale = Vector3.zero;
-    private bool _isLeaveMouse;
+    private bool _isPressed;
 
     protected static int __countTouchInProcess = 0;
 
@@ -247,7 +247,7 @@ public class ButtonWidget : BaseBehavior
                 widgetSettings.widget.transform.localScale = _selectedScale;
 			}
 		}
-        _isLeaveMouse = true;
+        _isPressed = true;
     }
 
 	private void OnMouseExitMT()
@@ -256,14 +256,14 @@ public class ButtonWidget : BaseBehavior
         {
             widgetSettings.widget.transform.localScale = _initialScale;
         }
-        _isLeaveMouse = false;
+        _isPressed = false;
 	}
 
 	private void OnMouseUpAsButtonMT()
 	{
         //useMouseDown = false Нажата отпущена когда объект в состоянии OnMouseExit
-        //не ставим в условие !isReaction т.к. _isLeaveMouse иногда не успевает быть содан
-        if (!widgetSettings.useMouseDown && _isLeaveMouse)
+        //не ставим в условие !isReaction т.к. _isPressed иногда не успевает быть содан
+        if (!widgetSettings.useMouseDown && _isPressed)
         {
             if (widgetSettings.widget)
             {

@@ -168,22 +168,22 @@ public class CP31AppInfo {
 	}
 
 	public static CP31AppInfo FromJSON(string shortBundleId, JSONObject json) {
-		CP31AppInfo am = new CP31AppInfo();
-		am.shortBundleId = shortBundleId;
-		am.langInfo = new CP31LangAppInfo();
+		CP31AppInfo appInfo = new CP31AppInfo();
+		appInfo.shortBundleId = shortBundleId;
+		appInfo.langInfo = new CP31LangAppInfo();
 		if (json != null) {
 
 			if (json.keys.Contains("appId")){
-				am.appId = json["appId"].str;
+				appInfo.appId = json["appId"].str;
 			}
 			
 			// app type like lite or classic
-			am.appType = MageAppType.Lite;
+			appInfo.appType = MageAppType.Lite;
 			if (json.keys.Contains("appTp")){
-				am.appType = (MageAppType)Enum.Parse(typeof(MageAppType), json["appTp"].str);
+				appInfo.appType = (MageAppType)Enum.Parse(typeof(MageAppType), json["appTp"].str);
 			}
 		}
-		return am;
+		return appInfo;
 	}
 	
 	public static CP31AppInfo FromJSON(string shortBundleId, JSONObject json, JSONObject jsonLang) {

@@ -19,7 +19,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 	const string cpSubFolder = "/UI/CP";
 	const string cpResFolder = "UI/CP";
 	const string cpSubFolderWithSlash = cpSubFolder + "/";
-	const string cpResFolderWithSplash = cpResFolder + "/";
+	const string cpResFolderWithSlash = cpResFolder + "/";
 
 	CP31AppDataHolder _appDataHolder;
 	CP31AppDataHolder _appDataHolderNew;
@@ -122,13 +122,13 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		return _remoteCPConfigUri;
 	}
 	
-	string _localCPAppConfigUri; public string localCPConfigUri { get { int activeUpdate = ActiveUpdate; return activeUpdate > 0 ? _localCPAppConfigUri + activeUpdate + cpConfigFile : _localCPResConfigUri; }}
-	public string localNewCPUri { get { return _localCPAppConfigUri + NewUpdate; } }
+	string _localCPUriPrefix; public string localCPConfigUri { get { int activeUpdate = ActiveUpdate; return activeUpdate > 0 ? _localCPUriPrefix + activeUpdate + cpConfigFile : _localCPResConfigUri; }}
+	public string localNewCPUri { get { return _localCPUriPrefix + NewUpdate; } }
 	public string localNewCPConfigUri { get { return localNewCPUri + cpConfigFile; } }
 	string _localCPResConfigUri;
 	public string GetLocalCPUri(string imageName) {
 		int activeUpdate = ActiveUpdate;
-		return activeUpdate > 0 ? _localCPAppConfigUri + activeUpdate + "/" + imageName + ".png" : cpResFolderWithSplash + imageName;
+		return activeUpdate > 0 ? _localCPUriPrefix + activeUpdate + "/" + imageName + ".png" : cpResFolderWithSlash + imageName;
 	}
 	
 	AppSettings.CPSettings _settings;
@@ -273,7 +273,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		_remoteCPAppConfigUri = _remoteCPUri + cpConfigFile;
 		_remoteCPCatConfigUri = _remoteCPUri + cpConfigFile;
 		_remoteCPConfigUri = _remoteCPUri + cpConfigFile;
-		_localCPAppConfigUri = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
+		_localCPUriPrefix = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
 		_localCPResConfigUri = cpResFolder + "/" + cpConfigName;
 		
 		UpdateState = DLCLoader.LoadingState.Ready;

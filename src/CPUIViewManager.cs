@@ -182,16 +182,16 @@ public class CPUIViewManager : FullInspector.BaseBehavior
     // Тестируемый метод!
     void ResizeUIWidgets()
     {
-        int _inc = _appItemList.Count - _minAppItem;
+        int scrollSteps = _appItemList.Count - _minAppItem;
         if (countAppItemInPanelTile == 1)
         {
-            _inc += (_minAppItem - baseMinAppItem) + 2;
+            scrollSteps += (_minAppItem - baseMinAppItem) + 2;
         }
 
-        if (_inc < 1) { _inc = 1; }
+        if (scrollSteps < 1) { scrollSteps = 1; }
 
         _minY = _itemControllerTfm.localPosition.y;
-        _maxY = _minY + _appItemH * _inc;
+        _maxY = _minY + _appItemH * scrollSteps;
 
         _minY0 = _minY - scrollDeltaBound;
         _maxY0 = _maxY + scrollDeltaBound;
@@ -321,34 +321,34 @@ public class CPUIViewManager : FullInspector.BaseBehavior
         {
             // Нашли подложку для установки кол-ва иконок
             var bgItemParent = bgItem.transform.parent;
-            var _bgItemYBS = bgItem.GetComponent<Renderer>().bounds.size;
-            _appItemH = _bgItemYBS.y / countAppItemInPanelTile;
+            var bgItemSize = bgItem.GetComponent<Renderer>().bounds.size;
+            _appItemH = bgItemSize.y / countAppItemInPanelTile;
 
             var pos = bgItem.transform.localPosition;
-            pos.y += _bgItemYBS.y;
+            pos.y += bgItemSize.y;
             var bgItemNew = Instantiate(bgItem, Vector3.zero, Quaternion.identity) as GameObject;
             bgItemNew.name = bgItem.name + 0.ToString();
             bgItemNew.transform.parent = bgItemParent.transform;
             bgItemNew.transform.localPosition = pos;
 
             // Сместимся прокруткой вверх для начального размещения иконок
-            pos.y -= 2 * _bgItemYBS.y;
+            pos.y -= 2 * bgItemSize.y;
 
-            _minAppItem = (int)(0.5f + MgCommonUtils.baseOrtographicSizeToUI / _bgItemYBS.y);
-            int _i = GlobalSingletonBehaviourStd<CPStateController>.Instance.appDataHolder.Apps.Count / countAppItemInPanelTile + (int)(Mathf.Abs(startYAppItem) / _bgItemYBS.y) + 2;
-            if (_i <= _minAppItem)
+            _minAppItem = (int)(0.5f + MgCommonUtils.baseOrtographicSizeToUI / bgItemSize.y);
+            int bgItemCount = GlobalSingletonBehaviourStd<CPStateController>.Instance.appDataHolder.Apps.Count / countAppItemInPanelTile + (int)(Mathf.Abs(startYAppItem) / bgItemSize.y) + 2;
+            if (bgItemCount <= _minAppItem)
             {
-                _i = _minAppItem + (int)(Mathf.Abs(startYAppItem) / _bgItemYBS.y) + 2;
+                bgItemCount = _minAppItem + (int)(Mathf.Abs(startYAppItem) / bgItemSize.y) + 2;
             }
 
-            for (int i = 0; i < _i; i++)
+            for (int i = 0; i < bgItemCount; i++)
             {
                 bgItemNew = Instantiate(bgItem, Vector3.zero, Quaternion.identity) as GameObject;
                 bgItemNew.name = bgItem.name + (i + 2).ToString();
                 bgItemNew.transform.parent = bgItemParent.transform;
                 bgItemNew.transform.localPosition = pos;
 
-                pos.y -= _bgItemYBS.y;
+                pos.y -= bgItemSize.y;
             }
 
             // Переименовал bgItem чтобы не переопределил переменную после срабатывания FindChild
@@ -360,10 +360,10 @@ public class CPUIViewManager : FullInspector.BaseBehavior
         }
 
         // Моментом назначения - копирование количества полей appItem - одного в нужное количество
-        int __cpAppsList = GlobalSingletonBehaviourStd<CPStateController>.Instance.appDataHolder.Apps.Count;
-        Vector3 i0App = appItemFirst.transform.position;
-        i0App.y += startYAppItem;
-        for (int i = 0; i < __cpAppsList; i++)
+        int appCount = GlobalSingletonBehaviourStd<CPStateController>.Instance.appDataHolder.Apps.Count;
+        Vector3 appItemPos = appItemFirst.transform.position;
+        appItemPos.y += startYAppItem;
+        for (int i = 0; i < appCount; i++)
         {
             var itemNew = Instantiate(appItemFirst, Vector3.zero, Quaternion.identity) as GameObject;
             itemNew.name = appItemFirst.name + i.ToString();
@@ -372,11 +372,11 @@ public class CPUIViewManager : FullInspector.BaseBehavior
             _cpAppItemList.Add(itemNew);
 
             // Альтернативная версия клика по каждой иконке App2Promote
-            var fieldId = itemNew.FindChild("AppItem");
-            if (fieldId)
+            var appItem = itemNew.FindChild("AppItem");
+            if (appItem)
             {
-                var rowLabel2Update = fieldId.GetComponent<CPAppItemInfo>();
-                if (rowLabel2Update && rowLabel2Update.UpdateItemInfo(i) < 0)
+                var itemInfo = appItem.GetComponent<CPAppItemInfo>();
+                if (itemInfo && itemInfo.UpdateItemInfo(i) < 0)
                 {
                     // Проброс необходимости обновить приложения после смены языка
                     __resetActiveUpdate = true;
@@ -384,9 +384,9 @@ public class CPUIViewManager : FullInspector.BaseBehavior
             }
 
             itemNew.transform.parent = appItemController.transform;
-            itemNew.transform.position = i0App;
+            itemNew.transform.position = appItemPos;
 
-            i0App.y -= _appItemH;
+            appItemPos.y -= _appItemH;
         }
 
         foreach (var item in _cpAppItemList)
