@@ -126,7 +126,7 @@ public class AudioModeButton : ButtonWidget
 			if (prefabAudio != null)
 			{
 				string goModeName = string.Concat("_fvtAuto_", prefabAudio.name); 
-				prefabAudio = GameObject.Instantiate(prefabAudio) as GameObject;
+				prefabAudio = GameObject.Instantiate(prefabAudio);
 				prefabAudio.name = goModeName;
 				DontDestroyOnLoad(prefabAudio);
 				_audio = prefabAudio.GetComponent<AudioSource>();

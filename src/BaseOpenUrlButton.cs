@@ -16,8 +16,7 @@ public class BaseOpenUrlButton : ButtonWidget
 
     protected override bool DoBreakTouch()
     {
-        bool isBreak = (!ignoreLockWidget && AppState.Instance.lockWidgets) || !widgetSettings.canExecute; 
-        return isBreak;
+        return (!ignoreLockWidget && AppState.Instance.lockWidgets) || !widgetSettings.canExecute; 
     }
 
     protected override void DoTouch()

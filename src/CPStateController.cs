@@ -183,8 +183,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 				UpdateState = DLCLoader.LoadingState.Ready;
 				break;
 			case DLCLoader.ActionState.AfterDone:
-				var newCfg = appDataHolderNew;
-				if (newCfg.ParseJSON(localNewCPConfigUri, false) == false) {
+				if (appDataHolderNew.ParseJSON(localNewCPConfigUri, false) == false) {
 					// bad config, ignore and re-try later
 					UpdateState = DLCLoader.LoadingState.Ready;
 					return;
@@ -378,7 +377,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 			return false;
 		}
 		
-		_cpUIViewInstance = (GameObject)Instantiate(prefabCP);
+		_cpUIViewInstance = Instantiate(prefabCP);
 		_cpUIViewMode = AppSettings.Instance.CP.UIViewMode;
 		AppState.Instance.UIViewMode |= _cpUIViewMode;
 		_cpUIViewInstance.name = prefabCP.name;

@@ -85,7 +85,7 @@ public class CPUIViewManager : FullInspector.BaseBehavior
     {
         get
         {
-            return _lockTap || GlobalSingletonBehaviourStd<CPStateController>.Instance.IsClosingUIView || ButtonWidget.countTouchInProcess > 0 ? true : false;
+            return _lockTap || GlobalSingletonBehaviourStd<CPStateController>.Instance.IsClosingUIView || ButtonWidget.countTouchInProcess > 0;
         }
     }
 
@@ -392,7 +392,7 @@ public class CPUIViewManager : FullInspector.BaseBehavior
         foreach (var item in _cpAppItemList)
         {
             var childField = item.FindChild("AppItem");
-            if (childField != null && childField != null)
+            if (childField != null)
             {
                 _appItemList.Add(childField);
 
