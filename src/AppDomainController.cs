@@ -34,8 +34,8 @@ public class AppDomainController : GlobalSingletonBehaviourStd<AppDomainControll
     foreach (string appKey in new List<string>(this._appLinkLocal.Keys)) {
       bool lastStatus = this._appLinkLocal[appKey];
       this.CheckAppLink(appKey);
-      if (lastStatus != this._appLinkLocal[appKey] && Messenger.eventTable.ContainsKey("mg_adChangeStateAppLink"))
-        Messenger.Broadcast<string, bool>("mg_adChangeStateAppLink", appKey, this._appLinkLocal[appKey]);
+      if (lastStatus != this._appLinkLocal[appKey] && Messenger.eventTable.ContainsKey(AppState.EventTypes.adChangeStateAppLink))
+        Messenger.Broadcast<string, bool>(AppState.EventTypes.adChangeStateAppLink, appKey, this._appLinkLocal[appKey]);
     }
   }
 

@@ -602,10 +602,10 @@ public class AppState : GlobalSingletonBehaviourStd<AppState>
         {
             if (_UIContainer == null)
             {
-                _UIContainer = Camera.main.gameObject.FindChild("UIContainer");
+                _UIContainer = Camera.main.gameObject.FindChild(AppConfig.nameUIContainer);
                 if (_UIContainer == null && forceCreateUIContainer)
                 {
-                    _UIContainer = new GameObject("UIContainer");
+                    _UIContainer = new GameObject(AppConfig.nameUIContainer);
 
                     _UIContainer.transform.parent = Camera.main.transform;
                     _UIContainer.transform.localPosition = UIContainerLocalPos;

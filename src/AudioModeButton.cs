@@ -125,7 +125,7 @@ public class AudioModeButton : ButtonWidget
 			GameObject prefabAudio = UnityEngine.Resources.Load(uriAudioObject) as GameObject;
 			if (prefabAudio != null)
 			{
-				string goModeName = string.Concat("_fvtAuto_", prefabAudio.name); 
+				string goModeName = string.Concat(AppConfig.prefixFVTAutoObject, prefabAudio.name); 
 				prefabAudio = GameObject.Instantiate(prefabAudio);
 				prefabAudio.name = goModeName;
 				DontDestroyOnLoad(prefabAudio);

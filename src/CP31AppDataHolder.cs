@@ -56,7 +56,7 @@ public class CP31AppDataHolder {
 			return false;
 		}
 		foreach (var app in _cfg.apps) {
-			if (File.Exists(cp.localNewCPUri + "/" + app.shortBundleId + ".png") == false) {
+			if (File.Exists(cp.localNewCPUri + "/" + app.shortBundleId + AppConfig.imageFileExt) == false) {
 				return false;
 			}
 		}

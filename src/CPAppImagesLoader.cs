@@ -6,13 +6,13 @@ public class CPAppImagesLoader : DLCLoader {
 		var cp = GlobalSingletonBehaviourStd<CPStateController>.Instance;
 		foreach (var app in cp.appDataHolderNew.AllApps) {
 			foreach (string imageName in new string[] { app.shortBundleId, app.bannerIcon + CP31AppInfo.bannerSuffix }) {
-				byte[] data = Fetch(cp.remoteCPUri + "/" + imageName + ".png");
+				byte[] data = Fetch(cp.remoteCPUri + "/" + imageName + AppConfig.imageFileExt);
 				if (data == null) {
 					Debug.Log(MgUnityExtension.AddTime("CPAppImagesLoader: no remote image ") + imageName);
 					Report(ActionState.AfterBreak, "CPAppImagesLoader");
 					return;
 				}
-				Save(cp.localNewCPUri + "/" + imageName + ".png", data);
+				Save(cp.localNewCPUri + "/" + imageName + AppConfig.imageFileExt, data);
 			}
 		}
 		Report(ActionState.AfterDone, "CPAppImagesLoader");

@@ -128,7 +128,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 	string _localCPResConfigUri;
 	public string GetLocalCPUri(string imageName) {
 		int activeUpdate = ActiveUpdate;
-		return activeUpdate > 0 ? _localCPUriPrefix + activeUpdate + "/" + imageName + ".png" : cpResFolderWithSlash + imageName;
+		return activeUpdate > 0 ? _localCPUriPrefix + activeUpdate + "/" + imageName + AppConfig.imageFileExt : cpResFolderWithSlash + imageName;
 	}
 	
 	AppSettings.CPSettings _settings;
@@ -353,8 +353,8 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		}
 		
 		// inactivate MS objects when the view was created
-		if (isCreated && Messenger.eventTable.ContainsKey("mg_uiActiveMSObjects")) {
-			Messenger.Broadcast("mg_uiActiveMSObjects", false);
+		if (isCreated && Messenger.eventTable.ContainsKey(AppState.EventTypes.uiActiveMainSceneObjects)) {
+			Messenger.Broadcast(AppState.EventTypes.uiActiveMainSceneObjects, false);
 		}
 	}
 	
@@ -369,7 +369,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		var prefabs = AppSettings.Instance.CP.UriPrefabs;
 		string uriName = prefabs.SafeGetByDefKey(AppState.Instance.CurrentLang, AppSettings.Instance.UI.DefaultLang);
 		if (AppSettings.Instance.CP.alwaysLandscape == false && Screen.width < Screen.height) {
-			uriName += "_P";
+			uriName += AppConfig.sufixToPortrait;
 		}
 		
 		GameObject prefabCP = Resources.Load(uriName) as GameObject;
@@ -420,14 +420,14 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 			MgScreenFaderController.Run(MageAppFadingMode.In, fadingInTime);
 			__isclosing = false;
 			appState.lockWidgets = lockState;
-			if (Messenger.eventTable.ContainsKey("mg_uiActiveMSObjects")) {
-				Messenger.Broadcast("mg_uiActiveMSObjects", true);
+			if (Messenger.eventTable.ContainsKey(AppState.EventTypes.uiActiveMainSceneObjects)) {
+				Messenger.Broadcast(AppState.EventTypes.uiActiveMainSceneObjects, true);
 			}
 			if (Messenger.eventTable.ContainsKey(AppState.EventTypes.cpAfterCloseUIView)) {
 				Messenger.Broadcast(AppState.EventTypes.cpAfterCloseUIView);
 			}
 			
-			PlayMakerFSM.BroadcastEvent("MG_CP_CLOSE_UIVIEW");
+			PlayMakerFSM.BroadcastEvent(AppState.PMEvents.cpCloseUIView);
 		}));
 	}
 	

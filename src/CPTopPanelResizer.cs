@@ -7,7 +7,7 @@ public class CPTopPanelResizer : MonoBehaviour
 
     public MageAppAspectRatio[] aspectPosCorrect;
 
-    float baseUICamSize = 768;
+    float baseUICamSize = MgCommonUtils.baseOrtographicSizeToUI;
 
     void GetBaseCamSize()
     {
