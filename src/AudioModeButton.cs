@@ -125,9 +125,9 @@ public class AudioModeButton : ButtonWidget
 			GameObject prefabAudio = UnityEngine.Resources.Load(uriAudioObject) as GameObject;
 			if (prefabAudio != null)
 			{
-				string goModeName = string.Concat(AppConfig.prefixFVTAutoObject, prefabAudio.name); 
+				string audioObjectName = string.Concat(AppConfig.prefixFVTAutoObject, prefabAudio.name); 
 				prefabAudio = GameObject.Instantiate(prefabAudio);
-				prefabAudio.name = goModeName;
+				prefabAudio.name = audioObjectName;
 				DontDestroyOnLoad(prefabAudio);
 				_audio = prefabAudio.GetComponent<AudioSource>();
 			}

@@ -162,8 +162,8 @@ public class CP31AppInfo {
 		return json;
 	}
 	
-	public bool UpdateLangInfo(CP31LangAppInfo obj) {
-		langInfo = obj;
+	public bool UpdateLangInfo(CP31LangAppInfo newLangInfo) {
+		langInfo = newLangInfo;
 		return true;
 	}
 

@@ -96,10 +96,10 @@ public class CPUIViewManager : FullInspector.BaseBehavior
         __touchLocation.y = touchLocation.y;
         __touchLocation.z = 0f;
         RaycastHit hit;
-        Ray ray1 = workCamera.ScreenPointToRay(__touchLocation);
+        Ray ray = workCamera.ScreenPointToRay(__touchLocation);
         for (int i = 0; i < __tkIgnoreBoundsCollider.Count; i++)
         {
-            if (__tkIgnoreBoundsCollider[i].Raycast(ray1, out hit, _colliderDistance))
+            if (__tkIgnoreBoundsCollider[i].Raycast(ray, out hit, _colliderDistance))
             {
                 return true;
             }
@@ -115,12 +115,12 @@ public class CPUIViewManager : FullInspector.BaseBehavior
         _supportBtn = GameObject.Find("AboutMelrovik(Clone)");
         if (_supportBtn != null) { return; }
 
-        Ray ray1 = workCamera.ScreenPointToRay(mousePos);
+        Ray ray = workCamera.ScreenPointToRay(mousePos);
         RaycastHit hit;
 
         for (int i = 0; i < __tkIgnoreBoundsCollider.Count; i++)
         {
-            if (__tkIgnoreBoundsCollider[i].Raycast(ray1, out hit, _colliderDistance))
+            if (__tkIgnoreBoundsCollider[i].Raycast(ray, out hit, _colliderDistance))
             {
                 return;
             }
@@ -128,7 +128,7 @@ public class CPUIViewManager : FullInspector.BaseBehavior
 
         foreach (Collider collider in __appItemListCollider)
         {
-            if (collider.Raycast(ray1, out hit, _colliderDistance))
+            if (collider.Raycast(ray, out hit, _colliderDistance))
             {
                 var uriContainer = collider.gameObject.GetComponent<CPAppItemInfo>();
                 if (uriContainer != null)
