@@ -19,7 +19,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 	const string cpSubFolder = "/UI/CP";
 	const string cpResFolder = "UI/CP";
 	const string cpSubFolderWithSlash = cpSubFolder + "/";
-	const string cpResFolderWithSplash = cpResFolder + "/";
+	const string cpResFolderWithSlash = cpResFolder + "/";
 
 	CP31AppDataHolder _appDataHolder;
 	CP31AppDataHolder _appDataHolderNew;
@@ -122,13 +122,13 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		return _remoteCPConfigUri;
 	}
 	
-	string _localCPAppConfigUri; public string localCPConfigUri { get { int activeUpdate = ActiveUpdate; return activeUpdate > 0 ? _localCPAppConfigUri + activeUpdate + cpConfigFile : _localCPResConfigUri; }}
-	public string localNewCPUri { get { return _localCPAppConfigUri + NewUpdate; } }
+	string _localCPUriPrefix; public string localCPConfigUri { get { int activeUpdate = ActiveUpdate; return activeUpdate > 0 ? _localCPUriPrefix + activeUpdate + cpConfigFile : _localCPResConfigUri; }}
+	public string localNewCPUri { get { return _localCPUriPrefix + NewUpdate; } }
 	public string localNewCPConfigUri { get { return localNewCPUri + cpConfigFile; } }
 	string _localCPResConfigUri;
 	public string GetLocalCPUri(string imageName) {
 		int activeUpdate = ActiveUpdate;
-		return activeUpdate > 0 ? _localCPAppConfigUri + activeUpdate + "/" + imageName + ".png" : cpResFolderWithSplash + imageName;
+		return activeUpdate > 0 ? _localCPUriPrefix + activeUpdate + "/" + imageName + AppConfig.imageFileExt : cpResFolderWithSlash + imageName;
 	}
 	
 	AppSettings.CPSettings _settings;
@@ -183,8 +183,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 				UpdateState = DLCLoader.LoadingState.Ready;
 				break;
 			case DLCLoader.ActionState.AfterDone:
-				var newCfg = appDataHolderNew;
-				if (newCfg.ParseJSON(localNewCPConfigUri, false) == false) {
+				if (appDataHolderNew.ParseJSON(localNewCPConfigUri, false) == false) {
 					// bad config, ignore and re-try later
 					UpdateState = DLCLoader.LoadingState.Ready;
 					return;
@@ -273,7 +272,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		_remoteCPAppConfigUri = _remoteCPUri + cpConfigFile;
 		_remoteCPCatConfigUri = _remoteCPUri + cpConfigFile;
 		_remoteCPConfigUri = _remoteCPUri + cpConfigFile;
-		_localCPAppConfigUri = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
+		_localCPUriPrefix = Application.persistentDataPath + "/" + AppSettings.Instance.appInfo.ActiveAppTypeStr + cpSubFolderWithSlash;
 		_localCPResConfigUri = cpResFolder + "/" + cpConfigName;
 		
 		UpdateState = DLCLoader.LoadingState.Ready;
@@ -354,8 +353,8 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		}
 		
 		// inactivate MS objects when the view was created
-		if (isCreated && Messenger.eventTable.ContainsKey("mg_uiActiveMSObjects")) {
-			Messenger.Broadcast("mg_uiActiveMSObjects", false);
+		if (isCreated && Messenger.eventTable.ContainsKey(AppState.EventTypes.uiActiveMainSceneObjects)) {
+			Messenger.Broadcast(AppState.EventTypes.uiActiveMainSceneObjects, false);
 		}
 	}
 	
@@ -370,7 +369,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		var prefabs = AppSettings.Instance.CP.UriPrefabs;
 		string uriName = prefabs.SafeGetByDefKey(AppState.Instance.CurrentLang, AppSettings.Instance.UI.DefaultLang);
 		if (AppSettings.Instance.CP.alwaysLandscape == false && Screen.width < Screen.height) {
-			uriName += "_P";
+			uriName += AppConfig.sufixToPortrait;
 		}
 		
 		GameObject prefabCP = Resources.Load(uriName) as GameObject;
@@ -378,7 +377,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 			return false;
 		}
 		
-		_cpUIViewInstance = (GameObject)Instantiate(prefabCP);
+		_cpUIViewInstance = Instantiate(prefabCP);
 		_cpUIViewMode = AppSettings.Instance.CP.UIViewMode;
 		AppState.Instance.UIViewMode |= _cpUIViewMode;
 		_cpUIViewInstance.name = prefabCP.name;
@@ -421,14 +420,14 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 			MgScreenFaderController.Run(MageAppFadingMode.In, fadingInTime);
 			__isclosing = false;
 			appState.lockWidgets = lockState;
-			if (Messenger.eventTable.ContainsKey("mg_uiActiveMSObjects")) {
-				Messenger.Broadcast("mg_uiActiveMSObjects", true);
+			if (Messenger.eventTable.ContainsKey(AppState.EventTypes.uiActiveMainSceneObjects)) {
+				Messenger.Broadcast(AppState.EventTypes.uiActiveMainSceneObjects, true);
 			}
 			if (Messenger.eventTable.ContainsKey(AppState.EventTypes.cpAfterCloseUIView)) {
 				Messenger.Broadcast(AppState.EventTypes.cpAfterCloseUIView);
 			}
 			
-			PlayMakerFSM.BroadcastEvent("MG_CP_CLOSE_UIVIEW");
+			PlayMakerFSM.BroadcastEvent(AppState.PMEvents.cpCloseUIView);
 		}));
 	}
 	
