@@ -142,7 +142,7 @@ public class CPStateController : GlobalSingletonBehaviourStd<CPStateController> 
 		if (_activeUpdate == 0) {
 			return Resources.Load<Texture2D>(uri);
 		}
-		return DLCUtils.LoacalLoadPNGTexture(uri, true);
+		return DLCUtils.LocalLoadPNGTexture(uri, true);
 	}
 	
 	IEnumerator BackgroundWorker() {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class DLCUtils {
 	// PNG file -> texture, null when the file is missing or not an image
-	public static Texture2D LoacalLoadPNGTexture(string filePath, bool mipmap) {
+	public static Texture2D LocalLoadPNGTexture(string filePath, bool mipmap) {
 		if (!File.Exists(filePath)) {
 			return null;
 		}
