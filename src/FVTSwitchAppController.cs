@@ -81,7 +81,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
                         && item.gameObject.name != "MessengerHelper"
                         && item.gameObject.name != "_TaskManager"
                         && item.gameObject.name != "MobileAppTracker"
-                        && !item.gameObject.name.StartsWith("_auto_"))
+                        && !item.gameObject.name.StartsWith(AppConfig.prefixAutoObject))
             .Select(item => item.gameObject).ToArray();
         
         if (rootObjects != null )
@@ -167,7 +167,7 @@ public class FVTSwitchAppController : GlobalSingletonBehaviourStd< FVTSwitchAppC
         string uri = "UI/SwitchAppUIView";
         if (Screen.width < Screen.height )
         {
-            uri += "_P";
+            uri += AppConfig.sufixToPortrait;
         }
         
         var res = Resources.Load(uri);

@@ -48,7 +48,7 @@ public class GlobalSingletonBehavior<T> : BaseBehavior<FullSerializerSerializer>
         T instance = FindObjectOfType<T>();
         if (instance == null)
         {
-            GameObject container = new GameObject("_auto_" + typeof(T).Name);
+            GameObject container = new GameObject(AppConfig.prefixAutoObject + typeof(T).Name);
             instance = container.AddComponent<T>();
             if (_objectHideFlags != HideFlags.None)
                 container.hideFlags = _objectHideFlags;

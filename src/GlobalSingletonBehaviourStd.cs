@@ -50,7 +50,7 @@ public class GlobalSingletonBehaviourStd<T> : MonoBehaviour where T : GlobalSing
         T instance = FindObjectOfType<T>();
         if (instance == null)
         {
-            GameObject container = new GameObject("_auto_" + typeof(T).Name);
+            GameObject container = new GameObject(AppConfig.prefixAutoObject + typeof(T).Name);
             instance = container.AddComponent<T>();
             if (_objectHideFlags != HideFlags.None)
                 container.hideFlags = _objectHideFlags;

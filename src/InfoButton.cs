@@ -89,7 +89,7 @@ public class InfoButton : ButtonWidget
         //Общий случай, для языка, но не для планшета
         if (Screen.width < Screen.height)
         {
-            uri += "_P";
+            uri += AppConfig.sufixToPortrait;
         }
 
         var viewPrefab = Resources.Load(uri) as GameObject;

@@ -57,7 +57,7 @@ public class OpenAppLinkButton : ButtonWidget {
     this._appType = AppSettings.Instance.appInfo.ActiveAppType;
 
     if (this.addListenerRefreshAppLink)
-      Messenger.AddListener<string, bool>("mg_adChangeStateAppLink", this.OnRefreshAppLink);
+      Messenger.AddListener<string, bool>(AppState.EventTypes.adChangeStateAppLink, this.OnRefreshAppLink);
   }
 
   protected override void DoStart ()
@@ -85,8 +85,8 @@ public class OpenAppLinkButton : ButtonWidget {
 
   protected override void DoDestroy ()
   {
-    if (this.addListenerRefreshAppLink && Messenger.eventTable.ContainsKey("mg_adChangeStateAppLink"))
-      Messenger.RemoveListener<string, bool>("mg_adChangeStateAppLink", this.OnRefreshAppLink);
+    if (this.addListenerRefreshAppLink && Messenger.eventTable.ContainsKey(AppState.EventTypes.adChangeStateAppLink))
+      Messenger.RemoveListener<string, bool>(AppState.EventTypes.adChangeStateAppLink, this.OnRefreshAppLink);
   }
   #endregion
 }

@@ -117,7 +117,7 @@ public class OpenUIView : ButtonWidget
 
 		Messenger.AddListener<MageAppUIViewMode>(AppState.EventTypes.closeUIView, OnCloseUIView);
 		if (UIContainer == null && autoBindUIContainer)
-			UIContainer = GameObject.Find("UIContainer");
+			UIContainer = GameObject.Find(AppConfig.nameUIContainer);
 		
 	}
 

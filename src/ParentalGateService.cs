@@ -39,7 +39,7 @@ public class ParentalGateService : IParentalGateService
             }
             else
             {
-                return uriPath + "_P";
+                return uriPath + AppConfig.sufixToPortrait;
             }
                     
         }
@@ -58,7 +58,7 @@ public class ParentalGateService : IParentalGateService
             if (( lang != MageAppUILang.en ) &&
                 ( lang != MageAppUILang.ru ) )
             {
-                uriPath += "_uni";
+                uriPath += AppConfig.sufixToUniAssets;
             }
 
             if (Screen.width > Screen.height )
@@ -67,7 +67,7 @@ public class ParentalGateService : IParentalGateService
             }
             else
             {
-                return uriPath + "_P";
+                return uriPath + AppConfig.sufixToPortrait;
             }
         }
     }

@@ -134,7 +134,7 @@ public class SupportButton : ButtonWidget
 
         if (UIContainer == null && autoBindUIContainer)
         {
-            UIContainer = GameObject.Find("UIContainer");
+            UIContainer = GameObject.Find(AppConfig.nameUIContainer);
         }
     }
 
