@@ -10,9 +10,9 @@ public class RZ_AccelerometerIconsMover : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
-        if (Mathf.Abs(Mathf.DeltaAngle(0, transform.transform.eulerAngles.z)) < 50)
+        if (Mathf.Abs(Mathf.DeltaAngle(0, transform.eulerAngles.z)) < 50)
         {
-            transform.transform.eulerAngles += new Vector3(0, 0, Input.acceleration.x * Time.deltaTime * speed);
+            transform.eulerAngles += new Vector3(0, 0, Input.acceleration.x * Time.deltaTime * speed);
         }
 
 	}

@@ -91,7 +91,7 @@ public class ScenarioEntry {
 	
 	void ToText(List<string> lines, string indentation, bool ignore_level_0) {
 		if (!ignore_level_0) {
-			lines.Add(ObjDataToText() + "\t" + indentation + TableProcssorEscape(val_data));
+			lines.Add(ObjDataToText() + "\t" + indentation + TableProcessorEscape(val_data));
 
 			indentation += "\t";
 		}
@@ -116,10 +116,10 @@ public class ScenarioEntry {
 			path = FileUtils.GetAssetPath(obj_data);
 			if (path == null) { path = String.Empty; }
 		}
-		return TableProcssorEscape(tname + hcode) + "\t" + TableProcssorEscape(path) + "\t" + TableProcssorEscape(name);
+		return TableProcessorEscape(tname + hcode) + "\t" + TableProcessorEscape(path) + "\t" + TableProcessorEscape(name);
 	}
 
-	string TableProcssorEscape(string text) {
+	string TableProcessorEscape(string text) {
 		if (text.Contains("\"") || text.Contains("\r") || text.Contains("\n") || text.Contains("\t")) {
 			text = "\"" + text.Replace("\"", "\"\"") + "\"";
 		}
